@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+
+using Xamarin.Forms.Xaml;
+
+namespace zenteNix.Cells
+{
+    [XamlFilePath("Cells\\PdfItemCell.xaml")]
+    public partial class PdfItemCell : ViewCell
+    {
+        public PdfItemCell()
+        {
+            // Loads the XAML; both converter StaticResources must be resolvable by then.
+            InitializeComponent();
+
+        }
+    }
+}
