@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using zenteNix.Controllers;
 using zenteNix.Models;
 using zenteNix.Views;
-using solbeRel.DependencyServices;
 
 namespace zenteNix.Cells
 {

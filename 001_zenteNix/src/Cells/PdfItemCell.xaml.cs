@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace zenteNix.Cells
 {
-    [XamlFilePath("Cells\\PdfItemCell.xaml")]
     public partial class PdfItemCell : ViewCell
     {
         public PdfItemCell()

@@ -9,10 +9,9 @@ namespace zenteNix.Components
     public class InputAttribute : Attribute
     {
         /// <summary>
-        /// All arguments are optional so the attribute can be applied with named arguments only;
-        /// every one defaults to null or false.
+        /// Declared-order form: every argument is given, in this order.
         /// </summary>
-        public InputAttribute(string title = null, string titleFormat = null, string converterType = null, object converterParameter = null, string displayMember = null, string valueMember = null, string checkingTableID = null, string modelName = null, string fieldName = null, bool sortByCode = false, string listProperty = null, bool isComment = false, string propertyTypeName = null)
+        public InputAttribute(string title, string titleFormat, string converterType, object converterParameter, string displayMember, string valueMember, string checkingTableID, string modelName, string fieldName, bool sortByCode, string listProperty, bool isComment, string propertyTypeName)
         {
             if (!string.IsNullOrWhiteSpace(title))
             {
@@ -55,6 +54,17 @@ namespace zenteNix.Components
             PropertyTypeName = propertyTypeName;
         }
 
+        /// <summary>
+        /// Short form: (title, table, column) or named arguments; description and inputSel are
+        /// title keys, model/table and field/column name the model and its column, format is the
+        /// converter parameter.
+        /// </summary>
+        public InputAttribute(string title = null, string table = null, string column = null, string description = null, string model = null, string field = null, string inputSel = null, string converter = null, string format = null, bool showLabel = false, string modelName = null, string fieldName = null)
+            : this(title ?? description ?? inputSel, null, converter, format, null, null, null, modelName ?? model ?? table, fieldName ?? field ?? column, false, null, false, null)
+        {
+            ShowLabel = showLabel;
+        }
+
         public string Title { get; set; }
         public string TitleTag { get; private set; }
         public string ConverterType { get; set; }
@@ -68,6 +78,15 @@ namespace zenteNix.Components
         public bool SortByCode { get; private set; }
         public bool IsComment { get; private set; }
         public string PropertyTypeName { get; set; }
+        public bool ShowLabel { get; private set; }
+
+        public string DataBaseTable { get { return ModelName; } set { ModelName = value; } }
+        public string DataBaseColumn { get { return FieldName; } set { FieldName = value; } }
+        public string ColumnNameDisplay { get { return DisplayMember; } set { DisplayMember = value; } }
+        public string ColumnNameValue { get { return ValueMember; } set { ValueMember = value; } }
+        public string ReferenceType { get { return CheckingTableID; } set { CheckingTableID = value; } }
+        public string DataColumnList { get { return ListProperty; } set { ListProperty = value; } }
+        public string Association { get { return ListProperty; } set { ListProperty = value; } }
 
         private ForeignKeyJoinAttribute _FKAtt;
         private bool _FKAttIsInit;

@@ -1,9 +1,7 @@
 using zenteNix.Cells;
 using zenteNix.Controllers;
-using zenteNix.Resx;
 using zenteNix.ViewModels;
 using zenteNix.Views;
-using Rg.Plugins.Popup.Services;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

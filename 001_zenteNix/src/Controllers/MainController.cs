@@ -13,7 +13,6 @@ using Xamarin.Essentials;
 using solbeRel.DependencyServices;
 using Syncfusion.Pdf.Parsing;
 using zenteNix.Helpers;
-using Syncfusion.Pdf;
 using System.IO;
 using zenteNix.Models;
 using solbeRel.iMobInsights;

@@ -8,7 +8,6 @@ using Syncfusion.Pdf;
 using Syncfusion.Pdf.Interactive;
 using Syncfusion.Pdf.Parsing;
 using System;
-using System.Extensions;
 using System.IO;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

@@ -8,7 +8,6 @@ using zenteNix.Views;
 using zenteNix.ViewModels;
 using Xamarin.Forms.Xaml;
 using solbeRel.DependencyServices;
-using System.Extensions;
 
 namespace zenteNix.Controllers
 {

@@ -1,7 +1,6 @@
 #pragma warning disable CS1587 // XML comment is not placed on a valid language element
 #pragma warning restore CS1587 // XML comment is not placed on a valid language element
 
-using zenteNix.DependencyServices;
 using zenteNix.Helpers;
 using zenteNix.Messages;
 using zenteNix.Models;
@@ -21,12 +20,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using Xamarin.Essentials;
-using static iMobContact.Components.NorsarixProgressDialog;
 using System.Dynamic;
-using zenteNix.Controls;
 using System.Diagnostics;
 using SQLite.Net;
-using SQLite.Net.Interop;
 using System.IO;
 using solbeRel.iMobInsights;
 using solbeRel;

@@ -10,7 +10,6 @@ using zenteNix.Views;
 using Xamarin.Forms;
 using solbeRel;
 using System.Windows.Input;
-using System.Extensions;
 
 namespace zenteNix.Controllers
 {

@@ -9,7 +9,6 @@ using Xamarin.Forms;
 using System.Reflection;
 using System.Net.Http.Headers;
 using zenteNix.Converters;
-using zenteNix.Managers;
 using System.Globalization;
 using System.IO;
 using System.Net.Http;

@@ -64,7 +64,7 @@ namespace zenteNix.ModelGroups
             _SubModels[typeof(T).Name].SetValue(value, propertyName);
         }
 
-        public object GetSubModelValue<T>([CallerMemberName] string propertyName = null) 
+        public dynamic GetSubModelValue<T>([CallerMemberName] string propertyName = null) 
         {
             return _SubModels[typeof(T).Name].GetValue(propertyName);
         }

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using Xamarin.Forms.Maps;
 using ICSharpCode.SharpZipLib.Zip;
 using zenteNix.Models;
 using Xamarin.Essentials;

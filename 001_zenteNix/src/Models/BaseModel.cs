@@ -272,7 +272,7 @@ namespace zenteNix.Models
             return _Changes;
         }
 
-        public object GetValue([CallerMemberName]string field = null)
+        public dynamic GetValue([CallerMemberName]string field = null)
         {
             var property = this.GetType().GetRuntimeProperty(field);
             if (property == null)

@@ -20,10 +20,26 @@ namespace zenteNix.Models
             private set;
         }
 
-        public GuidColumnAttribute(string fieldName, string modelName = null)
+        /// <summary>
+        /// Same as FieldName, for the parameterless form.
+        /// </summary>
+        public string GuidColumnAccessor
+        {
+            get { return FieldName; }
+            set { FieldName = value; }
+        }
+
+        public GuidColumnAttribute()
+        {
+        }
+
+        /// <summary>
+        /// sourceTable names the table holding the column, as modelName does.
+        /// </summary>
+        public GuidColumnAttribute(string fieldName, string modelName = null, string sourceTable = null)
         {
             this.FieldName = fieldName;
-            this.ModelName = modelName;
+            this.ModelName = modelName ?? sourceTable;
         }
     }
 }

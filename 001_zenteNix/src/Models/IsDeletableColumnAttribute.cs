@@ -19,6 +19,19 @@ namespace zenteNix.Models
             private set;
         }
 
+        /// <summary>
+        /// Same as FieldName, for the parameterless form.
+        /// </summary>
+        public string IsDeletableColumnName
+        {
+            get { return FieldName; }
+            set { FieldName = value; }
+        }
+
+        public IsDeletableColumnAttribute()
+        {
+        }
+
         public IsDeletableColumnAttribute(string fieldName, string modelName = null)
         {
             this.FieldName = fieldName;

@@ -1,7 +1,6 @@
 using zenteNix.Helpers;
 using zenteNix.ModelGroups;
 using zenteNix.Models;
-using zenteNix.Services;
 using zenteNix.ViewModels;
 using MvvmHelpers;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using zenteNix.Helpers;
-using zenteNix.Providers;
 using SQLite.Net.Attributes;
 using System;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using SQLite.Net;
 using SQLite.Net.Attributes;
 
 namespace zenteNix.Models

@@ -1,4 +1,3 @@
-using zenteNix.Commons.Models;
 using SQLite.Net.Attributes;
 using System;
 

@@ -1,5 +1,4 @@
 using System;
-using zenteNix.Services;
 using Newtonsoft.Json;
 using SQLite.Net.Attributes;
 using System.Xml.Serialization;

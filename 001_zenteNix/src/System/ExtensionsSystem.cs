@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using solbeRel.DI;
 using solbeRel.Helpers;
-using solbeRel.iMobInsights;
 using Xamarin.Forms;
 using System.Reflection;
 

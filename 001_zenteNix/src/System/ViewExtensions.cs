@@ -3,19 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using zenteNix.Components;
-using zenteNix.Content;
-using zenteNix.Content.Models;
 using zenteNix.Controllers;
 using zenteNix.Helpers;
 using zenteNix.Models;
-using zenteNix.PDFManaging;
 using zenteNix.ViewModels;
 using Xamarin.Forms;
-using solbeRel.iMobInsights;
-using solbeRel.DI;
-using solbeRel.DependencyServices;
 using System.Xml.Linq;
-using static zenteNix.Helpers.ToolsUI;
 using zenteNix.Views;
 
 namespace System

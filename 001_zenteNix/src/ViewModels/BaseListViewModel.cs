@@ -13,7 +13,6 @@ using zenteNix.Components;
 using SQLite.Net.Attributes;
 using System.Reflection;
 using System.Collections.Concurrent;
-using SQLite.Net.Interop;
 using zenteNix.ModelGroups;
 using SQLite.Net;
 

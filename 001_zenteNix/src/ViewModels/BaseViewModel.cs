@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Extensions;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -231,7 +230,7 @@ namespace zenteNix.ViewModels
 		/// </summary>
 		/// <returns>The input value.</returns>
 		/// <param name="memberName">Member name.</param>
-		public virtual object GetInputValue([CallerMemberName] string memberName = "", Components.InputAttribute overrideInputAtt = null)
+		public virtual dynamic GetInputValue([CallerMemberName] string memberName = "", Components.InputAttribute overrideInputAtt = null)
 		{
 			Type type = GetType();
 
@@ -509,7 +508,7 @@ namespace zenteNix.ViewModels
 		/// nothing is written and null is returned. Everything runs in one transaction, so a throw
 		/// from any step or hook rolls back the deletions, inserts and log changes together.
 		/// </summary>
-		public Models.Log InsertOrUpdate()
+		public virtual Models.Log InsertOrUpdate()
 		{
 			Models.Log ret = null;
 

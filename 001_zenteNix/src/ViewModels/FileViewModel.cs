@@ -5,7 +5,6 @@ using zenteNix.Models;
 using Xamarin.Forms.Xaml;
 using zenteNix.Controllers;
 using zenteNix.Components;
-using solbeRel.Helpers;
 
 namespace zenteNix.ViewModels
 {

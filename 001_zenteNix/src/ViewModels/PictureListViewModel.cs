@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 
-using SQLite.Net.Attributes;
 
 using zenteNix.Models;
 using zenteNix.Components;

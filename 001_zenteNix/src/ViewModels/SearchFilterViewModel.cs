@@ -6,10 +6,8 @@ using zenteNix.Components;
 using zenteNix.Controllers;
 using zenteNix.Models;
 using zenteNix.Views;
-using Syncfusion.Pdf.Security;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SQLite.Net;
 using SQLite.Net.Attributes;
 using Newtonsoft.Json;
 
@@ -58,6 +56,8 @@ namespace zenteNix.ViewModels
                 return _ListSearchCriteriumOrSort;
             }
         }
+
+        public Helpers.IrObservableCollection<SearchCriteriumOrSortGroupViewModel> Groups => GroupSearchCriteriumOrSort.Groups;
 
         /// <summary>
         /// Only the type's short Name is kept; SearchViewModelType later resolves it through the
@@ -187,9 +187,9 @@ namespace zenteNix.ViewModels
                 {
                     criteriumForCtx = new SearchCriteriumViewModel(this);
                     criteriumForCtx.IsEditable = true;
-                    // Quick search filters match whole values; every other filter matches on
-                    // containment.
-                    criteriumForCtx.Operator = (this is QuickSearchFilterViewModel) ? eTypeOperator.Egal : eTypeOperator.Contains;
+                    // Quick search filters match on containment; every other filter matches whole
+                    // values.
+                    criteriumForCtx.Operator = (this is QuickSearchFilterViewModel) ? eTypeOperator.Like : eTypeOperator.Equals;
                     criteriumForCtx.FieldName = fieldName;
                     _CriteriumDico.Add(fieldName, criteriumForCtx);
                     Items.Add(criteriumForCtx);

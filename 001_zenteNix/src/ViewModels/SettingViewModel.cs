@@ -6,7 +6,6 @@ using zenteNix.Controllers;
 using zenteNix.Helpers;
 using zenteNix.Models;
 using System.Collections;
-using solbeRel;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using SQLite.Net.Attributes;

@@ -129,7 +129,7 @@ namespace zenteNix.ViewModels
                         // Restricts the read to settings whose Setup_Guid equals this setup's
                         // Guid.
                         _SettingListViewModel.SearchFilters.Default.CriteriumList[nameof(SettingViewModel.Setup_Guid)].Value = this.Setup_Guid;
-                        _SettingListViewModel.SearchFilters.Default.CriteriumList[nameof(SettingViewModel.Setup_Guid)].Operator = SearchCriterium.eTypeOperator.Equals;
+                        _SettingListViewModel.SearchFilters.Default.CriteriumList[nameof(SettingViewModel.Setup_Guid)].Operator = eTypeOperator.Equals;
                         // Offset is reset before reading so the first page is fetched from the
                         // start.
                         _SettingListViewModel.ResetOffset();
@@ -169,10 +169,10 @@ namespace zenteNix.ViewModels
         #endregion
 
         #region methods
-        public override void InsertOrUpdate()
+        public override Models.Log InsertOrUpdate()
         {
             // The setup row is saved first so its Guid is set before settings are stamped with it.
-            base.InsertOrUpdate();
+            var log = base.InsertOrUpdate();
             //Propagate the change to the setting too
             foreach (SettingViewModel item in this.SettingListViewModel.Items)
             {
@@ -185,6 +185,7 @@ namespace zenteNix.ViewModels
                     item.InsertOrUpdate();
                 }
             }
+            return log;
         }
         #endregion
     }

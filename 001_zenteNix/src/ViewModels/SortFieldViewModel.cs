@@ -100,8 +100,8 @@ namespace zenteNix.ViewModels
         {
             get
             {
-                // Any value other than Ascending shows the descending icon.
-                return (this.SortWay == eSort.Ascending) ? "Ascending_Sorting_Black.png" : "Descending_Sorting_Black.png";
+                // Any value other than ASC shows the descending icon.
+                return (this.SortWay == eSort.ASC) ? "Ascending_Sorting_Black.png" : "Descending_Sorting_Black.png";
             }
         }
         #endregion

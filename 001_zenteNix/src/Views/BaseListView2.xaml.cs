@@ -236,6 +236,14 @@ namespace zenteNix.Views
       return newButton;
     }
 
+    /// <summary>
+    /// A radio-style button of group 0.
+    /// </summary>
+    public StackLayout AddButton(ImageSource image_src, Action image_clicked)
+    {
+      return AddButton(icon: image_src, actionOnTapped: image_clicked, group: 0);
+    }
+
     public void RemoveButton(StackLayout button)
     {
       _StackLayoutButtons.Children.Remove(button);

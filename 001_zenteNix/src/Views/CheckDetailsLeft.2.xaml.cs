@@ -4,6 +4,9 @@ namespace zenteNix.Views {
 
     public partial class CheckDetailsLeft : BaseView {
 
+        private ScrollView _MainScrollViewLeft;
+        private StackLayout _StackAddress;
+
         /// <summary>
         /// Builds the panel in code; the resource fields are set only after all sections exist.
         /// </summary>
@@ -131,14 +134,14 @@ namespace zenteNix.Views {
             // Equipment
             var equipmentSection = CreateSection();
             var equipmentIdRow = CreateRow(CreateCaption("IS_equipmentid"), CreateValue("Equipment.ID"));
-            equipmentIdRow.SetBinding(VisualElement.IsVisibleProperty, new Binding("isSublease", converter: FindConverter("OppositeConverter")));
+            equipmentIdRow.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSublease", converter: FindConverter("OppositeConverter")));
             equipmentSection.Children.Add(equipmentIdRow);
             var serialRow = CreateRow(CreateCaption("IS_serial"), CreateValue("Equipment.SerialNumber"));
-            serialRow.SetBinding(VisualElement.IsVisibleProperty, new Binding("isSublease", converter: FindConverter("OppositeConverter")));
+            serialRow.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSublease", converter: FindConverter("OppositeConverter")));
             equipmentSection.Children.Add(serialRow);
             equipmentSection.Children.Add(CreateRow(CreateCaption("IS_registration_number"), CreateValue("Equipment.PlateNumber")));
             var fleetRow = CreateRow(CreateCaption("IS_fleet_no"), CreateValue("Equipment.FleetID"));
-            fleetRow.SetBinding(VisualElement.IsVisibleProperty, new Binding("isSublease", converter: FindConverter("OppositeConverter")));
+            fleetRow.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSublease", converter: FindConverter("OppositeConverter")));
             equipmentSection.Children.Add(fleetRow);
             equipmentSection.Children.Add(CreateRow(CreateCaption("IS_nature"), CreateValue("Equipment.Nature.Description")));
             equipmentSection.Children.Add(CreateRow(CreateCaption("IS_make"), CreateValue("Equipment.Make.Description")));

@@ -14,7 +14,6 @@ using Xamarin.Forms.Xaml;
 
 namespace zenteNix.Views
 {
-	[XamlFilePath("Views\\CheckListView.xaml")]
 	public partial class CheckListView : BaseView
 	{
 		private StackLayout _BtAlerts;

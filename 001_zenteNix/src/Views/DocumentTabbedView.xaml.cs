@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using zenteNix.Controllers;
 using zenteNix.Helpers;
 using zenteNix.ViewModels;
-using Syncfusion.Pdf.Parsing;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Grid = Xamarin.Forms.Grid;

@@ -1,12 +1,11 @@
+using System;
 using zenteNix.Components;
 using zenteNix.Controllers;
 using zenteNix.Helpers;
 using zenteNix.ViewModels;
 using solbeRel;
 using solbeRel.DependencyServices;
-using solbeRel.Localization;
 using System.Collections.Generic;
-using System.Extensions;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;

@@ -17,7 +17,7 @@ namespace zenteNix.Views
 
             // Each note gets its own EquipmentNoteItemCell, which the DataTemplate creates from
             // the cell type for every item.
-            ViewModelListView.ItemTemplate = new DataTemplate(types: typeof(Cells.EquipmentNoteItemCell));
+            ViewModelListView.ItemTemplate = new DataTemplate(typeof(Cells.EquipmentNoteItemCell));
         }
 
 

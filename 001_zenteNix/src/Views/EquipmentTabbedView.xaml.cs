@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using zenteNix.Controllers;
 using zenteNix.Helpers;
-using zenteNix.Helpers.Managers;
 using zenteNix.ViewModels;
 
 namespace zenteNix.Views

@@ -1,5 +1,4 @@
 using System;
-using System.Extensions;
 using System.Linq;
 using System.Threading.Tasks;
 using zenteNix.Components;
@@ -7,7 +6,6 @@ using zenteNix.Controllers;
 using zenteNix.Helpers;
 using zenteNix.ViewModels;
 using Rg.Plugins.Popup.Extensions;
-using Rg.Plugins.Popup.Pages;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,5 @@
 using zenteNix.Controllers;
 using zenteNix.ViewModels;
-using zenteNix.ViewModels.Collections;
 using solbeRel;
 using Syncfusion.SfPdfViewer.XForms;
 using System;

@@ -5,7 +5,6 @@ using solbeRel;
 using solbeRel.DependencyServices;
 using zenteNix.ViewModels;
 using Xamarin.Forms;
-using zenteNix.DependencyServices;
 using Xamarin.Essentials;
 using zenteNix.Cells;
 

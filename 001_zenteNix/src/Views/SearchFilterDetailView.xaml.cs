@@ -1,7 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using NorsarixEssential.Helpers;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -9,8 +9,6 @@ using Xamarin.Forms.Xaml;
 using zenteNix.Cells;
 using zenteNix.Components;
 using zenteNix.Controllers;
-using zenteNix.Displayables;
-using zenteNix.Helpers.Main;
 using zenteNix.Helpers.Search;
 
 namespace zenteNix.Views

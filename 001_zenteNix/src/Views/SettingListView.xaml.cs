@@ -7,7 +7,6 @@ using zenteNix.Helpers;
 using zenteNix.ViewModels;
 using solbeRel;
 using solbeRel.DependencyServices;
-using solbeRel.Librairies;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

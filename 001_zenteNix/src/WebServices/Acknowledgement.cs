@@ -58,4 +58,25 @@ namespace zenteNix.WebServices
             }
         }
     }
+
+    /// <summary>
+    /// Operation of the acknowledged log, as in Log.OperationType.
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "https://norsarix/")]
+    public enum EAcknowledgementAction
+    {
+        C,
+        U,
+        D
+    }
+
+    /// <summary>
+    /// Whether the acknowledged log carried a data row or a file.
+    /// </summary>
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace = "https://norsarix/")]
+    public enum EAcknowledgementType
+    {
+        Data,
+        File
+    }
 }

@@ -20,6 +20,11 @@ namespace zenteNix.WebServices
         /// <summary>
         /// Interface par échange de données entre l'application et l'application web également appelé mode "automatique"
         /// </summary>
-        Sync
+        Sync,
+
+        /// <summary>
+        /// Réinstallation : toutes les données de la tablette sont renvoyées
+        /// </summary>
+        Restore
     }
 }

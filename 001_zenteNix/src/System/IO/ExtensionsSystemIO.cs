@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using solbeRel.DI;
-using solbeRel.Helpers;
-using solbeRel.iMobInsights;
 using Xamarin.Forms;
 
 namespace System.IO

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using solbeRel.DI;
-using solbeRel.Helpers;
-using solbeRel.iMobInsights;
 using Xamarin.Forms;
 
 namespace System.Collections.Generic

@@ -212,7 +212,7 @@ namespace solbeRel.Droid.DependencyServices
             stackFrames.RemoveAt(0);
 
             foreach (var stackFrame in stackFrames)
-            { returnStack += stackFrame.GetMethod()?.ToString() + Environment.NewLine; }
+            { returnStack += stackFrame.GetMethod()?.ToString() + System.Environment.NewLine; }
 
             return returnStack;
         }

@@ -56,9 +56,9 @@ namespace zenteNix.Droid.Renderers
 				if (xamarinEditText != null && nativeEditText != null)
 				{
 					if (xamarinEditText.MaxDecimalDigitsNumber > 0)
-						nativeEditText.AddFilter(new DecimalFilter(xamarinEditText.MaxDecimalNumber, xamarinEditText.MaxDecimalDigitsNumber));
+						AddFilter(nativeEditText, new DecimalFilter(xamarinEditText.MaxDecimalNumber, xamarinEditText.MaxDecimalDigitsNumber));
 					if (xamarinEditText.Uppercase)
-						nativeEditText.AddFilter(new InputFilterAllCaps());
+						AddFilter(nativeEditText, new InputFilterAllCaps());
 				}
 
 				nativeEditText.SetSelectAllOnFocus(true);
@@ -213,7 +213,7 @@ namespace zenteNix.Droid.Renderers
 			{
 				// Every call appends another caps filter.
 				if (xamarinEntry.Uppercase)
-					nativeEditText.AddFilter(new InputFilterAllCaps());
+					AddFilter(nativeEditText, new InputFilterAllCaps());
 			}
 		}
 

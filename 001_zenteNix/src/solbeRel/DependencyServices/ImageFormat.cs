@@ -1,0 +1,7 @@
+namespace solbeRel.DependencyServices
+{
+    public enum ImageFormat
+    {
+        Jpeg
+    }
+}

@@ -1,0 +1,6 @@
+namespace solbeRel
+{
+    public class Switch : Xamarin.Forms.Switch
+    {
+    }
+}

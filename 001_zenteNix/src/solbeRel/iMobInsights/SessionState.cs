@@ -1,0 +1,8 @@
+namespace solbeRel.iMobInsights
+{
+    public enum SessionState
+    {
+        Started,
+        Stopped
+    }
+}

@@ -1,0 +1,9 @@
+namespace solbeRel.iMobInsights
+{
+    public enum Severity
+    {
+        Warning,
+        Error,
+        Critical
+    }
+}
