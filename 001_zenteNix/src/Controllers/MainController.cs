@@ -335,6 +335,7 @@ namespace zenteNix.Controllers
                 DBConnection.CreateTable<SettingViewModel>();
                 DBConnection.CreateTable<SearchFilterViewModel>();
                 DBConnection.CreateTable<SearchCriteriumViewModel>();
+                DBConnection.CreateTable<SortFieldViewModel>();
                 // Set after all tables exist, so a failure above leaves the old number in place
                 // and the whole block runs again on the next start.
                 VersionInfo.DatabaseVersion = new VersionInfo() { Number = VersionInfo.ProgramVersion };

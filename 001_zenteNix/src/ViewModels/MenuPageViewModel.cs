@@ -68,8 +68,6 @@ namespace zenteNix.ViewModels
 
         public MenuPageListViewModel()
         {
-            // Every profile entry starts with IsEnabled false; something else has to enable them
-            // before they can be used.
             MenuProfile = new MenuPageGroupViewModel(Translate["IS_myprofile"])
             {
                   new MenuPageViewModel()
@@ -78,14 +76,14 @@ namespace zenteNix.ViewModels
                         ItemName = Translate["IS_setup"],
                         MenuType = eMenuType.Setup,
                         ItemBackgroundColor = Color.FromHex("#FFFFFF"),
-                        IsEnabled = false
+                        IsEnabled = true
                     },
                 new MenuPageViewModel()
                     {
                         ItemIcon = "privacy_policy.png",
                         ItemName = Translate["IS_Privacy_Policy_title"],
                         MenuType = eMenuType.PrivacyPolicy,
-                        IsEnabled = false
+                        IsEnabled = true
                     },
                 new MenuPageViewModel()
                     {
@@ -93,7 +91,7 @@ namespace zenteNix.ViewModels
                         ItemName = Translate["IS_termsconditions"],
                         MenuType = eMenuType.TermOfUse,
                         ItemBackgroundColor = Color.FromHex("#FFFFFF"),
-                        IsEnabled = false
+                        IsEnabled = true
                     }
             };
 
@@ -107,7 +105,7 @@ namespace zenteNix.ViewModels
             {
                 new MenuPageGroupViewModel(Translate["IS_process"])
                 {
-                    new MenuPageViewModel() { ItemIcon = "Inspection_Black.png", ItemName = Translate["IS_checks"], MenuType = eMenuType.Checks, ItemBackgroundColor = Color.FromHex("#FFFFFF"), IsEnabled = false },
+                    new MenuPageViewModel() { ItemIcon = "Inspection_Black.png", ItemName = Translate["IS_checks"], MenuType = eMenuType.Checks, ItemBackgroundColor = Color.FromHex("#FFFFFF"), IsEnabled = true },
                 },
                 MenuProfile
             };

@@ -9,7 +9,7 @@ using Xamarin.Forms.Xaml;
 using zenteNix.Cells;
 using zenteNix.Components;
 using zenteNix.Controllers;
-using zenteNix.Helpers.Search;
+using SearchFilter = zenteNix.ViewModels.SearchFilterViewModel;
 
 namespace zenteNix.Views
 {

@@ -31,7 +31,7 @@ namespace StandIn
 		static readonly Dictionary<Type, Service> _Services = new Dictionary<Type, Service>();
 		static TaskCompletionSource<string> _Camera;
 		static TaskCompletionSource<IList<string>> _Gallery;
-		static string _DataRoot;
+		static string _DataRoot, _BootedRoot;
 
 		static DeviceHost()
 		{
@@ -184,14 +184,20 @@ namespace StandIn
 			if (_DataRoot == null)
 				throw new InvalidOperationException("DeviceHost.DataRoot must be set before Boot");
 			App = app;
-			if (Ended)
-			{
-				// A new process: activities, services and dialogs of the ended run are gone; notifications stay.
-				Ended = false;
-				lock (_Activities) _Activities.Clear();
-				lock (_Services) _Services.Clear();
-				lock (_Dialogs) _Dialogs.Clear();
-			}
+			// A new process: what an earlier run left is gone (its activities stop listening to the app); the
+			// notifications stay on the same device.
+			foreach (var activity in Activities)
+				Invoke(activity.OnDestroy);
+			lock (_Activities) _Activities.Clear();
+			lock (_Services) _Services.Clear();
+			lock (_Dialogs) _Dialogs.Clear();
+			if (_DataRoot != _BootedRoot)
+				lock (_Notifications) _Notifications.Clear();
+			_BootedRoot = _DataRoot;
+			_Camera = null;
+			_Gallery = null;
+			Application = null;
+			Ended = false;
 			var intent = Android.App.Application.Context.PackageManager.GetLaunchIntentForPackage(PackageName);
 			foreach (var extra in extras ?? new Dictionary<string, string>())
 				intent.PutExtra(extra.Key, extra.Value);
