@@ -82,8 +82,22 @@ namespace zenteNix.Tests
             throw new Xunit.Sdk.XunitException("no item \"" + text + "\" on the screen:\n" + Screen);
         }
 
+        /// <summary>The number of the first item at or after the line that reads the given label.</summary>
+        public int Field(string label)
+        {
+            string[] _Lines = Screen.Split('\n');
+            int _At = Array.FindIndex(_Lines, l => l.Trim() == label);
+            for (int i = Math.Max(_At, 0); _At >= 0 && i < _Lines.Length; i++)
+            {
+                Match m = Regex.Match(_Lines[i], @"^\s*\[(\d+)\]");
+                if (m.Success)
+                    return int.Parse(m.Groups[1].Value);
+            }
+            throw new Xunit.Sdk.XunitException("no field \"" + label + "\" on the screen:\n" + Screen);
+        }
+
         public string Tap(string text) => Do("tap " + Number(text));
-        public string Type(string text, string value) => Do("type " + Number(text) + " " + value);
+        public string Type(string label, string value) => Do("type " + Field(label) + " " + value);
 
         /// <summary>First run: consent popup, terms accepted, setup filled in and validated against the given server.</summary>
         public AppRun Install(Server server, string login = "tech", string password = "secret")
@@ -93,10 +107,10 @@ namespace zenteNix.Tests
                 Tap("Yes");
             Tap("Validate");
             Do("choose Yes");
-            Type("Tablet", "TAB1");
+            Type("Tablet Id", "TAB1");
             Type("Login", login);
             Type("Password", password);
-            Type("URL", server.Url);
+            Type("Url", server.Url);
             Tap("Validate");
             Do("wait 60");
             return this;
