@@ -116,6 +116,9 @@ namespace StandIn
                         _Editor.AddStroke(_Points);
                         return null;
                     });
+                case "network":
+                    Xamarin.Essentials.Connectivity.NetworkAccess = _Rest == "off" ? Xamarin.Essentials.NetworkAccess.None : Xamarin.Essentials.NetworkAccess.Internet;
+                    return null;
                 case "notifications":
                     var _Shown = DeviceHost.Notifications;
                     return _Shown.Count == 0 ? "(no notifications)" : string.Join("\n", _Shown.Select((n, i) => "[" + (i + 1) + "] " + n.Title + " — " + n.Text + " (" + n.Channel + ", id " + n.Id + ")"));
@@ -133,7 +136,7 @@ namespace StandIn
                     DeviceHost.AnswerGallery(_Rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(Path.GetFullPath).ToList());
                     return null;
                 default:
-                    return "commands: screen | tap N | type N TEXT | choose TEXT | back | menu | draw N x,y x,y… | notifications | open-notification N | camera [FILE] | gallery [FILE…] | wait [SECONDS] | quit";
+                    return "commands: screen | tap N | type N TEXT | choose TEXT | back | menu | draw N x,y x,y… | network on|off | notifications | open-notification N | camera [FILE] | gallery [FILE…] | wait [SECONDS] | quit";
             }
         }
 

@@ -23,6 +23,12 @@ namespace zenteNix.Tests
         Process _Process;
         readonly BlockingCollection<string> _Lines = new BlockingCollection<string>();
 
+        /// <summary>A run on the given data folder (e.g. that of an earlier run), or on a fresh one.</summary>
+        public AppRun(string data = null)
+        {
+            Data = data ?? Data;
+        }
+
         public AppRun Start(IDictionary<string, string> extras = null)
         {
             string _Extras = string.Concat((extras ?? new Dictionary<string, string>()).Select(e => $" --extra {e.Key}={e.Value}"));

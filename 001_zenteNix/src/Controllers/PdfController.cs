@@ -35,7 +35,7 @@ namespace zenteNix.Controllers
                     case 1:
                         if (fieldName.EndsWith("-S"))
                         {
-                            viewModelFieldName = "CheckOrigin." + fieldName.Replace("-D", "");
+                            viewModelFieldName = "CheckOrigin." + fieldName.Replace("-S", "");
                         }
                         else
                         {
@@ -60,7 +60,7 @@ namespace zenteNix.Controllers
         /// <summary>
         /// Fills the form from the check, locks fields, then shows the file. In edit mode, only
         /// fields ending in the check type's suffix or in "-F" stay writable. Outside edit mode,
-        /// every field is locked.
+        /// every field is locked in the copy shown, and the file is left as it is.
         /// </summary>
         public static async Task OpenPDF(PdfViewModel pdfViewModel, bool edit)
         {
@@ -83,7 +83,7 @@ namespace zenteNix.Controllers
                         typeField = "-TEST";
                         break;
                 }
-                await ModifyPdf(pdfViewModel, (pdfLoadedDocument) =>
+                byte[] pdfShown = await ModifyPdf(pdfViewModel, (pdfLoadedDocument) =>
                 {
                     foreach (PdfField field in pdfLoadedDocument.Form.Fields)
                     {
@@ -119,7 +119,7 @@ namespace zenteNix.Controllers
                             field.ReadOnly = true;
                         }
                     }
-                }, true);
+                }, true, edit);
 
                 //Android 11 (30) or later throw a SecurityException when using loadUrl(Uri.Parse("file://" + filename)) to load the PDF file
                 //Should use WebView (https://www.syncfusion.com/forums/157680/how-to-implement-pdfviewer-in-native-android) or EssentialsFileOpen
@@ -130,7 +130,7 @@ namespace zenteNix.Controllers
                 // external application.
                 if (version >= new Version("11.0"))
                 {
-                    var pdfViewerViewModel = new PdfViewerViewModel(pdfViewModel, edit);
+                    var pdfViewerViewModel = new PdfViewerViewModel(pdfViewModel, edit, edit ? null : pdfShown);
                     pdfViewerViewModel.Title = pdfViewModel.FileNameWithoutExtension;
                     await MainController.Instance.ViewController.PrepareContentView<PdfViewer>(pdfViewerViewModel).Show(true, false, null);
                 }
@@ -141,7 +141,8 @@ namespace zenteNix.Controllers
 
                 // Setting this marks the PDF as possibly edited so its values are read back later.
                 // DoBijectionFromPDFtoCheck clears it after a successful read.
-                check.IsPDFModified = true;
+                if (edit)
+                    check.IsPDFModified = true;
             }
             catch (Exception e)
             {
@@ -151,8 +152,8 @@ namespace zenteNix.Controllers
         }
 
         /// <summary>
-        /// Copies writable text fields back into the check. Read-only fields, combo boxes and list
-        /// boxes are skipped.
+        /// Writes the check's values into the writable text fields. Read-only fields, combo boxes
+        /// and list boxes are skipped.
         /// </summary>
         public static async Task DoBijectionFromCheckToPDF(PdfViewModel pdfViewModel)
         {
@@ -197,26 +198,16 @@ namespace zenteNix.Controllers
                                 case "PdfLoadedTextBoxField":
                                     PdfLoadedTextBoxField textBoxField = (PdfLoadedTextBoxField)field;
                                     var viewModelFieldName = GetViewModelFieldName(textBoxField.Name, checkType);
-                                    if (viewModelFieldName == null)
+                                    // Signature fields keep what they hold.
+                                    if (viewModelFieldName == null || textBoxField.Name == signfieldVersion1 || textBoxField.Name == signfieldVersion2)
                                     {
                                         continue;
                                     }
 
 
-                                    if (viewModelFieldName == "MeterRead")
+                                    if (check.TryGetSubPropertyConvertedValue(viewModelFieldName, out var value))
                                     {
-                                        // MeterRead is only set when the text parses as an int.
-                                        // Empty or non-numeric text leaves the previous value on
-                                        // the check.
-                                        if (!int.TryParse(textBoxField.Text, out int value))
-                                        {
-                                            continue;
-                                        }
-                                        check.TrySetSubPropertyValue(viewModelFieldName, value);
-                                    }
-                                    else
-                                    {
-                                        check.TrySetSubPropertyValue(viewModelFieldName, textBoxField.Text);
+                                        textBoxField.Text = value?.ToString() ?? "";
                                     }
                                     break;
                                 default:
@@ -376,9 +367,9 @@ namespace zenteNix.Controllers
         /// Loads the PDF at the view model's path, lets the action edit its form and writes the
         /// result back through SavePdf. If the file does not exist, nothing happens and no error is
         /// raised. A null action only checks that the file loads and has a form, and nothing is
-        /// saved. This is how PDFIsCorrupted probes a file.
+        /// saved. This is how PDFIsCorrupted probes a file. Without save, the result is only returned.
         /// </summary>
-        private static async Task ModifyPdf(PdfViewModel pdfViewModel, Action<PdfLoadedDocument> actionModifyPdf, bool incrementalUpdate)
+        private static async Task<byte[]> ModifyPdf(PdfViewModel pdfViewModel, Action<PdfLoadedDocument> actionModifyPdf, bool incrementalUpdate, bool save = true)
         {
             string pdfPath = pdfViewModel.Path;
 
@@ -446,7 +437,7 @@ namespace zenteNix.Controllers
                     }
                     // The saved length is checked after writing, so a stream that held bytes but
                     // produced a 0-byte file still gets reported.
-                    if (actionModifyPdf != null)
+                    if (actionModifyPdf != null && save)
                     {
                         await SavePdf(pdfViewModel, streamToSave);
 
@@ -459,8 +450,10 @@ namespace zenteNix.Controllers
                             }
                         }
                     }
+                    return streamToSave.ToArray();
                 }
             }
+            return null;
         }
 
         // Sauvegarde du document pdf

@@ -1772,15 +1772,15 @@ namespace zenteNix.Controllers
             }
             else
             {
-                // While the scheduler waits, cancelling the delay makes it run at once. A null
-                // delay source means no scheduler or run has started yet.
-                if (_CancelDelay != null)
+                // While the scheduler waits, cancelling the delay makes it run at once. Without a
+                // scheduler one is started and kept, so no second loop can start beside it.
+                if (BackgroundScheduledTask != null)
                 {
                     _CancelDelay.Cancel();
                 }
                 else
                 {
-                    _ = RunSynchroAutoScheduledTask();
+                    StartSchedulerSynchronizationIfNeeded();
                 }
             }
         }

@@ -410,7 +410,7 @@ namespace System
             {
                 throw new Exception("Update : Property " + propertyName + "  not found for model " + obj.GetType().Name);
             }
-            if (value != null && value.GetType() != runtimeProperty.PropertyType)
+            if (value != null && !runtimeProperty.PropertyType.GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo()))
             {
                 object value2 = Tools.ChangeType(value, runtimeProperty.PropertyType);
                 runtimeProperty.SetValue(obj, value2);

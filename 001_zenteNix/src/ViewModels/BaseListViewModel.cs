@@ -96,7 +96,7 @@ namespace zenteNix.ViewModels
          */
         private static Dictionary<string, SearchCriteriumViewModel> GetCriteriaWithMasterFilter(SearchFilterViewModel filter, IPagination pagination)
         {
-            Dictionary<string, SearchCriteriumViewModel> criteriumDico = filter.CriteriumDico;
+            Dictionary<string, SearchCriteriumViewModel> criteriumDico = filter.CriteriumList.CriteriumDico;
 
             // Master filter criteria are merged only into regular filters, never into the quick
             // search. A master criterium replaces a criterium with the same field name. The

@@ -46,6 +46,9 @@ namespace zenteNix.ViewModels
                                                        "Contract.DeliveryAddress.ZipCode", "Contract.DeliveryAddress.City",
                                                        "Contract.CashCustomerAddress.Address1", "Contract.CashCustomerAddress.Address2", "Contract.CashCustomerAddress.ZipCode", "Contract.CashCustomerAddress.City"
                                                        });
+            // Saved filters start from the quick search fields and the date sort.
+            SearchFilters.TemplateFilter.AddFields(System.Linq.Enumerable.ToArray(QuickFilter.CriteriumDico.Keys));
+            SearchFilters.TemplateFilter.SortFieldList.Items.Add(new SortFieldViewModel() { Field = "CheckDate" });
             this.GroupFieldName = "CheckDateForGrouping";
             // This must give the same value as the field named in GroupFieldName.
             this.GroupFieldFunc = new Func<CheckViewModel, object>((CheckViewModel vm) => { return vm.CheckDateForGrouping; });

@@ -703,6 +703,8 @@ namespace zenteNix.ViewModels
 
         public void CreatePdfList()
         {
+            // The open check is the instance its documents find by its GUID.
+            MainController.Instance.GetViewModelFromModel<CheckViewModel>(this);
             PdfListViewModel pdfList = new PdfListViewModel(this);
             pdfList.NbItemToLoad = 0;
 

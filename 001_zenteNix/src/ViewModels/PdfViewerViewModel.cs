@@ -39,14 +39,14 @@ namespace zenteNix.ViewModels
         }
 
         /// <summary>
-        /// The whole file is read into memory when the view model is built, so a missing file or a
-        /// read failure happens here, not at display time.
+        /// The whole file (unless a document is given) is read into memory when the view model is
+        /// built, so a missing file or a read failure happens here, not at display time.
         /// </summary>
-        public PdfViewerViewModel(PdfViewModel pdfViewModel, bool edit)
+        public PdfViewerViewModel(PdfViewModel pdfViewModel, bool edit, byte[] document = null)
         {
             // Fields are set directly, with no change notification, because nothing is bound yet.
             this._PdfViewModel = pdfViewModel;
-            byte[] documentBytes = solbeRel.DependencyServices.PlatformServices.Get<solbeRel.DependencyServices.IDS_FileIO>().ReadAllBytes(pdfViewModel.Path);
+            byte[] documentBytes = document ?? solbeRel.DependencyServices.PlatformServices.Get<solbeRel.DependencyServices.IDS_FileIO>().ReadAllBytes(pdfViewModel.Path);
             _PdfDocumentStream = new MemoryStream(documentBytes);
             this._Edit = edit;
         }

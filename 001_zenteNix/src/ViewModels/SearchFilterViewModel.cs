@@ -44,7 +44,7 @@ namespace zenteNix.ViewModels
                     _ListSearchCriteriumOrSort.GroupFieldFunc = (vm => vm.CategoryTitle);
                     // Criteria go in before sort fields, so within the item list criteria always
                     // come first.
-                    foreach (SearchCriteriumViewModel vm in Items)
+                    foreach (SearchCriteriumViewModel vm in CriteriumList.Items)
                     {
                         _ListSearchCriteriumOrSort.Items.Add(new SearchCriteriumOrSortViewModel { Criterium = vm });
                     }

@@ -252,9 +252,11 @@ namespace zenteNix.Views
     public void ClearButtons()
     {
       var children = _StackLayoutButtons.Children.ToList();
-      // Child 0 is the filter-count label from the XAML and must survive, so only the buttons
-      // after it are removed. The second row has no such label and is cleared entirely.
+      // Child 0 is the filter-count label from the XAML and must survive, as must the filter and
+      // add buttons, created only once, so only the other buttons after it are removed. The second
+      // row has no such label and is cleared entirely.
       children.RemoveAt(0);
+      children.RemoveAll(b => b == _BtFilter || b == _BtAdd);
       foreach (var button in children)
       {
         _StackLayoutButtons.Children.Remove(button);

@@ -28,6 +28,8 @@ namespace zenteNix.Views
 			_ListViewCheck.ViewModelListView.GroupHeaderTemplate = new DataTemplate(typeof(CheckHeaderItemCell));
 			_ListViewCheck.ViewModelListView.ItemTemplate        = new DataTemplate(typeof(CheckItemCell));
 			_ListViewCheck.ViewModelListView.RowHeight           = 125;
+			// The embedded list is never pushed itself, so its quick search is wired here
+			_ListViewCheck.EntryQuickSearch.TextChanged += async (sender, e) => await ViewModel.SearchAsync(e.NewTextValue);
 
 			// Gestion du click synchro
 			_StackSync.SetOnTapped(MainController.Instance.SynchroController.ForceSynchro);

@@ -191,6 +191,8 @@ namespace zenteNix.Views
                     case eMenuType.Checks:
                     case eMenuType.TermOfUse:
                         {
+                            // Kept under the terms' own type, so the Checks page is not cached as the terms page.
+                            _MenuType = eMenuType.TermOfUse;
                             await InvokeActionPageSelection(() => MainController.Instance.ViewController.GetTermOfUseMainPage());
                             break;
                         }

@@ -115,6 +115,25 @@ namespace zenteNix.Views
                 }
             }
 
+            if (((CheckViewModel)ViewModel.ParentViewModel).IsCheckEndable)
+            {
+                ToolbarItem toolBarPdfAdd = new ToolbarItem
+                {
+                    IconImageSource = "Add_Row_White.png"
+                };
+                toolBarPdfAdd.Clicked += toolBarPdfAdd_Clicked;
+                items.Add(toolBarPdfAdd);
+
+                if (pdf != null)
+                {
+                    ToolbarItem toolBarPdfDelete = new ToolbarItem
+                    {
+                        IconImageSource = "Delete_White.png"
+                    };
+                    toolBarPdfDelete.Clicked += toolBarPdfDelete_Clicked;
+                    items.Add(toolBarPdfDelete);
+                }
+            }
 
             return items.Where(t => (t != null)).ToList();
         }

@@ -74,7 +74,8 @@ namespace zenteNix.Views
                     ItemIcon = ImageSource.FromFile("Maintenance.png"),
                     ItemName = "Support",
                     MenuType = eMenuType.Support,
-                    ItemBackgroundColor = Color.FromHex("#FFFFFF")
+                    ItemBackgroundColor = Color.FromHex("#FFFFFF"),
+                    IsEnabled = true
                 });
         }
 

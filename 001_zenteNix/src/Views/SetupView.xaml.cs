@@ -138,6 +138,9 @@ namespace zenteNix.Views
                                 // reloaded from the demo database.
                                 App.Setup = null;
                                 MainController.Instance.InitializeData();    
+                                App.Setup.DemoMode = true;
+                                App.Setup.InsertOrUpdate();
+                                BindingContext = App.Setup;
                                 await MainController.Instance.MenuPage.SelectMenuPage(eMenuType.Checks);
                                 return;
                             }
@@ -183,6 +186,7 @@ namespace zenteNix.Views
                 }
                 finally
                 {
+                    MainController.Instance.SynchroController.StartSchedulerSynchronizationIfNeeded();
                     PlatformServices.Get<IDS_Tools>().StartSynchroService();
                     _ResetInProgress = false;
                 }

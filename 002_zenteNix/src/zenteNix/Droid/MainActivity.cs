@@ -52,11 +52,10 @@ namespace zenteNix.Droid
 				if (MainController.CheckGUID != null)
 				{
 					var check = MainController.Instance.DBConnection.Find<mat_chk>(MainController.CheckGUID.Value);
-					if (check != null)
+					// Loaded as the check list loads it: a stored check (not a new one), shared view model.
+					if (check != null && check.EndInit())
 					{
-						var checkViewModel = new CheckViewModel();
-						checkViewModel.SetModel(check);
-						await CheckListView.ShowCheck(checkViewModel);
+						await CheckListView.ShowCheck(MainController.Instance.GetViewModelFromModel<CheckViewModel>(check));
 					}
 				}
 				else if (MainController.ShouldOpenSettings)
