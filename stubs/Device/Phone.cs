@@ -84,7 +84,8 @@ namespace StandIn
                 case "wait":
                     return DeviceHost.WaitIdle(TimeSpan.FromSeconds(_Rest == "" ? 120 : int.Parse(_Rest))) ? null : "(still busy)";
                 case "tap":
-                    return DeviceHost.Invoke(() => Tap(Item(_Rest)));
+                    // "tap N N …": quick taps one after the other, as a finger does them.
+                    return DeviceHost.Invoke(() => _Rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(n => Tap(Item(n))).ToList().LastOrDefault());
                 case "type":
                     string[] _Args = _Rest.Split(' ', 2);
                     return DeviceHost.Invoke(() => Type(Item(_Args[0]), _Args.Length > 1 ? _Args[1] : ""));
@@ -136,7 +137,7 @@ namespace StandIn
                     DeviceHost.AnswerGallery(_Rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(Path.GetFullPath).ToList());
                     return null;
                 default:
-                    return "commands: screen | tap N | type N TEXT | choose TEXT | back | menu | draw N x,y x,y… | network on|off | notifications | open-notification N | camera [FILE] | gallery [FILE…] | wait [SECONDS] | quit";
+                    return "commands: screen | tap N [N…] | type N TEXT | choose TEXT | back | menu | draw N x,y x,y… | network on|off | notifications | open-notification N | camera [FILE] | gallery [FILE…] | wait [SECONDS] | quit";
             }
         }
 
@@ -149,7 +150,7 @@ namespace StandIn
 
         string Tap(object item)
         {
-            if (item is VisualElement _Visual && !_Visual.IsEnabled || item is MenuItem _Menu && !_Menu.IsEnabled || item is ScreenText.Row _Disabled && (!_Disabled.Cell.IsEnabled || !_Disabled.List.IsEnabled))
+            if (item is VisualElement _Visual && !ScreenText.Enabled(_Visual) || item is MenuItem _Menu && !_Menu.IsEnabled || item is ScreenText.Row _Disabled && (!_Disabled.Cell.IsEnabled || !ScreenText.Enabled(_Disabled.List)) || item is ScreenText.Tap _Off && !ScreenText.Enabled(_Off.Sender))
                 return "(disabled)";
             switch (item)
             {
@@ -192,7 +193,7 @@ namespace StandIn
         {
             switch (item)
             {
-                case InputView iv when iv.IsEnabled && !iv.IsReadOnly:
+                case InputView iv when ScreenText.Enabled(iv) && !iv.IsReadOnly:
                     DeviceHost.TypeInto(iv, text);
                     return null;
                 case Picker _:

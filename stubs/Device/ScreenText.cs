@@ -80,7 +80,10 @@ namespace StandIn
 
         static string Quoted(string s) => string.IsNullOrEmpty(s) ? "" : " \"" + s + "\"";
 
-        static string Off(VisualElement v) => v.IsEnabled ? "" : " (disabled)";
+        static string Off(VisualElement v) => Enabled(v) ? "" : " (disabled)";
+
+        /// As on Android, a disabled view takes no touch for anything inside it.
+        public static bool Enabled(Element e) => e == null || (!(e is VisualElement v) || v.IsEnabled) && Enabled(e.Parent);
 
         /// Adds one numbered line whose text is gathered from what `fill` finds inside; interactive views inside get lines below it.
         void Numbered(object item, string kind, int indent, Action<List<string>> fill)

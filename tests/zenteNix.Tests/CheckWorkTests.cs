@@ -16,10 +16,9 @@ namespace zenteNix.Tests
         {
             using var _Server = new Server();
             using var _App = new AppRun().Install(_Server);
-            using (var _Http = new HttpClient())
-            {
-                _Http.PutAsync(_Server.Url + "/admin/rows/mat_chk", new StringContent("{\"mchk_guid\":\"5a0c1f3e-000a-4000-8000-00000000b017\",\"mchk_id\":1717,\"mchk_type\":0,\"mchk_active\":1,\"mchk_pos\":0,\"mchk_nummat\":123,\"mchk_soc\":\"01\",\"mchk_succ\":\"01\",\"mchk_numct\":9001,\"mchk_nolign\":1,\"mchk_numsal\":7,\"mchk_titre\":\"Afternoon departure\",\"mchk_datec\":\"{today}T00:00:00\",\"mchk_datedem\":\"{today}T15:00:00\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-            }
+            using var _Http = new HttpClient();
+            string _Check = "{'mchk_guid':'5a0c1f3e-000a-4000-8000-00000000b017','mchk_id':1717,'mchk_type':0,'mchk_active':1,'mchk_pos':0,'mchk_nummat':123,'mchk_soc':'01','mchk_succ':'01','mchk_numct':9001,'mchk_nolign':1,'mchk_numsal':7,'mchk_titre':'Afternoon departure','mchk_datedem':'{today}T15:00:00'}";
+            _Http.PutAsync(_Server.Url + "/admin/rows/mat_chk", new StringContent(_Check.Replace('\'', '"'))).Result.EnsureSuccessStatusCode();
             _App.Tap("Synchronize_White");
             _App.Do("wait 60");
             Assert.Contains("id 1717", _App.Do("notifications"));
@@ -54,7 +53,7 @@ namespace zenteNix.Tests
             _App.Tap("Save");
 
             Assert.Equal("8|150|3/4|12.34|All good|OK|Jean Martin", Db<string>(_App, "select mchk_numsal || '|' || mchk_compteur || '|' || mchk_niveaures || '|' || mchk_qtecarb || '|' || mchk_noteschk || '|' || mchk_idconcl || '|' || mchk_signataire from mat_chk where mchk_id = 1001"));
-            Assert.Equal(1, Db<int>(_App, "select count(*) from Log where DataGuid = ? and Uploaded = 0", Check1001));
+            Assert.Equal(1, Db<int>(_App, "select count(*) from Log where DataGuid = ? and Uploaded = 0", "5a0c1f3e-000a-4000-8000-000000001001"));
         }
 
         [Fact]
@@ -116,8 +115,7 @@ namespace zenteNix.Tests
             string _Pdf = File.ReadAllText(Path.Combine(_Server.Data, "files", "5a0c1f3e-000b-4000-8000-000000001001"), Encoding.Latin1);
             Assert.Contains("/V (321)", _Pdf);
             Assert.Equal(1, int.Parse(Regex.Match(_Pdf, @"/T \(MeterRead-S\)[^>]*/Ff (\d+)").Groups[1].Value) & 1);
-            using var _Http = new HttpClient();
-            Assert.Matches("\"mchk_id\": 1001,[^}]*\"mchk_pos\": 1,", _Http.GetStringAsync(_Server.Url + "/admin/rows/mat_chk").Result);
+            Assert.Matches("\"mchk_id\": 1001,[^}]*\"mchk_pos\": 1,", new HttpClient().GetStringAsync(_Server.Url + "/admin/rows/mat_chk").Result);
         }
 
         [Fact]
@@ -137,8 +135,6 @@ namespace zenteNix.Tests
             Assert.Equal(1, Db<int>(_App, "select count(*) from mat_chk where mchk_id = 1002 and mchk_pos = 1 and mchk_custabsent = 1 and mchk_signature is null"));
         }
 
-        const string Check1001 = "5a0c1f3e-000a-4000-8000-000000001001";
-
         /// <summary>Check 1001 opened and started, its checker chosen in the list that opens.</summary>
         static AppRun Started(AppRun app, string checker = "DUPONT Paul")
         {
@@ -151,14 +147,9 @@ namespace zenteNix.Tests
         static T Db<T>(AppRun app, string sql, params object[] args)
         {
             var _Db = new SQLite.Net.SQLiteConnection(new SQLite.Net.Platform.XamarinAndroid.SQLitePlatformAndroid(), Directory.GetFiles(app.Data, "imob_check.db3", SearchOption.AllDirectories)[0]);
-            try
-            {
-                return _Db.ExecuteScalar<T>(sql, args);
-            }
-            finally
-            {
-                _Db.Close();
-            }
+            T _Value = _Db.ExecuteScalar<T>(sql, args);
+            _Db.Close();
+            return _Value;
         }
     }
 }

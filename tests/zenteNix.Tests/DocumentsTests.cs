@@ -64,7 +64,7 @@ namespace zenteNix.Tests
             string _Templates = Path.Combine(_Pdf.Substring(0, _Pdf.IndexOf("Documents") + 9), "TEMPLATES");
             Directory.CreateDirectory(_Templates);
             File.Copy(_Pdf, Path.Combine(_Templates, "report.pdf"));
-            _App.Tap("Attach");
+            Assert.Contains("PDF_2_Edit", _App.Tap("Attach"));
             _App.Tap("Add_Row");
             Assert.Contains("row: report", _App.Do("choose report.pdf"));
             Assert.Equal(1, Db<int>(_App, "select count(*) from file where f_filename = 'report.pdf' and f_main = 1 and f_fk_guid = ?", Check1001));

@@ -130,8 +130,9 @@ namespace zenteNix.Tests
         {
             using var _App = ToSetup(new AppRun().Start());
             _App.Tap("Setup details");
-            for (int i = 0; i < 10; i++)
-                _App.Tap("Settings");
+            string _FiveTaps = "tap" + string.Concat(Enumerable.Repeat(" " + _App.Number("Settings"), 5));
+            Assert.Contains("support", _App.Do(_FiveTaps));
+            _App.Do(_FiveTaps);
             _App.Do("menu");
             Assert.Single(_App.Screen.Split('\n'), l => l.EndsWith("| Support"));
             // Not during installation.

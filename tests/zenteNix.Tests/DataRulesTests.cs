@@ -1,0 +1,90 @@
+using System.IO;
+using Xunit;
+
+namespace zenteNix.Tests
+{
+    /// <summary>
+    /// Issue 4, the data rules the jobs rest on, and issue 8, J14: saved filters and sorting on the check list.
+    /// </summary>
+    public class DataRulesTests
+    {
+        const string Check1001 = "5a0c1f3e-000a-4000-8000-000000001001";
+
+        [Fact]
+        public void J14_SavedFilterSelectsItsRowsFromTheDatabaseAndDeletingItGoesBackToTheDefault()
+        {
+            using var _Server = new Server();
+            using var _App = new AppRun().Install(_Server);
+            _App.Tap("Filter_White");
+            Assert.Contains("[Default]  [Add]", _App.Screen);
+            _App.Do("choose Add");
+            _App.Tap("Save");
+            Assert.Contains("Title is required.", _App.Screen);
+            _App.Do("choose OK");
+            _App.Type("Title *", "Forklifts");
+            _App.Do("tap " + (_App.Number("row: Category") + 1));
+            _App.Tap("Forklift");
+            Assert.Contains("Descending_Sorting", _App.Tap("CheckDate"));
+            _App.Tap("Save");
+            AssertForklifts(_App.Screen);
+            Assert.Equal(1, Db<int>(_App, "select SortWay from SortFieldViewModel where Field = 'CheckDate'"));
+
+            // Chosen again, the filter is read back from its rows: its criterium's value is found by its key.
+            _App.Tap("Filter_White");
+            AssertForklifts(_App.Do("choose Forklifts"));
+            _App.Tap("Filter_White");
+            Assert.Contains("tap: Forklift\n", _App.Do("choose Edit current filter"));
+            _App.Tap("Delete");
+            Assert.Contains("Departure boom lift 123", _App.Do("choose Yes"));
+            Assert.Equal(0, Db<int>(_App, "select (select count(*) from SearchFilterViewModel) + (select count(*) from SearchCriteriumViewModel) + (select count(*) from SortFieldViewModel)"));
+            _App.Tap("Filter_White");
+            Assert.DoesNotContain("[Forklifts]", _App.Screen);
+        }
+
+        [Fact]
+        public void DataRules_SavesOfACheckMergeIntoOnePendingLogAndAValueSetBackLeavesIt()
+        {
+            using var _Server = new Server();
+            using var _App = new AppRun().Install(_Server);
+            _App.Tap("Departure boom lift 123");
+            _App.Tap("Play_Green");
+            _App.Tap("LEROY Anne");
+            _App.Tap("Save");
+            Assert.Equal(8, Db<int>(_App, "select mchk_numsal from mat_chk where mchk_guid = ?", Check1001));
+            Assert.Equal(1, Db<int>(_App, "select count(*) from Log where DataGuid = ?", Check1001));
+            string _After = Db<string>(_App, "select DataAfter from Log where DataGuid = ? and Uploaded = 0", Check1001);
+            Assert.Contains("mchk_debutrea", _After);
+            Assert.Contains("\"mchk_numsal\":8", _After);
+
+            _App.Do("tap " + _App.Field("Checked by *"));
+            _App.Tap("DUPONT Paul");
+            _App.Tap("Save");
+            Assert.Equal(7, Db<int>(_App, "select mchk_numsal from mat_chk where mchk_guid = ?", Check1001));
+            Assert.Equal(1, Db<int>(_App, "select count(*) from Log where DataGuid = ?", Check1001));
+            _After = Db<string>(_App, "select DataAfter from Log where DataGuid = ? and Uploaded = 0", Check1001);
+            Assert.Contains("mchk_debutrea", _After);
+            Assert.DoesNotContain("mchk_numsal", _After);
+        }
+
+        static void AssertForklifts(string screen)
+        {
+            Assert.Contains("Forklifts (", screen);
+            Assert.Contains("Departure forklift 124", screen);
+            Assert.Contains("Return forklift 124", screen);
+            Assert.DoesNotContain("boom lift", screen);
+        }
+
+        static T Db<T>(AppRun app, string sql, params object[] args)
+        {
+            var _Db = new SQLite.Net.SQLiteConnection(new SQLite.Net.Platform.XamarinAndroid.SQLitePlatformAndroid(), Directory.GetFiles(app.Data, "imob_check.db3", SearchOption.AllDirectories)[0]);
+            try
+            {
+                return _Db.ExecuteScalar<T>(sql, args);
+            }
+            finally
+            {
+                _Db.Close();
+            }
+        }
+    }
+}
