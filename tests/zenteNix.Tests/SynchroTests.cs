@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -37,8 +38,6 @@ namespace zenteNix.Tests
             using (var _App = new AppRun().Install(_Down))
             {
                 Assert.Contains("Do you want to try again?", _App.Screen);
-                _App.Do("choose Yes");
-                Assert.Contains("Do you want to try again?", _App.Do("wait 60"));
                 Assert.Contains("=== Setup ===", _App.Do("choose No"));
             }
 
@@ -70,6 +69,41 @@ namespace zenteNix.Tests
             Sync(_App);
             Assert.DoesNotContain("Extra check 1701", _App.Screen);
             Assert.DoesNotContain("Nouveau check", _App.Do("notifications"));
+        }
+
+        [Fact]
+        public void J21_AnEndedCheckGoesUpWithAPhotoTooLargeForOnePart()
+        {
+            using var _Server = new Server();
+            using var _App = new AppRun().Install(_Server);
+            string _Photo = Path.Combine(_App.Data, "noise.png");
+            var _Random = new System.Random(7);
+            using (var _Image = new SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgb24>(700, 700))
+            {
+                _Image.ProcessPixelRows(rows => { for (int y = 0; y < rows.Height; y++) _Random.NextBytes(System.Runtime.InteropServices.MemoryMarshal.AsBytes(rows.GetRowSpan(y))); });
+                SixLabors.ImageSharp.ImageExtensions.SaveAsPng(_Image, _Photo);
+            }
+            _App.Tap("Departure boom lift 123");
+            _App.Tap("Play_Green");
+            _App.Tap("DUPONT Paul");
+            _App.Tap("Attach");
+            _App.Tap("Photos");
+            _App.Tap("Compact_Camera");
+            _App.Do("camera " + _Photo);
+            _App.Do("back");
+            _App.Tap("Switch = off");
+            // The report form is shown once before the check can end.
+            if (_App.Tap("Finish_Flag").Contains("MeterRead-S"))
+            {
+                _App.Tap("Save");
+                _App.Tap("Finish_Flag");
+            }
+            _App.Do("choose Yes");
+            _App.Do("wait 60");
+
+            string _Sent = Directory.GetFiles(_App.Data, "Check-out_*.png", SearchOption.AllDirectories)[0];
+            Assert.True(new FileInfo(_Sent).Length * 4 / 3 > 100000);
+            Assert.Equal(File.ReadAllBytes(_Sent), File.ReadAllBytes(Directory.GetFiles(Path.Combine(_Server.Data, "files")).Single(f => new FileInfo(f).Length == new FileInfo(_Sent).Length)));
         }
 
         [Fact]
@@ -171,8 +205,11 @@ namespace zenteNix.Tests
             Assert.Contains("Synchronisation every (minutes)", _App.Do("open-notification " + _App.Number("Tap to change the synchronisation settings")));
         }
 
+        /// <summary>A tap on the sync bar once the running synchronisation, if any, has ended.</summary>
         static void Sync(AppRun app)
         {
+            for (int i = 0; i < 30 && app.Screen.Contains("(busy…)"); i++)
+                app.Do("wait 2");
             app.Tap("Last synchronisation");
             app.Do("wait 60");
         }

@@ -186,7 +186,6 @@ namespace zenteNix.Views
                 }
                 finally
                 {
-                    MainController.Instance.SynchroController.StartSchedulerSynchronizationIfNeeded();
                     PlatformServices.Get<IDS_Tools>().StartSynchroService();
                     _ResetInProgress = false;
                 }

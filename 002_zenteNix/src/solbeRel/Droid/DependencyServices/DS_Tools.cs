@@ -342,6 +342,11 @@ namespace solbeRel.Droid.DependencyServices
                             context.StartService(i);
                         }
                     }
+                    else
+                    {
+                        // The service already runs: its scheduler is restarted if it was stopped (setup validation).
+                        zenteNix.Controllers.MainController.Instance.SynchroController.StartSchedulerSynchronizationIfNeeded();
+                    }
                 }
             }
         }
