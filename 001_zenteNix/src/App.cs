@@ -55,7 +55,8 @@ namespace zenteNix
             FlyoutPage = new FlyoutPage();
             MainController.Instance.InitializeMenu();
             MainPage = FlyoutPage;
-            MainController.Instance.CreateMainPage().ContinueWith(task => task.Exception.InnerException.ShowToast(true), TaskContinuationOptions.OnlyOnFaulted);
+            MainPageCreated = MainController.Instance.CreateMainPage();
+            MainPageCreated.ContinueWith(task => task.Exception.InnerException.ShowToast(true), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public static new App Current => (App)Application.Current;
@@ -66,5 +67,8 @@ namespace zenteNix
         public static SetupViewModel Setup { get; set; }
 
         public FlyoutPage FlyoutPage { get; set; }
+
+        /// <summary>The start page being shown; a page asked for at launch opens once it is done.</summary>
+        public Task MainPageCreated { get; private set; }
     }
 }

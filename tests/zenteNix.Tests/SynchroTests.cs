@@ -162,8 +162,10 @@ namespace zenteNix.Tests
 
             _App.Do("menu");
             _App.Tap("Setup");
+            _App.Type("Tablet Id", "TAB2");
             Assert.Contains("--- dialog: Warning ---", _App.Tap("Reset"));
-            _App.Do("choose Yes");
+            // Asked once, though the tablet id changed too.
+            Assert.DoesNotContain("--- dialog", _App.Do("choose Yes"));
             _App.Do("wait 60");
 
             Assert.Contains("Extra check 1701", _App.Screen);

@@ -43,17 +43,9 @@ namespace zenteNix.Components
         {
             var args = new NorsarixNavigationEventArgs(page);
             Popping?.Invoke(this, args);
-            if (args.TaskResult != null)
+            if (args.TaskResult != null && !await args.TaskResult)
             {
-                // A handler may hand over a task not started yet.
-                if (args.TaskResult.Status == TaskStatus.Created)
-                {
-                    args.TaskResult.Start();
-                }
-                if (!await args.TaskResult)
-                {
-                    return false;
-                }
+                return false;
             }
             ((page as ContentPage)?.Content as BaseView)?.RaisePopping();
             return await pop();

@@ -414,8 +414,8 @@ namespace zenteNix.Views
             else
             {
                 // While a validation is still pending, any further pop request is answered with a
-                // task whose delegate returns false.
-                e.TaskResult = new System.Threading.Tasks.Task<bool>(() => { return false; });
+                // completed task that returns false.
+                e.TaskResult = System.Threading.Tasks.Task.FromResult(false);
             }
         }
         #endregion

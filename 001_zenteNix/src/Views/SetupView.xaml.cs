@@ -207,7 +207,7 @@ namespace zenteNix.Views
             // full sync; a password change alone does not.
             bool dataChanged = App.Setup.PropertiesChanged.Contains("Login") || App.Setup.PropertiesChanged.Contains("Url") || App.Setup.PropertiesChanged.Contains("MfrUser");
             //si les utilisateurs sont sur le device on affiche un warning avant de supprimer la base
-            if (dataChanged && !App.Setup.FromInstallation)
+            if (dataChanged && !App.Setup.FromInstallation && !reset)
             {
                 // If the technician refuses, ShowWarningResetData throws, so no sync runs and the
                 // caller shows the cancellation toast.
@@ -252,8 +252,6 @@ namespace zenteNix.Views
                     await ShowWarningResetData();
                     //On supprime toutes les alarmes
                     LocalNotificationService.CancelAll();
-                    // The reset warning can appear twice: once here, and again in RunSynchro when
-                    // user or server data also changed.
                     await RunSynchro(true);
                     if (SynchroController.IsSynchroAutoEnable())
                     {

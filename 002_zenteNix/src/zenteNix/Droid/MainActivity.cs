@@ -36,7 +36,7 @@ namespace zenteNix.Droid
 			Xamarin.Forms.Forms.Init(this, bundle);
 			LoadApplication(new App());
 
-			Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => await OpenRequestedPage());
+			App.Current.MainPageCreated.ContinueWith(t => Xamarin.Forms.Device.BeginInvokeOnMainThread(async () => await OpenRequestedPage()));
 		}
 
 		/// <summary>

@@ -344,7 +344,8 @@ namespace solbeRel.Droid.DependencyServices
                     }
                     else
                     {
-                        // The service already runs: its scheduler is restarted if it was stopped (setup validation).
+                        // The service already runs: its scheduler is restarted if it was stopped,
+                        // as validating the setup does.
                         zenteNix.Controllers.MainController.Instance.SynchroController.StartSchedulerSynchronizationIfNeeded();
                     }
                 }
