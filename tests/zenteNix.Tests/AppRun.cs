@@ -73,6 +73,20 @@ namespace zenteNix.Tests
             return Screen;
         }
 
+        /// <summary>A value read from the run's database.</summary>
+        public T Db<T>(string sql, params object[] args)
+        {
+            var _Db = new SQLite.Net.SQLiteConnection(new SQLite.Net.Platform.XamarinAndroid.SQLitePlatformAndroid(), Directory.GetFiles(Data, "imob_check.db3", SearchOption.AllDirectories)[0]);
+            try
+            {
+                return _Db.ExecuteScalar<T>(sql, args);
+            }
+            finally
+            {
+                _Db.Close();
+            }
+        }
+
         public void Dispose()
         {
             if (_Process != null && !_Process.HasExited)

@@ -32,8 +32,8 @@ namespace zenteNix.Tests
             Assert.DoesNotContain("Play_Green", _App.Screen);
             Assert.DoesNotContain("(disabled)", _App.Screen);
             Assert.DoesNotContain("id 1717", _App.Do("notifications"));
-            Assert.NotEqual(0L, Db<long>(_App, "select mchk_debutrea from mat_chk where mchk_id = 1717"));
-            Assert.Contains("mchk_debutrea", Db<string>(_App, "select DataAfter from Log where DataGuid = ? and Uploaded = 0", "5a0c1f3e-000a-4000-8000-00000000b017"));
+            Assert.NotEqual(0L, _App.Db<long>("select mchk_debutrea from mat_chk where mchk_id = 1717"));
+            Assert.Contains("mchk_debutrea", _App.Db<string>("select DataAfter from Log where DataGuid = ? and Uploaded = 0", "5a0c1f3e-000a-4000-8000-00000000b017"));
         }
 
         [Fact]
@@ -52,8 +52,8 @@ namespace zenteNix.Tests
             _App.Type("Signed by", "Jean Martin");
             _App.Tap("Save");
 
-            Assert.Equal("8|150|3/4|12.34|All good|OK|Jean Martin", Db<string>(_App, "select mchk_numsal || '|' || mchk_compteur || '|' || mchk_niveaures || '|' || mchk_qtecarb || '|' || mchk_noteschk || '|' || mchk_idconcl || '|' || mchk_signataire from mat_chk where mchk_id = 1001"));
-            Assert.Equal(1, Db<int>(_App, "select count(*) from Log where DataGuid = ? and Uploaded = 0", "5a0c1f3e-000a-4000-8000-000000001001"));
+            Assert.Equal("8|150|3/4|12.34|All good|OK|Jean Martin", _App.Db<string>("select mchk_numsal || '|' || mchk_compteur || '|' || mchk_niveaures || '|' || mchk_qtecarb || '|' || mchk_noteschk || '|' || mchk_idconcl || '|' || mchk_signataire from mat_chk where mchk_id = 1001"));
+            Assert.Equal(1, _App.Db<int>("select count(*) from Log where DataGuid = ? and Uploaded = 0", "5a0c1f3e-000a-4000-8000-000000001001"));
         }
 
         [Fact]
@@ -70,7 +70,7 @@ namespace zenteNix.Tests
             Assert.Contains("Entry = 150", _App.Do("choose Cancel"));
             _App.Do("back");
             Assert.Contains("Day (", _App.Do("choose Ignore"));
-            Assert.Equal(0, Db<int>(_App, "select count(*) from mat_chk where mchk_id = 1001 and (mchk_compteur is not null or mchk_numsal <> 7)"));
+            Assert.Equal(0, _App.Db<int>("select count(*) from mat_chk where mchk_id = 1001 and (mchk_compteur is not null or mchk_numsal <> 7)"));
         }
 
         [Fact]
@@ -92,7 +92,7 @@ namespace zenteNix.Tests
 
             Assert.Contains("Signature | img (picture)", _App.Screen);
             Assert.DoesNotContain("(disabled)", _App.Screen);
-            Assert.True(Db<int>(_App, "select length(mchk_signature) from mat_chk where mchk_id = 1001") > 0);
+            Assert.True(_App.Db<int>("select length(mchk_signature) from mat_chk where mchk_id = 1001") > 0);
         }
 
         [Fact]
@@ -132,7 +132,7 @@ namespace zenteNix.Tests
             _App.Do("choose Yes");
 
             Assert.Matches(@"row: .*Return boom lift 123 .*\| Done", _App.Screen);
-            Assert.Equal(1, Db<int>(_App, "select count(*) from mat_chk where mchk_id = 1002 and mchk_pos = 1 and mchk_custabsent = 1 and mchk_signature is null"));
+            Assert.Equal(1, _App.Db<int>("select count(*) from mat_chk where mchk_id = 1002 and mchk_pos = 1 and mchk_custabsent = 1 and mchk_signature is null"));
         }
 
         /// <summary>Check 1001 opened and started, its checker chosen in the list that opens.</summary>
@@ -142,14 +142,6 @@ namespace zenteNix.Tests
             app.Tap("Play_Green");
             app.Tap(checker);
             return app;
-        }
-
-        static T Db<T>(AppRun app, string sql, params object[] args)
-        {
-            var _Db = new SQLite.Net.SQLiteConnection(new SQLite.Net.Platform.XamarinAndroid.SQLitePlatformAndroid(), Directory.GetFiles(app.Data, "imob_check.db3", SearchOption.AllDirectories)[0]);
-            T _Value = _Db.ExecuteScalar<T>(sql, args);
-            _Db.Close();
-            return _Value;
         }
     }
 }

@@ -27,7 +27,7 @@ namespace zenteNix.Tests
             Assert.Contains("Descending_Sorting", _App.Tap("CheckDate"));
             _App.Tap("Save");
             AssertForklifts(_App.Screen);
-            Assert.Equal(1, Db<int>(_App, "select SortWay from SortFieldViewModel where Field = 'CheckDate'"));
+            Assert.Equal(1, _App.Db<int>("select SortWay from SortFieldViewModel where Field = 'CheckDate'"));
 
             // Chosen again, the filter is read back from its rows: its criterium's value is found by its key.
             _App.Tap("Filter_White");
@@ -36,7 +36,7 @@ namespace zenteNix.Tests
             Assert.Contains("tap: Forklift\n", _App.Do("choose Edit current filter"));
             _App.Tap("Delete");
             Assert.Contains("Departure boom lift 123", _App.Do("choose Yes"));
-            Assert.Equal(0, Db<int>(_App, "select (select count(*) from SearchFilterViewModel) + (select count(*) from SearchCriteriumViewModel) + (select count(*) from SortFieldViewModel)"));
+            Assert.Equal(0, _App.Db<int>("select (select count(*) from SearchFilterViewModel) + (select count(*) from SearchCriteriumViewModel) + (select count(*) from SortFieldViewModel)"));
             _App.Tap("Filter_White");
             Assert.DoesNotContain("[Forklifts]", _App.Screen);
         }
@@ -50,18 +50,18 @@ namespace zenteNix.Tests
             _App.Tap("Play_Green");
             _App.Tap("LEROY Anne");
             _App.Tap("Save");
-            Assert.Equal(8, Db<int>(_App, "select mchk_numsal from mat_chk where mchk_guid = ?", Check1001));
-            Assert.Equal(1, Db<int>(_App, "select count(*) from Log where DataGuid = ?", Check1001));
-            string _After = Db<string>(_App, "select DataAfter from Log where DataGuid = ? and Uploaded = 0", Check1001);
+            Assert.Equal(8, _App.Db<int>("select mchk_numsal from mat_chk where mchk_guid = ?", Check1001));
+            Assert.Equal(1, _App.Db<int>("select count(*) from Log where DataGuid = ?", Check1001));
+            string _After = _App.Db<string>("select DataAfter from Log where DataGuid = ? and Uploaded = 0", Check1001);
             Assert.Contains("mchk_debutrea", _After);
             Assert.Contains("\"mchk_numsal\":8", _After);
 
             _App.Do("tap " + _App.Field("Checked by *"));
             _App.Tap("DUPONT Paul");
             _App.Tap("Save");
-            Assert.Equal(7, Db<int>(_App, "select mchk_numsal from mat_chk where mchk_guid = ?", Check1001));
-            Assert.Equal(1, Db<int>(_App, "select count(*) from Log where DataGuid = ?", Check1001));
-            _After = Db<string>(_App, "select DataAfter from Log where DataGuid = ? and Uploaded = 0", Check1001);
+            Assert.Equal(7, _App.Db<int>("select mchk_numsal from mat_chk where mchk_guid = ?", Check1001));
+            Assert.Equal(1, _App.Db<int>("select count(*) from Log where DataGuid = ?", Check1001));
+            _After = _App.Db<string>("select DataAfter from Log where DataGuid = ? and Uploaded = 0", Check1001);
             Assert.Contains("mchk_debutrea", _After);
             Assert.DoesNotContain("mchk_numsal", _After);
         }
@@ -72,19 +72,6 @@ namespace zenteNix.Tests
             Assert.Contains("Departure forklift 124", screen);
             Assert.Contains("Return forklift 124", screen);
             Assert.DoesNotContain("boom lift", screen);
-        }
-
-        static T Db<T>(AppRun app, string sql, params object[] args)
-        {
-            var _Db = new SQLite.Net.SQLiteConnection(new SQLite.Net.Platform.XamarinAndroid.SQLitePlatformAndroid(), Directory.GetFiles(app.Data, "imob_check.db3", SearchOption.AllDirectories)[0]);
-            try
-            {
-                return _Db.ExecuteScalar<T>(sql, args);
-            }
-            finally
-            {
-                _Db.Close();
-            }
         }
     }
 }

@@ -30,8 +30,8 @@ namespace zenteNix.Tests
             _App.Type("Comments-S", "Tyres worn");
             _App.Tap("Save");
 
-            Assert.Equal("345|Tyres worn", Db<string>(_App, "select mchk_compteur || '|' || mchk_noteschk from mat_chk where mchk_id = 1001"));
-            Assert.Equal(1, Db<int>(_App, "select count(*) from Log where DataGuid = ? and Uploaded = 0 and DataAfter like '%f_data%'", Pdf1001));
+            Assert.Equal("345|Tyres worn", _App.Db<string>("select mchk_compteur || '|' || mchk_noteschk from mat_chk where mchk_id = 1001"));
+            Assert.Equal(1, _App.Db<int>("select count(*) from Log where DataGuid = ? and Uploaded = 0 and DataAfter like '%f_data%'", Pdf1001));
             Assert.Equal("Tyres worn", Form(DevicePdf(_App, "check1001.pdf"))["Comments-S"].Text);
             Assert.Contains("Report form\nImage Checkmark_Green.png", _App.Do("back"));
 
@@ -54,8 +54,8 @@ namespace zenteNix.Tests
             _App.Tap("Attach");
             Assert.Contains("\"Instructions-F\" = Check before departure to the Confluence site (read-only)", _App.Tap("PDF_2_Show"));
             Assert.DoesNotContain("dialog", _App.Do("back"));
-            Assert.Equal(0, Db<int>(_App, "select count(*) from Log where DataGuid = ?", Pdf1001));
-            Assert.Equal(0, Db<int>(_App, "select count(*) from file where f_modificationdate is not null"));
+            Assert.Equal(0, _App.Db<int>("select count(*) from Log where DataGuid = ?", Pdf1001));
+            Assert.Equal(0, _App.Db<int>("select count(*) from file where f_modificationdate is not null"));
 
             _App.Do("back");
             _App.Tap("Play_Green");
@@ -67,12 +67,12 @@ namespace zenteNix.Tests
             Assert.Contains("PDF_2_Edit", _App.Tap("Attach"));
             _App.Tap("Add_Row");
             Assert.Contains("row: report", _App.Do("choose report.pdf"));
-            Assert.Equal(1, Db<int>(_App, "select count(*) from file where f_filename = 'report.pdf' and f_main = 1 and f_fk_guid = ?", Check1001));
+            Assert.Equal(1, _App.Db<int>("select count(*) from file where f_filename = 'report.pdf' and f_main = 1 and f_fk_guid = ?", Check1001));
             string _Report = DevicePdf(_App, "report.pdf");
 
             _App.Tap("row: report");
             Assert.DoesNotContain("row: report", _App.Tap("Delete_White"));
-            Assert.Equal(0, Db<int>(_App, "select count(*) from file where f_filename = 'report.pdf'"));
+            Assert.Equal(0, _App.Db<int>("select count(*) from file where f_filename = 'report.pdf'"));
             Assert.False(File.Exists(_Report));
         }
 
@@ -117,7 +117,7 @@ namespace zenteNix.Tests
             Assert.Contains("Photos | (2)", _App.Do("gallery " + _Shot));
             _App.Tap("Gallery_White");
             Assert.Contains("This picture is already in the list.", _App.Do("gallery " + _Shot));
-            Assert.Equal(2, Db<int>(_App, "select count(*) from Log where DataType = 'file' and OperationType = 'C'"));
+            Assert.Equal(2, _App.Db<int>("select count(*) from Log where DataType = 'file' and OperationType = 'C'"));
 
             string _Photo = _App.Tap("img (picture)").Split("drawing over ")[1].Split("  (draw")[0];
             Assert.Equal(1024, Image.Identify(_Photo).Width);
@@ -138,10 +138,10 @@ namespace zenteNix.Tests
                 Assert.True(_After[250, 100].B > 240 && _After[250, 100].R < 30, "the blue stroke is in the saved photo");
                 Assert.Equal(_Before[250, 400].R, _After[250, 400].R, 8.0);
             }
-            Assert.Equal(0xFF0000FFL, Db<long>(_App, "select DefaultStrokeColorUint from SetupViewModel"));
+            Assert.Equal(0xFF0000FFL, _App.Db<long>("select DefaultStrokeColorUint from SetupViewModel"));
 
             Assert.Contains("Photos | (1)", _App.Tap("Button"));
-            Assert.Equal(1, Db<int>(_App, "select count(*) from file where f_type = 'img'"));
+            Assert.Equal(1, _App.Db<int>("select count(*) from file where f_type = 'img'"));
             Assert.Single(Directory.GetFiles(Path.GetDirectoryName(_Photo), "*.jpg"));
         }
 
@@ -171,19 +171,6 @@ namespace zenteNix.Tests
             using var _Document = PdfReader.Open(path, PdfDocumentOpenMode.ReadOnly);
             var _Fields = _Document.AcroForm.Fields;
             return _Fields.Names.ToDictionary(n => n, n => (((PdfTextField)_Fields[n]).Text, _Fields[n].ReadOnly));
-        }
-
-        static T Db<T>(AppRun app, string sql, params object[] args)
-        {
-            var _Db = new SQLite.Net.SQLiteConnection(new SQLite.Net.Platform.XamarinAndroid.SQLitePlatformAndroid(), Directory.GetFiles(app.Data, "imob_check.db3", SearchOption.AllDirectories)[0]);
-            try
-            {
-                return _Db.ExecuteScalar<T>(sql, args);
-            }
-            finally
-            {
-                _Db.Close();
-            }
         }
     }
 }

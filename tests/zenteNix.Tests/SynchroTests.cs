@@ -22,8 +22,8 @@ namespace zenteNix.Tests
 
             Assert.Contains("Departure boom lift 123", _App.Screen);
             Assert.Contains("Automatic synchronisation is running", _App.Screen);
-            Assert.Equal(2, Db<int>(_App, "select count(*) from mat_chk where mchk_id in (1001, 1002)"));
-            Assert.Equal(1, Db<int>(_App, "select count(*) from file where f_filename = 'check1001.pdf'"));
+            Assert.Equal(2, _App.Db<int>("select count(*) from mat_chk where mchk_id in (1001, 1002)"));
+            Assert.Equal(1, _App.Db<int>("select count(*) from file where f_filename = 'check1001.pdf'"));
         }
 
         [Fact]
@@ -122,13 +122,13 @@ namespace zenteNix.Tests
             _App.Tap("Departure boom lift 123");
             Admin(_Server, HttpMethod.Put, "mat_chk", NewCheck.Replace("c701", "c702").Replace("1701", "1702"));
             Thread.Sleep(15000);
-            Assert.Equal(0, Db<int>(_App, "select count(*) from mat_chk where mchk_id = 1702"));
+            Assert.Equal(0, _App.Db<int>("select count(*) from mat_chk where mchk_id = 1702"));
             _App.Tap("Back");
 
             Settings(_App, null);
             Admin(_Server, HttpMethod.Put, "mat_chk", NewCheck.Replace("c701", "c703").Replace("1701", "1703"));
             Thread.Sleep(15000);
-            Assert.Equal(0, Db<int>(_App, "select count(*) from mat_chk where mchk_id = 1703"));
+            Assert.Equal(0, _App.Db<int>("select count(*) from mat_chk where mchk_id = 1703"));
             Assert.Contains("Automatic synchronisation is stopped", _App.Screen);
         }
 
@@ -158,7 +158,7 @@ namespace zenteNix.Tests
             _App.Tap("Play_Green");
             _App.Tap("DUPONT Paul");
             _App.Tap("Back");
-            Assert.Equal(1, Db<int>(_App, "select count(*) from mat_chk where mchk_id = 1001 and mchk_debutrea is not null"));
+            Assert.Equal(1, _App.Db<int>("select count(*) from mat_chk where mchk_id = 1001 and mchk_debutrea is not null"));
 
             _App.Do("menu");
             _App.Tap("Setup");
@@ -169,7 +169,7 @@ namespace zenteNix.Tests
             _App.Do("wait 60");
 
             Assert.Contains("Extra check 1701", _App.Screen);
-            Assert.Equal(0, Db<int>(_App, "select count(*) from mat_chk where mchk_id = 1001 and mchk_debutrea is not null"));
+            Assert.Equal(0, _App.Db<int>("select count(*) from mat_chk where mchk_id = 1001 and mchk_debutrea is not null"));
             Assert.DoesNotContain("Nouveau check", _App.Do("notifications"));
         }
 
@@ -188,7 +188,7 @@ namespace zenteNix.Tests
 
             _App.Do("menu");
             Assert.Contains("Departure boom lift 123", _App.Tap("Checks"));
-            Assert.Equal(2, Db<int>(_App, "select count(*) from mat_chk where mchk_id in (1001, 1002)"));
+            Assert.Equal(2, _App.Db<int>("select count(*) from mat_chk where mchk_id in (1001, 1002)"));
         }
 
         [Fact]
@@ -232,19 +232,6 @@ namespace zenteNix.Tests
         {
             using var _Http = new HttpClient();
             _Http.SendAsync(new HttpRequestMessage(method, server.Url + "/admin/rows/" + path) { Content = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json") }).Result.EnsureSuccessStatusCode();
-        }
-
-        static T Db<T>(AppRun app, string sql)
-        {
-            var _Db = new SQLite.Net.SQLiteConnection(new SQLite.Net.Platform.XamarinAndroid.SQLitePlatformAndroid(), Directory.GetFiles(app.Data, "imob_check.db3", SearchOption.AllDirectories)[0]);
-            try
-            {
-                return _Db.ExecuteScalar<T>(sql);
-            }
-            finally
-            {
-                _Db.Close();
-            }
         }
     }
 }
