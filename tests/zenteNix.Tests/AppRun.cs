@@ -176,6 +176,13 @@ namespace zenteNix.Tests
             throw new Xunit.Sdk.XunitException("the server stand-in did not start");
         }
 
+        /// <summary>A change made on the server, as the company's system makes it (admin endpoints of the stand-in).</summary>
+        public void Admin(System.Net.Http.HttpMethod method, string path, string json = null)
+        {
+            using var _Http = new System.Net.Http.HttpClient();
+            _Http.SendAsync(new System.Net.Http.HttpRequestMessage(method, Url + "/admin/rows/" + path) { Content = json == null ? null : new System.Net.Http.StringContent(json, System.Text.Encoding.UTF8, "application/json") }).Result.EnsureSuccessStatusCode();
+        }
+
         public void Dispose()
         {
             if (!_Process.HasExited)

@@ -16,9 +16,8 @@ namespace zenteNix.Tests
         {
             using var _Server = new Server();
             using var _App = new AppRun().Install(_Server);
-            using var _Http = new HttpClient();
             string _Check = "{'mchk_guid':'5a0c1f3e-000a-4000-8000-00000000b017','mchk_id':1717,'mchk_type':0,'mchk_active':1,'mchk_pos':0,'mchk_nummat':123,'mchk_soc':'01','mchk_succ':'01','mchk_numct':9001,'mchk_nolign':1,'mchk_numsal':7,'mchk_titre':'Afternoon departure','mchk_datedem':'{today}T15:00:00'}";
-            _Http.PutAsync(_Server.Url + "/admin/rows/mat_chk", new StringContent(_Check.Replace('\'', '"'))).Result.EnsureSuccessStatusCode();
+            _Server.Admin(HttpMethod.Put, "mat_chk", _Check.Replace('\'', '"'));
             _App.Tap("Synchronize_White");
             _App.Do("wait 60");
             Assert.Contains("id 1717", _App.Do("notifications"));

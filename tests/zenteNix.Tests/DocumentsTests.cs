@@ -81,8 +81,8 @@ namespace zenteNix.Tests
         {
             using var _Server = new Server();
             string _Form = Convert.ToBase64String(File.ReadAllBytes(Path.Combine(_Server.Data, "files", Pdf1001)));
-            Put(_Server, "mat_chk", "{\"mchk_guid\":\"5a0c1f3e-000a-4000-8000-000000001004\",\"mchk_guidorigin\":\"5a0c1f3e-000a-4000-8000-000000001003\"}");
-            Put(_Server, "file", "{\"f_fk_table\":\"mat_chk\",\"f_fk_guid\":\"5a0c1f3e-000a-4000-8000-000000001004\",\"f_filename\":\"check1004.pdf\",\"f_type\":\"pdf\",\"f_main\":true,\"f_data\":\"" + _Form + "\"}");
+            _Server.Admin(HttpMethod.Put, "mat_chk", "{\"mchk_guid\":\"5a0c1f3e-000a-4000-8000-000000001004\",\"mchk_guidorigin\":\"5a0c1f3e-000a-4000-8000-000000001003\"}");
+            _Server.Admin(HttpMethod.Put, "file", "{\"f_fk_table\":\"mat_chk\",\"f_fk_guid\":\"5a0c1f3e-000a-4000-8000-000000001004\",\"f_filename\":\"check1004.pdf\",\"f_type\":\"pdf\",\"f_main\":true,\"f_data\":\"" + _Form + "\"}");
             using var _App = new AppRun().Install(_Server);
             _App.Tap("Back_White");
             _App.Tap("Return forklift 124");
@@ -154,12 +154,6 @@ namespace zenteNix.Tests
             app.Tap("Play_Green");
             app.Tap("DUPONT Paul");
             return app;
-        }
-
-        static void Put(Server server, string table, string json)
-        {
-            using var _Http = new HttpClient();
-            _Http.PutAsync(server.Url + "/admin/rows/" + table, new StringContent(json, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
         }
 
         /// <summary>The check's copy of a PDF on the device (not its backup).</summary>

@@ -60,12 +60,12 @@ namespace zenteNix.Tests
         {
             using var _Server = new Server();
             using var _App = new AppRun().Install(_Server);
-            Admin(_Server, HttpMethod.Put, "mat_chk", NewCheck);
+            _Server.Admin(HttpMethod.Put, "mat_chk", NewCheck);
             Sync(_App);
             Assert.Contains("Extra check 1701", _App.Screen);
             Assert.Contains("Nouveau check Extra check 1701", _App.Do("notifications"));
 
-            Admin(_Server, HttpMethod.Delete, "mat_chk/5a0c1f3e-000a-4000-8000-00000000c701");
+            _Server.Admin(HttpMethod.Delete, "mat_chk/5a0c1f3e-000a-4000-8000-00000000c701");
             Sync(_App);
             Assert.DoesNotContain("Extra check 1701", _App.Screen);
             Assert.DoesNotContain("Nouveau check", _App.Do("notifications"));
@@ -115,18 +115,18 @@ namespace zenteNix.Tests
             // The new frequency counts from the next wait; a tap on the sync bar ends the current one.
             Sync(_App);
 
-            Admin(_Server, HttpMethod.Put, "mat_chk", NewCheck);
+            _Server.Admin(HttpMethod.Put, "mat_chk", NewCheck);
             Thread.Sleep(15000);
             Assert.Contains("Extra check 1701", _App.Do("wait 30"));
 
             _App.Tap("Departure boom lift 123");
-            Admin(_Server, HttpMethod.Put, "mat_chk", NewCheck.Replace("c701", "c702").Replace("1701", "1702"));
+            _Server.Admin(HttpMethod.Put, "mat_chk", NewCheck.Replace("c701", "c702").Replace("1701", "1702"));
             Thread.Sleep(15000);
             Assert.Equal(0, _App.Db<int>("select count(*) from mat_chk where mchk_id = 1702"));
             _App.Tap("Back");
 
             Settings(_App, null);
-            Admin(_Server, HttpMethod.Put, "mat_chk", NewCheck.Replace("c701", "c703").Replace("1701", "1703"));
+            _Server.Admin(HttpMethod.Put, "mat_chk", NewCheck.Replace("c701", "c703").Replace("1701", "1703"));
             Thread.Sleep(15000);
             Assert.Equal(0, _App.Db<int>("select count(*) from mat_chk where mchk_id = 1703"));
             Assert.Contains("Automatic synchronisation is stopped", _App.Screen);
@@ -142,7 +142,7 @@ namespace zenteNix.Tests
             _App.Tap("Validate");
             Assert.Contains("Automatic synchronisation is running", _App.Do("wait 60"));
 
-            Admin(_Server, HttpMethod.Put, "mat_chk", NewCheck);
+            _Server.Admin(HttpMethod.Put, "mat_chk", NewCheck);
             Sync(_App);
             Assert.Contains("Extra check 1701", _App.Screen);
         }
@@ -152,7 +152,7 @@ namespace zenteNix.Tests
         {
             using var _Server = new Server();
             using var _App = new AppRun().Install(_Server);
-            Admin(_Server, HttpMethod.Put, "mat_chk", NewCheck);
+            _Server.Admin(HttpMethod.Put, "mat_chk", NewCheck);
             Sync(_App);
             _App.Tap("Departure boom lift 123");
             _App.Tap("Play_Green");
@@ -196,7 +196,7 @@ namespace zenteNix.Tests
         {
             using var _Server = new Server();
             using var _App = new AppRun().Install(_Server);
-            Admin(_Server, HttpMethod.Put, "mat_chk", NewCheck);
+            _Server.Admin(HttpMethod.Put, "mat_chk", NewCheck);
             Sync(_App);
 
             _App.Do("notifications");
@@ -226,12 +226,6 @@ namespace zenteNix.Tests
             app.Tap("Save");
             app.Do("menu");
             app.Tap("Checks");
-        }
-
-        static void Admin(Server server, HttpMethod method, string path, string json = null)
-        {
-            using var _Http = new HttpClient();
-            _Http.SendAsync(new HttpRequestMessage(method, server.Url + "/admin/rows/" + path) { Content = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json") }).Result.EnsureSuccessStatusCode();
         }
     }
 }
