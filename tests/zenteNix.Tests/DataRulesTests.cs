@@ -66,6 +66,45 @@ namespace zenteNix.Tests
             Assert.DoesNotContain("mchk_numsal", _After);
         }
 
+        [Fact]
+        public void DataRules_AViewModelFoundByKeyComesFromTheCacheAndAKeyWithNoRowStaysMissedUntilTheNextStart()
+        {
+            using var _Server = new Server();
+            string _Data;
+            using (var _App = new AppRun().Install(_Server))
+            {
+                _App.Tap("Filter_White");
+                _App.Do("choose Add");
+                _App.Type("Title *", "Forklifts");
+                _App.Do("tap " + (_App.Number("row: Category") + 1));
+                _App.Tap("Forklift");
+                _App.Tap("Save");
+                _App.Db<int>("create table Kept as select * from agr_tab where atab_code = 'CHARIOT'");
+                _App.Db<int>("delete from agr_tab where atab_code = 'CHARIOT'");
+                // The row is gone, but the filter's value is still found: in the cache.
+                Assert.Contains("tap: Forklift\n", EditFilter(_App));
+                _Data = _App.Data;
+            }
+            using (var _App = new AppRun(_Data).Start())
+            {
+                Assert.DoesNotContain("tap: Forklift\n", EditFilter(_App));
+                _App.Db<int>("insert into agr_tab select * from Kept");
+                _App.Tap("Cancel");
+                // The row is back, but the miss was cached.
+                Assert.DoesNotContain("tap: Forklift\n", EditFilter(_App));
+            }
+            using (var _App = new AppRun(_Data).Start())
+                Assert.Contains("tap: Forklift\n", EditFilter(_App));
+        }
+
+        static string EditFilter(AppRun app)
+        {
+            app.Tap("Filter_White");
+            app.Do("choose Forklifts");
+            app.Tap("Filter_White");
+            return app.Do("choose Edit current filter");
+        }
+
         static void AssertForklifts(string screen)
         {
             Assert.Contains("Forklifts (", screen);
