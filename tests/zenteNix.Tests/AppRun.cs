@@ -127,13 +127,19 @@ namespace zenteNix.Tests
                 Tap("Yes");
             Tap("Validate");
             Do("choose Yes");
-            Type("Tablet Id", "TAB1");
-            Type("Login", login);
-            Type("Password", password);
-            Type("Url", server.Url);
+            Fill("TAB1", login, password, server.Url);
             Tap("Validate");
             Do("wait 60");
             return this;
+        }
+
+        /// <summary>The setup page's four connection fields.</summary>
+        public void Fill(string tablet, string login, string password, string url)
+        {
+            Type("Tablet Id", tablet);
+            Type("Login", login);
+            Type("Password", password);
+            Type("Url", url);
         }
     }
 

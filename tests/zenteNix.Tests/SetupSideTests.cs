@@ -15,20 +15,12 @@ namespace zenteNix.Tests
             return app;
         }
 
-        static void Fill(AppRun app, string tablet, string login, string password, string url)
-        {
-            app.Type("Tablet Id", tablet);
-            app.Type("Login", login);
-            app.Type("Password", password);
-            app.Type("Url", url);
-        }
-
         [Fact]
         public void J5_DemoLoadsTheBundledChecksAndSynchronisesNothing()
         {
             using var _App = ToSetup(new AppRun().Start());
             // One field that is not DEMO: the normal setup runs against the URL "DEMO".
-            Fill(_App, "demo", "demo", "DEMO1", "DEMO");
+            _App.Fill("demo", "demo", "DEMO1", "DEMO");
             Assert.Contains("Invalid URI", _App.Tap("Validate"));
             _App.Do("choose No");
             string _Backup = Directory.GetFiles(_App.Data, "imob_check.db3.bcksync", SearchOption.AllDirectories).Single();
@@ -52,7 +44,7 @@ namespace zenteNix.Tests
             using var _Server = new Server();
             using var _App = ToSetup(new AppRun().Start());
             Assert.Contains("only be made once the first synchronisation", _App.Tap("Send error report"));
-            Fill(_App, "TAB1", "tech", "secret", _Server.Url);
+            _App.Fill("TAB1", "tech", "secret", _Server.Url);
             _App.Tap("Validate");
             _App.Do("wait 60");
             _App.Do("menu");
@@ -137,7 +129,7 @@ namespace zenteNix.Tests
             Assert.Single(_App.Screen.Split('\n'), l => l.EndsWith("| Support"));
             // Not during installation.
             Assert.Contains("=== Setup ===", _App.Tap("Support"));
-            Fill(_App, "DEMO", "DEMO", "DEMO", "DEMO");
+            _App.Fill("DEMO", "DEMO", "DEMO", "DEMO");
             _App.Tap("Validate");
             _App.Do("wait");
             _App.Do("menu");

@@ -85,10 +85,7 @@ namespace zenteNix.Tests
             _App.Tap("Checks");
             Assert.Contains("Do you accept", _App.Tap("Validate"));
             _App.Do("choose Yes");
-            _App.Type("Tablet Id", "TAB1");
-            _App.Type("Login", "tech");
-            _App.Type("Password", "secret");
-            _App.Type("Url", _Server.Url);
+            _App.Fill("TAB1", "tech", "secret", _Server.Url);
             _App.Tap("Validate");
             _App.Do("wait 60");
             Assert.Contains("Departure boom lift 123", _App.Screen);
