@@ -51,7 +51,7 @@ namespace zenteNix.Tests
             _App.Tap("LEROY Anne");
             _App.Tap("Save");
             Assert.Equal(8, _App.Db<int>("select mchk_numsal from mat_chk where mchk_guid = ?", Check1001));
-            Assert.Equal(1, _App.Db<int>("select count(*) from Log where DataGuid = ?", Check1001));
+            Assert.Equal(1, _App.Db<int>("select count(*) from Log where DataGuid = ? and Uploaded = 0", Check1001));
             string _After = _App.Db<string>("select DataAfter from Log where DataGuid = ? and Uploaded = 0", Check1001);
             Assert.Contains("mchk_debutrea", _After);
             Assert.Contains("\"mchk_numsal\":8", _After);
@@ -60,7 +60,7 @@ namespace zenteNix.Tests
             _App.Tap("DUPONT Paul");
             _App.Tap("Save");
             Assert.Equal(7, _App.Db<int>("select mchk_numsal from mat_chk where mchk_guid = ?", Check1001));
-            Assert.Equal(1, _App.Db<int>("select count(*) from Log where DataGuid = ?", Check1001));
+            Assert.Equal(1, _App.Db<int>("select count(*) from Log where DataGuid = ? and Uploaded = 0", Check1001));
             _After = _App.Db<string>("select DataAfter from Log where DataGuid = ? and Uploaded = 0", Check1001);
             Assert.Contains("mchk_debutrea", _After);
             Assert.DoesNotContain("mchk_numsal", _After);

@@ -47,7 +47,7 @@ namespace zenteNix.Tests
                 Assert.Contains("Departure boom lift 123", _App.Screen);
                 // Opened as a stored check: starting it uploads an update, not a new check.
                 _App.Tap("Play_Green");
-                Assert.Equal("U", Scalar<string>(_App, "select group_concat(OperationType) from Log where DataType = 'mat_chk'"));
+                Assert.Equal("U", Scalar<string>(_App, "select group_concat(OperationType) from Log where DataType = 'mat_chk' and Uploaded = 0"));
             }
         }
 
@@ -99,7 +99,8 @@ namespace zenteNix.Tests
             _App.Do("menu");
             _App.Tap("Terms and conditions");
             Assert.Contains("Version 2.95.11695", _App.Screen);
-            Assert.Contains("Server version 2300", _App.Screen);
+            // The seed's version, read by the setup's one-page download, on the page kept since the installation.
+            Assert.Contains("Server version 2500", _App.Screen);
             Assert.DoesNotContain("toolbar:", _App.Screen);
         }
 
@@ -107,10 +108,21 @@ namespace zenteNix.Tests
         public void J12_LeavingUnsavedSettingsAsksSaveIgnoreCancelAndCancelStays()
         {
             using var _Server = new Server();
-            using var _App = new AppRun().Install(_Server);
+            using var _Install = new AppRun().Install(_Server);
+            _Install.Dispose();
+            // Ignored on a later start: the page shows the stored values again, and leaving it asks nothing.
+            using var _App = new AppRun(_Install.Data).Start();
+            OpenSettings(_App);
+            _App.Do("type " + _App.Number("Entry") + " 7");
             _App.Do("menu");
-            _App.Tap("Setup");
-            _App.Tap("Setup details");
+            _App.Tap("Checks");
+            _App.Do("choose Ignore");
+            Assert.Contains("Switch = on", OpenSettings(_App));
+            Assert.Contains("Entry = 1", _App.Screen);
+            _App.Do("menu");
+            Assert.Contains("=== Checks ===", _App.Tap("Checks"));
+
+            OpenSettings(_App);
             _App.Do("type " + _App.Number("Entry") + " 5");
             _App.Do("menu");
             Assert.Contains("[Save]  [Ignore]  [Cancel]", _App.Tap("Checks"));
@@ -119,6 +131,13 @@ namespace zenteNix.Tests
             Assert.Contains("[Save]  [Ignore]  [Cancel]", _App.Do("back"));
             Assert.Contains("=== Setup ===", _App.Do("choose Save"));
             Assert.Contains("\"Value\":5", Scalar<string>(_App, "select ValueJson from SettingViewModel where Key = ?", "SynchroFrequency"));
+        }
+
+        static string OpenSettings(AppRun app)
+        {
+            app.Do("menu");
+            app.Tap("Setup");
+            return app.Tap("Setup details");
         }
     }
 }

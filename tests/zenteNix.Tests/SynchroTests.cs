@@ -110,10 +110,12 @@ namespace zenteNix.Tests
         public void J21_AutomaticSyncRunsEveryTenSecondsButNotWhileACheckIsOpenAndStopsWhenTurnedOff()
         {
             using var _Server = new Server();
-            using var _App = new AppRun().Install(_Server);
-            Settings(_App, "9999");
-            // The new frequency counts from the next wait; a tap on the sync bar ends the current one.
-            Sync(_App);
+            using var _Install = new AppRun().Install(_Server);
+            Settings(_Install, "9999");
+            _Install.Dispose();
+            // Started again: the service comes back with the new frequency.
+            using var _App = new AppRun(_Install.Data).Start();
+            Assert.Contains("Automatic synchronisation is running", _App.Screen);
 
             _Server.Admin(HttpMethod.Put, "mat_chk", NewCheck);
             Thread.Sleep(15000);
@@ -130,6 +132,10 @@ namespace zenteNix.Tests
             Thread.Sleep(15000);
             Assert.Equal(0, _App.Db<int>("select count(*) from mat_chk where mchk_id = 1703"));
             Assert.Contains("Automatic synchronisation is stopped", _App.Screen);
+            _App.Dispose();
+            using var _Again = new AppRun(_App.Data).Start();
+            Assert.Contains("Automatic synchronisation is stopped", _Again.Screen);
+            Assert.Contains("(no notifications)", _Again.Do("notifications"));
         }
 
         [Fact]

@@ -244,6 +244,19 @@ namespace zenteNix.Controllers
                 // overlaps the local transaction. The loop stops on the first page that comes back
                 // with no logs.
                 Task<GetLogsResponse> tNextLogs = client.GetLogs(requestGetLogs, token);
+                // The newest log with ApplicationId 29 carries the server version. It is
+                // read from the page about to be applied, before its checks are. A
+                // non-numeric ApplicationVersion leaves DMSVersion unchanged.
+                Log lastLogForVersion = responseGetLogs.Logs.LastOrDefault(l => l.ApplicationId == 29);
+                if (lastLogForVersion != null && !string.IsNullOrEmpty(lastLogForVersion.ApplicationVersion))
+                {
+                    if (int.TryParse(lastLogForVersion.ApplicationVersion, out int dmsNumber))
+                    {
+                        MainController.Instance.DMSVersion.Number = dmsNumber;
+                        MainController.Instance.DBConnection.InsertOrReplace(MainController.Instance.DMSVersion);
+                    }
+                }
+
                 // Each page is applied and committed in its own transaction. If a later step
                 // fails, SynchronizeWithErrorsManagement restores the backup taken before the run,
                 // which also undoes the pages already committed.
@@ -255,18 +268,6 @@ namespace zenteNix.Controllers
                 progressCount += responseGetLogs.Logs.Count;
                 if (responseGetLogs.NumberOfRecords > 0)
                 {
-                    // The newest log with ApplicationId 29 carries the server version. A
-                    // non-numeric ApplicationVersion leaves DMSVersion unchanged.
-                    Log lastLogForVersion = responseGetLogs.Logs.LastOrDefault(l => l.ApplicationId == 29);
-                    if (lastLogForVersion != null && !string.IsNullOrEmpty(lastLogForVersion.ApplicationVersion))
-                    {
-                        if (int.TryParse(lastLogForVersion.ApplicationVersion, out int dmsNumber))
-                        {
-                            MainController.Instance.DMSVersion.Number = dmsNumber;
-                            MainController.Instance.DBConnection.InsertOrReplace(MainController.Instance.DMSVersion);
-                        }
-                    }
-
                     // Download and repair fill 0 to 95 percent, and decimals keep the ratio from
                     // truncating to zero. Example: 300 records on the server, 20 local logs and
                     // 100 logs counted give 100 / 320 * 95 = 29. progressCount already includes

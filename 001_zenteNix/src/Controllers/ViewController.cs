@@ -237,6 +237,8 @@ namespace zenteNix.Controllers
                 var master = TermOfUsePage.SetMasterView<TermOfUseView>(new TermOfUseViewModel());
                 TermOfUsePage.BindingContext = master.BindingContext;
             }
+            // The page is kept, so the server version that a sync may have changed is read again.
+            ((TermOfUseViewModel)TermOfUsePage.BindingContext).RaisePropertyChanged(nameof(TermOfUseViewModel.DMSVersionNumber), true);
 
             CurrentPage = TermOfUsePage;
             await MainController.Instance.DeviceController.InitPage(TermOfUsePage);

@@ -226,6 +226,16 @@ namespace zenteNix.ViewModels
 
         #endregion LikeSetInputValueM
 
+        /// <summary>
+        /// Value is held only among the changes, so once they are dropped it is read back from
+        /// the stored ValueJson.
+        /// </summary>
+        public override void RejectChanges()
+        {
+            base.RejectChanges();
+            EndInit();
+        }
+
         public override bool EndInit()
         {
             var endInit = base.EndInit();

@@ -49,6 +49,9 @@ namespace zenteNix.Droid
 				if (App.Setup == null || App.Setup.FromInstallation)
 					return;
 
+				// The setup is loaded: the automatic synchronisation starts if it is on.
+				solbeRel.Droid.DependencyServices.DS_Tools.StartSynchroService(this);
+
 				if (MainController.CheckGUID != null)
 				{
 					var check = MainController.Instance.DBConnection.Find<mat_chk>(MainController.CheckGUID.Value);
