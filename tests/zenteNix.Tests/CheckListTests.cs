@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -14,6 +16,11 @@ namespace zenteNix.Tests
         public void J13_CheckListShowsDayWeekAlertsToDoDatesSearchAndSyncBar()
         {
             using var _Server = new Server();
+            // Checks on the last day of tomorrow's week, and at midnight of the next week's first day.
+            DateTime _Tomorrow = DateTime.Today.AddDays(1);
+            int _LastDay = 7 - ((7 + _Tomorrow.DayOfWeek - CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek) % 7);
+            _Server.Admin(HttpMethod.Put, "mat_chk", SynchroTests.NewCheck.Replace("c701", "c711").Replace("1701", "1711").Replace("{today}T15", "{today+" + _LastDay + "}T23"));
+            _Server.Admin(HttpMethod.Put, "mat_chk", SynchroTests.NewCheck.Replace("c701", "c712").Replace("1701", "1712").Replace("{today}T15", "{today+" + (_LastDay + 1) + "}T00"));
             using var _App = new AppRun().Install(_Server);
             Assert.Matches(@"10:00 \| Departure boom lift 123 \| To do", _App.Screen);
             Assert.Contains("Last synchronisation | " + DateTime.Today.ToString("d"), _App.Screen);
@@ -22,6 +29,8 @@ namespace zenteNix.Tests
             Assert.Contains("Return boom lift 123", _App.Screen);
             Assert.DoesNotContain("Departure boom lift 123", _App.Screen);
             _App.Tap("Calendar_White");
+            Assert.Contains("Extra check 1711", _App.Screen);
+            Assert.DoesNotContain("Extra check 1712", _App.Screen);
             _App.Tap("Back_White");
             Assert.Contains("tap: " + DateTime.Today.AddDays(-6).ToString("d") + "\n", _App.Screen);
 
@@ -102,6 +111,9 @@ namespace zenteNix.Tests
         public void J24_ItemsOutAreGroupedWithTheirCounts()
         {
             using var _Server = new Server();
+            // A second part on the contract with a sublease line, and one on a contract without any.
+            _Server.Admin(HttpMethod.Put, "kcd_art", "{\"kart_guid\":\"5a0c1f3e-000d-4000-8000-000000009012\",\"kart_soc\":\"01\",\"kart_succ\":\"01\",\"kart_numct\":9002,\"kart_constp\":\"SAFE\",\"kart_refp\":\"H3\",\"kart_desi\":\"Safety harness\",\"kart_qte\":3}");
+            _Server.Admin(HttpMethod.Put, "kcd_art", "{\"kart_guid\":\"5a0c1f3e-000d-4000-8000-000000009011\",\"kart_soc\":\"01\",\"kart_succ\":\"01\",\"kart_numct\":9001,\"kart_constp\":\"CAB\",\"kart_refp\":\"C25\",\"kart_desi\":\"Extension cable 25 m\",\"kart_qte\":2}");
             using var _App = new AppRun().Install(_Server);
             _App.Tap("img Alert");
             _App.Tap("Return forklift 124");
@@ -109,8 +121,10 @@ namespace zenteNix.Tests
             Assert.Contains("--- Equipment out | 2 item(s) ---", _Screen);
             Assert.Contains("Forklift 2.5 t", _Screen);
             Assert.Matches(@"Generator 20 kVA \| Registration \| : \| GE-4471\n", _Screen);
-            Assert.Contains("--- Parts out | 1 item(s) ---", _Screen);
-            Assert.Contains("VOLTA | - | G20 | Generator 20 kVA", _Screen);
+            Assert.Contains("--- Parts out | 2 item(s) ---", _Screen);
+            Assert.Contains("VOLTA | - | G20 | Generator 20 kVA | × 1", _Screen);
+            Assert.Contains("SAFE | - | H3 | Safety harness | × 3", _Screen);
+            Assert.Equal(3, _App.Db<int>("select count(*) from kcd_art"));
             Assert.Contains("--- Comments | 1 item(s) ---", _Screen);
             Assert.Contains("Forks to be checked on return", _Screen);
         }

@@ -18,6 +18,10 @@ namespace zenteNix.Tests
             _App.Tap("Filter_White");
             Assert.Contains("[Default]  [Add]", _App.Screen);
             _App.Do("choose Add");
+            // Each criterium row is named after its field.
+            Assert.DoesNotContain("row: Value", _App.Screen);
+            foreach (string _Name in new[] { "Customer", "Cash customer", "Delivery address", "Delivery address 2", "Delivery zip code", "Delivery city", "Cash customer city" })
+                Assert.Contains("row: " + _Name + "\n", _App.Screen);
             _App.Tap("Save");
             Assert.Contains("Title is required.", _App.Screen);
             _App.Do("choose OK");
@@ -28,6 +32,8 @@ namespace zenteNix.Tests
             _App.Tap("Save");
             AssertForklifts(_App.Screen);
             Assert.Equal(1, _App.Db<int>("select SortWay from SortFieldViewModel where Field = 'CheckDate'"));
+            // Descending: the newest day first.
+            Assert.True(_App.Screen.IndexOf("Return forklift 124") < _App.Screen.IndexOf("Departure forklift 124"), _App.Screen);
 
             // Chosen again, the filter is read back from its rows: its criterium's value is found by its key.
             _App.Tap("Filter_White");

@@ -12,7 +12,7 @@ namespace zenteNix.Tests
     /// </summary>
     public class SynchroTests
     {
-        const string NewCheck = "{\"mchk_guid\":\"5a0c1f3e-000a-4000-8000-00000000c701\",\"mchk_id\":1701,\"mchk_type\":0,\"mchk_active\":1,\"mchk_pos\":0,\"mchk_nummat\":123,\"mchk_soc\":\"01\",\"mchk_succ\":\"01\",\"mchk_numct\":9001,\"mchk_nolign\":1,\"mchk_numsal\":7,\"mchk_titre\":\"Extra check 1701\",\"mchk_datec\":\"{today}T00:00:00\",\"mchk_datedem\":\"{today}T15:00:00\"}";
+        internal const string NewCheck = "{\"mchk_guid\":\"5a0c1f3e-000a-4000-8000-00000000c701\",\"mchk_id\":1701,\"mchk_type\":0,\"mchk_active\":1,\"mchk_pos\":0,\"mchk_nummat\":123,\"mchk_soc\":\"01\",\"mchk_succ\":\"01\",\"mchk_numct\":9001,\"mchk_nolign\":1,\"mchk_numsal\":7,\"mchk_titre\":\"Extra check 1701\",\"mchk_datec\":\"{today}T00:00:00\",\"mchk_datedem\":\"{today}T15:00:00\"}";
 
         [Fact]
         public void J4_SetupDownloadsTheSeededChecksAndStartsTheAutomaticSync()
@@ -209,8 +209,11 @@ namespace zenteNix.Tests
             Assert.Contains("=== Check ===", _App.Do("open-notification " + _App.Number("Nouveau check")));
             Assert.Contains("Extra check 1701", _App.Screen);
 
-            _App.Do("notifications");
-            Assert.Contains("Synchronisation every (minutes)", _App.Do("open-notification " + _App.Number("Tap to change the synchronisation settings")));
+            // Started again: the service and its notification come back.
+            _App.Dispose();
+            using var _Again = new AppRun(_App.Data).Start();
+            _Again.Do("notifications");
+            Assert.Contains("Synchronisation every (minutes)", _Again.Do("open-notification " + _Again.Number("Tap to change the synchronisation settings")));
         }
 
         /// <summary>A tap on the sync bar once the running synchronisation, if any, has ended.</summary>

@@ -30,7 +30,14 @@ namespace zenteNix.Components
                 return null;
             }
             propertyType = properties.Last().PropertyType;
-            return properties.Last().GetCustomAttribute<InputAttribute>();
+            InputAttribute inputAtt = properties.Last().GetCustomAttribute<InputAttribute>();
+            // A title may hold a slot for the title of the property it is reached through, as the
+            // fields of the contract's delivery and cash-customer addresses do.
+            if (inputAtt?.Title != null && properties.Count > 1)
+            {
+                inputAtt.Title = string.Format(inputAtt.Title, properties[properties.Count - 2].GetCustomAttribute<InputAttribute>()?.Title);
+            }
+            return inputAtt;
         }
     }
 }

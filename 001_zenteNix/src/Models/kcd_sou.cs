@@ -42,7 +42,7 @@ namespace zenteNix.Models
         /// The item link uses the same three keys against kcd_art, so a sub-line's header and item
         /// share one contract.
         /// </summary>
-        [ForeignKeyJoin(typeof(kcd_art), "kcd_sou.ksou_succ = kcd_art.kart_succ AND kcd_sou.ksou_soc = kcd_art.kart_soc AND kcd_sou.ksou_numct = kcd_art.kart_numct", null, false, true)]
+        [ForeignKeyJoin(typeof(kcd_art), "kcd_sou.ksou_succ = kcd_art.kart_succ AND kcd_sou.ksou_soc = kcd_art.kart_soc AND kcd_sou.ksou_numct = kcd_art.kart_numct", null, false, false)]
         public Guid ksou_kart_guid { get { return GetValue("ksou_kart_guid"); } set { SetValue(value, "ksou_kart_guid"); } }
 
 

@@ -8,7 +8,7 @@ namespace zenteNix.ViewModels
     /// </summary>
     public class AccountViewModel : BaseViewModel<cli_bse>
     {
-        [Input(table: "cli_bse", column: "cbse_nomcli")]
+        [Input("IS_customername", "cli_bse", "cbse_nomcli")]
         public string Name { get => GetInputValue(); set => SetInputValue(value); }
 
         [Input(table: "cli_bse", column: "cbse_adr1")]

@@ -49,8 +49,8 @@ namespace zenteNix.ViewModels
             // Saved filters start from the quick search fields and the date sort.
             SearchFilters.TemplateFilter.AddFields(System.Linq.Enumerable.ToArray(QuickFilter.CriteriumDico.Keys));
             SearchFilters.TemplateFilter.SortFieldList.Items.Add(new SortFieldViewModel() { Field = "CheckDate" });
-            this.GroupFieldName = "CheckDateForGrouping";
-            // This must give the same value as the field named in GroupFieldName.
+            this.GroupFieldName = "CheckDate";
+            // This gives the day of the sort field named in GroupFieldName, whose direction orders the groups.
             this.GroupFieldFunc = new Func<CheckViewModel, object>((CheckViewModel vm) => { return vm.CheckDateForGrouping; });
             this._DisplayViewType = eTypeView.Day;
 
@@ -128,17 +128,15 @@ namespace zenteNix.ViewModels
                     if (offset > 0)
                         offset -= 7;
                     DateTime startOfWeek = SelectedDate.AddDays(offset).Date;
-                    // The upper bound is compared with LowerThanEquals against midnight of the
-                    // sixth day, so a check that has a time of day after midnight on that day may
-                    // fall outside the range.
-                    DateTime endOfWeek = startOfWeek.AddDays(6);
+                    // The week ends before midnight of the next week's first day.
+                    DateTime endOfWeek = startOfWeek.AddDays(7);
 
                     displayFilter["CheckDateMin"].FieldName = "CheckDate";
                     displayFilter["CheckDateMin"].Value = startOfWeek;
                     displayFilter["CheckDateMin"].Operator = eTypeOperator.GreaterThanEquals;
                     displayFilter["CheckDateMax"].FieldName = "CheckDate";
                     displayFilter["CheckDateMax"].Value = endOfWeek;
-                    displayFilter["CheckDateMax"].Operator = eTypeOperator.LowerThanEquals;
+                    displayFilter["CheckDateMax"].Operator = eTypeOperator.LowerThan;
                     displayFilter.FilterTitle = this.Translate["IS_week_view"];
 
                     break;

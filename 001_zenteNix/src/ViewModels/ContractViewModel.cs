@@ -25,13 +25,13 @@ namespace zenteNix.ViewModels
         /// <summary>
         /// The contract's address with code 'l'.
         /// </summary>
-        [Input(table: "kcd_ent", column: "kent_kadl_guid")]
+        [Input("IS_delivery", "kcd_ent", "kent_kadl_guid")]
         public AddressViewModel DeliveryAddress { get => GetInputValue(); }
 
         /// <summary>
         /// The contract's address with code 'f', which a customer without an account has.
         /// </summary>
-        [Input(table: "kcd_ent", column: "kent_kadl2_guid")]
+        [Input("IS_cashcustomer", "kcd_ent", "kent_kadl2_guid")]
         public AddressViewModel CashCustomerAddress { get => GetInputValue(); }
 
         [Input(table: "kcd_ent", column: "kent_asuc_guid")]
