@@ -133,6 +133,14 @@ namespace zenteNix.Tests
             return this;
         }
 
+        /// <summary>Menu, Setup, Setup details: the settings page.</summary>
+        public string OpenSettings()
+        {
+            Do("menu");
+            Tap("Setup");
+            return Tap("Setup details");
+        }
+
         /// <summary>The setup page's four connection fields.</summary>
         public void Fill(string tablet, string login, string password, string url)
         {

@@ -92,9 +92,7 @@ namespace zenteNix.Tests
             using (var _App = new AppRun().Install(_Server))
             {
                 _Data = _App.Data;
-                _App.Do("menu");
-                _App.Tap("Setup");
-                _App.Tap("Setup details");
+                _App.OpenSettings();
                 _App.Tap("...");
                 _App.Tap("Events");
                 _App.Do("type " + _App.Number("Entry") + " 61");
@@ -108,9 +106,7 @@ namespace zenteNix.Tests
             using (var _App = new AppRun(_Data).Start())
             {
                 Assert.Contains("BusinessCategory3_White.png", _App.Tap("Departure boom lift 123"));
-                _App.Do("menu");
-                _App.Tap("Setup");
-                _App.Tap("Setup details");
+                _App.OpenSettings();
                 Assert.Contains("Events", _App.Screen);
                 Assert.Contains("Switch = off", _App.Screen);
                 Assert.Contains("Entry = 9999", _App.Screen);

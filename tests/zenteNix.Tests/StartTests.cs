@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 namespace zenteNix.Tests
@@ -9,26 +8,13 @@ namespace zenteNix.Tests
     {
         const string CheckGUID = "5a0c1f3e-000a-4000-8000-000000001001";
 
-        static T Scalar<T>(AppRun app, string sql, params object[] args)
-        {
-            var _Db = new SQLite.Net.SQLiteConnection(new SQLite.Net.Platform.XamarinAndroid.SQLitePlatformAndroid(), Directory.GetFiles(app.Data, "imob_check.db3", SearchOption.AllDirectories).Single());
-            try
-            {
-                return _Db.ExecuteScalar<T>(sql, args);
-            }
-            finally
-            {
-                _Db.Close();
-            }
-        }
-
         [Fact]
         public void J1_J2_FirstLaunchCreatesTheDatabaseWithItsSettingsAndShowsTheTerms()
         {
             using var _App = new AppRun().Start();
             Assert.Contains("Terms and conditions", _App.Screen);
-            Assert.Equal(3, Scalar<int>(_App, "select count(*) from SettingViewModel where Key in ('BusinessCategory', 'SynchroAuto', 'SynchroFrequency')"));
-            Assert.Equal(0, Scalar<int>(_App, "select count(*) from SetupViewModel"));
+            Assert.Equal(3, _App.Db<int>("select count(*) from SettingViewModel where Key in ('BusinessCategory', 'SynchroAuto', 'SynchroFrequency')"));
+            Assert.Equal(0, _App.Db<int>("select count(*) from SetupViewModel"));
         }
 
         [Fact]
@@ -47,7 +33,7 @@ namespace zenteNix.Tests
                 Assert.Contains("Departure boom lift 123", _App.Screen);
                 // Opened as a stored check: starting it uploads an update, not a new check.
                 _App.Tap("Play_Green");
-                Assert.Equal("U", Scalar<string>(_App, "select group_concat(OperationType) from Log where DataType = 'mat_chk' and Uploaded = 0"));
+                Assert.Equal("U", _App.Db<string>("select group_concat(OperationType) from Log where DataType = 'mat_chk' and Uploaded = 0"));
             }
         }
 
@@ -112,17 +98,17 @@ namespace zenteNix.Tests
             _Install.Dispose();
             // Ignored on a later start: the page shows the stored values again, and leaving it asks nothing.
             using var _App = new AppRun(_Install.Data).Start();
-            OpenSettings(_App);
+            _App.OpenSettings();
             _App.Do("type " + _App.Number("Entry") + " 7");
             _App.Do("menu");
             _App.Tap("Checks");
             _App.Do("choose Ignore");
-            Assert.Contains("Switch = on", OpenSettings(_App));
+            Assert.Contains("Switch = on", _App.OpenSettings());
             Assert.Contains("Entry = 1", _App.Screen);
             _App.Do("menu");
             Assert.Contains("=== Checks ===", _App.Tap("Checks"));
 
-            OpenSettings(_App);
+            _App.OpenSettings();
             _App.Do("type " + _App.Number("Entry") + " 5");
             _App.Do("menu");
             Assert.Contains("[Save]  [Ignore]  [Cancel]", _App.Tap("Checks"));
@@ -130,14 +116,7 @@ namespace zenteNix.Tests
             Assert.Contains("Entry = 5", _App.Screen);
             Assert.Contains("[Save]  [Ignore]  [Cancel]", _App.Do("back"));
             Assert.Contains("=== Setup ===", _App.Do("choose Save"));
-            Assert.Contains("\"Value\":5", Scalar<string>(_App, "select ValueJson from SettingViewModel where Key = ?", "SynchroFrequency"));
-        }
-
-        static string OpenSettings(AppRun app)
-        {
-            app.Do("menu");
-            app.Tap("Setup");
-            return app.Tap("Setup details");
+            Assert.Contains("\"Value\":5", _App.Db<string>("select ValueJson from SettingViewModel where Key = ?", "SynchroFrequency"));
         }
     }
 }

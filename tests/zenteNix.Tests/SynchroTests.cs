@@ -228,9 +228,7 @@ namespace zenteNix.Tests
         /// <summary>Setup details: the given frequency, or else automatic sync switched off; Save; back to the check list.</summary>
         static void Settings(AppRun app, string frequency)
         {
-            app.Do("menu");
-            app.Tap("Setup");
-            app.Tap("Setup details");
+            app.OpenSettings();
             app.Do(frequency != null ? "type " + (app.Number("Synchronisation every") + 1) + " " + frequency : "tap " + app.Number("Switch = on"));
             app.Tap("Save");
             app.Do("menu");
