@@ -120,6 +120,10 @@ namespace StandIn
                 case "network":
                     Xamarin.Essentials.Connectivity.NetworkAccess = _Rest == "off" ? Xamarin.Essentials.NetworkAccess.None : Xamarin.Essentials.NetworkAccess.Internet;
                     return null;
+                case "location":
+                    string[] _Position = _Rest.Split(',');
+                    Xamarin.Essentials.Geolocation.Current = _Rest == "off" ? null : new Xamarin.Essentials.Location(double.Parse(_Position[0], CultureInfo.InvariantCulture), double.Parse(_Position[1], CultureInfo.InvariantCulture));
+                    return null;
                 case "notifications":
                     var _Shown = DeviceHost.Notifications;
                     return _Shown.Count == 0 ? "(no notifications)" : string.Join("\n", _Shown.Select((n, i) => "[" + (i + 1) + "] " + n.Title + " — " + n.Text + " (" + n.Channel + ", id " + n.Id + ")"));
@@ -137,7 +141,7 @@ namespace StandIn
                     DeviceHost.AnswerGallery(_Rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(Path.GetFullPath).ToList());
                     return null;
                 default:
-                    return "commands: screen | tap N [N…] | type N TEXT | choose TEXT | back | menu | draw N x,y x,y… | network on|off | notifications | open-notification N | camera [FILE] | gallery [FILE…] | wait [SECONDS] | quit";
+                    return "commands: screen | tap N [N…] | type N TEXT | choose TEXT | back | menu | draw N x,y x,y… | network on|off | location LAT,LON|off | notifications | open-notification N | camera [FILE] | gallery [FILE…] | wait [SECONDS] | quit";
             }
         }
 

@@ -111,13 +111,15 @@ namespace zenteNix.Tests
                 _Image.SaveAsJpeg(_Shot);
             _App.Tap("Attach");
             _App.Tap("Stack_Of_Photos");
+            _App.Do("location 45.18810,5.72452");
             _App.Tap("Compact_Camera");
-            _App.Do("camera " + _Shot);
+            Assert.Contains("45.18810, 5.72452", _App.Do("camera " + _Shot));
             _App.Tap("Gallery_White");
             Assert.Contains("Photos | (2)", _App.Do("gallery " + _Shot));
             _App.Tap("Gallery_White");
             Assert.Contains("This picture is already in the list.", _App.Do("gallery " + _Shot));
             Assert.Equal(2, _App.Db<int>("select count(*) from Log where DataType = 'file' and OperationType = 'C'"));
+            Assert.Equal("{\"Latitude\":45.1881,\"Longitude\":5.72452}|", _App.Db<string>("select group_concat(ifnull(f_metadata_json, ''), '|') from file where f_type = 'img'"));
 
             string _Photo = _App.Tap("img (picture)").Split("drawing over ")[1].Split("  (draw")[0];
             Assert.Equal(1024, Image.Identify(_Photo).Width);
