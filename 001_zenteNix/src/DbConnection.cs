@@ -1,6 +1,7 @@
 #region Using
 
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using SQLite;
 using SQLite.Net;
@@ -27,7 +28,7 @@ namespace zenteNix
         /// opened on the same file serialize their calls against each other. Entries are only ever
         /// added.
         /// </summary>
-        private static Dictionary<string, object> _DicoLockToken = new Dictionary<string, object>();
+        private static ConcurrentDictionary<string, object> _DicoLockToken = new ConcurrentDictionary<string, object>();
         private object _Token = new object();
         /// <summary>
         /// Exposes the same per-path object the methods lock on, so a caller can hold the lock
@@ -70,7 +71,7 @@ namespace zenteNix
             if (!DbConnection._DicoLockToken.TryGetValue(databasePath, out token))
             {
                 token = new object();
-                DbConnection._DicoLockToken.Add(databasePath, token);
+                DbConnection._DicoLockToken.TryAdd(databasePath, token);
             }
             _Cn = new SQLiteConnection(sqlitePlatform, databasePath, storeDateTimeAsTicks, serializer, tableMappings, extraTypeMappings, resolver);
         }
@@ -87,7 +88,7 @@ namespace zenteNix
             if (!DbConnection._DicoLockToken.TryGetValue(databasePath, out token))
             {
                 token = new object();
-                DbConnection._DicoLockToken.Add(databasePath, token);
+                DbConnection._DicoLockToken.TryAdd(databasePath, token);
             }
             _Cn = new SQLiteConnection(sqlitePlatform, databasePath, openFlags, storeDateTimeAsTicks, serializer, tableMappings, extraTypeMappings, resolver);
         }

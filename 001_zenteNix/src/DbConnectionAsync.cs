@@ -24,9 +24,9 @@ namespace zenteNix
         /// </summary>
         public async Task SetConnectionAsync(Func<Task> funcToLaunchBeforeCloseConnection, Func<Task> funcToLaunchBetWeenCloseOldConnectionAndOpenNewConnection, Func<Task<DbConnection>> funcToSetNewConnection)
         {
-            // True only when a connection source already exists. The first call therefore skips
-            // the closing step.
-            if ( true == (_TcsDbConnection is TaskCompletionSource<DbConnection>) )
+            // True only when a connection source already exists and did not fail to open. The
+            // first call therefore skips the closing step.
+            if ( true == (_TcsDbConnection is TaskCompletionSource<DbConnection>) && !_TcsDbConnection.Task.IsFaulted )
             {
                 DbConnection cnOld = await _TcsDbConnection.Task;
                 if ( null != funcToLaunchBeforeCloseConnection )
@@ -44,7 +44,16 @@ namespace zenteNix
             }
             if ( null != funcToSetNewConnection )
             {
-                _TcsDbConnection.SetResult(await funcToSetNewConnection());
+                try
+                {
+                    _TcsDbConnection.SetResult(await funcToSetNewConnection());
+                }
+                catch (Exception ex)
+                {
+                    // Waiting calls fail with the same error instead of waiting forever.
+                    _TcsDbConnection.SetException(ex);
+                    throw;
+                }
             }
         }
 

@@ -143,6 +143,11 @@ namespace zenteNix.Tests
             Assert.Contains("row: Working height | 16 m", _Screen);
             Assert.Contains("row: Basket load | 230 kg", _Screen);
             Assert.Contains("row: SAV | Hydraulic hose replaced last month", _App.Tap("Notes"));
+
+            // Two quick taps show the last tab alone.
+            _Screen = _App.Do("tap " + _App.Number("History") + " " + _App.Number("BusinessCategory"));
+            Assert.Contains("Serial number\nSN-0123", _Screen);
+            Assert.DoesNotContain("row: Working height", _Screen);
         }
 
         [Fact]

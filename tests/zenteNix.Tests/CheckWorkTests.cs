@@ -39,6 +39,7 @@ namespace zenteNix.Tests
         public void J18_FillingInAndSavingWritesTheCheckAndOnePendingLog()
         {
             using var _Server = new Server();
+            _Server.Admin(HttpMethod.Put, "mat_chk", SynchroTests.NewCheck.Replace("c701", "c718").Replace("1701", "1718").Replace("\"mchk_type\":0", "\"mchk_type\":3"));
             using var _App = Started(new AppRun().Install(_Server), "LEROY Anne");
             _App.Type("Meter reading", "150");
             _App.Do("tap " + _App.Field("Tank level"));
@@ -53,6 +54,17 @@ namespace zenteNix.Tests
 
             Assert.Equal("8|150|3/4|12.34|All good|OK|Jean Martin", _App.Db<string>("select mchk_numsal || '|' || mchk_compteur || '|' || mchk_niveaures || '|' || mchk_qtecarb || '|' || mchk_noteschk || '|' || mchk_idconcl || '|' || mchk_signataire from mat_chk where mchk_id = 1001"));
             Assert.Equal(1, _App.Db<int>("select count(*) from Log where DataGuid = ? and Uploaded = 0", "5a0c1f3e-000a-4000-8000-000000001001"));
+
+            // On a stock check, flagging the customer absent keeps the customer's feedback.
+            _App.Do("back");
+            _App.Tap("Extra check 1718");
+            _App.Tap("Play_Green");
+            _App.Tap("DUPONT Paul");
+            _App.Do("tap " + _App.Field("Customer absent"));
+            _App.Type("Customer feedback", "Parked in bay 4");
+            _App.Do("tap " + _App.Field("Customer absent"));
+            _App.Tap("Save");
+            Assert.Equal("Parked in bay 4", _App.Db<string>("select mchk_notescli from mat_chk where mchk_id = 1718"));
         }
 
         [Fact]

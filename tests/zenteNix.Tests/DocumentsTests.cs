@@ -118,6 +118,9 @@ namespace zenteNix.Tests
             Assert.Contains("Photos | (2)", _App.Do("gallery " + _Shot));
             _App.Tap("Gallery_White");
             Assert.Contains("This picture is already in the list.", _App.Do("gallery " + _Shot));
+            File.WriteAllText(_Shot + ".txt", "no picture");
+            _App.Tap("Gallery_White");
+            Assert.Contains("toast: Image cannot be loaded", _App.Do("gallery " + _Shot + ".txt"));
             Assert.Equal(2, _App.Db<int>("select count(*) from Log where DataType = 'file' and OperationType = 'C'"));
             Assert.Equal("{\"Latitude\":45.1881,\"Longitude\":5.72452}|", _App.Db<string>("select group_concat(ifnull(f_metadata_json, ''), '|') from file where f_type = 'img'"));
 

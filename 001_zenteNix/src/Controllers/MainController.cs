@@ -419,9 +419,8 @@ namespace zenteNix.Controllers
                 var _ListSetupViewModel = new BaseListViewModel<SetupViewModel> { NbItemToLoad = 1 };
                 _ListSetupViewModel.ReadNextData();
                 App.Setup = _ListSetupViewModel.Items.FirstOrDefault();
-                // Only for databases at 2.30 or older that already hold a setup; a fresh install
-                // never gets here with a stored URL.
-                if (_Version.HasValue && _Version <= 2.30)
+                // Only for databases at 2.30 or older that already hold a setup.
+                if (App.Setup != null && _Version.HasValue && _Version <= 2.30)
                 {
                     ReplaceHttpByHttps();
                 }

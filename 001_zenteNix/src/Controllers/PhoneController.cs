@@ -102,13 +102,13 @@ namespace zenteNix.Controllers
             return eValidationResult.None;
         }
 
-        public BaseView DefaultContentView => CurrentContentView;
+        public BaseView DefaultContentView => (MainController.Instance.ViewController.NavigationPage?.Navigation.NavigationStack.FirstOrDefault() as ContentPage)?.Content as BaseView;
         public BaseView CurrentContentView => MainController.Instance.ViewController.NavigationPage != null && ((MainController.Instance.ViewController.NavigationPage?.CurrentPage) != null) ? ((MainController.Instance.ViewController.NavigationPage).CurrentPage as ContentPage)?.Content as BaseView : null;
         /// <summary>
-        /// Skip(1) returns the second entry of the navigation stack, or null when only the root
+        /// The page just below the current one on the navigation stack, or null when only the root
         /// exists.
         /// </summary>
-        public BaseView PreviousContentView => ((ContentPage)((MainController.Instance.ViewController.NavigationPage).Navigation.NavigationStack).Skip(1).FirstOrDefault())?.Content as BaseView;
+        public BaseView PreviousContentView => ((ContentPage)((MainController.Instance.ViewController.NavigationPage).Navigation.NavigationStack).Reverse().Skip(1).FirstOrDefault())?.Content as BaseView;
         public async Task InitPageWithDetail(ContentPage p)
         {
             MainController.Instance.ViewController.CurrentPage = p;

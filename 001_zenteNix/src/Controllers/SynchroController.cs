@@ -1689,7 +1689,8 @@ namespace zenteNix.Controllers
                     // synchro ok : new database, update user interface
                     MainController.Instance.BackupDatabase();
 
-                    if (reset || App.Setup.FromInstallation)
+                    // The dialog was shown for a reset or an installation; the flag is cleared above.
+                    if (progressDialog != null)
                     {
                         await ToolsUI.RunOnUiThreadAsync(async () =>
                         {

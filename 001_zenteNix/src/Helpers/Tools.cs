@@ -184,7 +184,7 @@ namespace zenteNix.Helpers
         {
             int tapCount = 0;
             bool isTimerSet = false;
-            Color originColor;
+            Color originColor = v.BackgroundColor;
 
             TapGestureRecognizer tap = new TapGestureRecognizer();
             v.GestureRecognizers.Clear();
@@ -196,9 +196,12 @@ namespace zenteNix.Helpers
                     // When the condition returns false, the tap is ignored and not counted.
                     if (conditionToRun == null || conditionToRun())
                     {
-                        // Captured before the highlight is applied, so the finally block below can
-                        // restore it.
-                        originColor = v.BackgroundColor;
+                        // Captured before the highlight is applied, and not while a running action
+                        // keeps it shown, so the finally block below can restore it.
+                        if (v.BackgroundColor != Colors.Instance.Button_Background_Selected)
+                        {
+                            originColor = v.BackgroundColor;
+                        }
 
                         tapCount++;
 

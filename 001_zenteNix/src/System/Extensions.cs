@@ -531,6 +531,11 @@ namespace System
                 {
                     ToolsUI.RunOnUiThreadAsync(delegate
                     {
+                        // A later tap removed this waiting view and queued its own swap.
+                        if (!display.Children.Contains(waitingView))
+                        {
+                            return;
+                        }
                         if (waitingView != null)
                         {
                             waitingView.RaisePopping();

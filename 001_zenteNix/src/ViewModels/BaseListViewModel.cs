@@ -581,6 +581,7 @@ namespace zenteNix.ViewModels
             if (infos.IsSubclassOf(typeof(BaseListViewModel)) && viewModelType != typeof(SearchFilterViewModel))
             {
                 viewModelType = infos.BaseType.GenericTypeArguments[0];
+                infos = viewModelType.GetTypeInfo();
             }
             // recupere le ModelGroup si il y en a un
             Type currentType = infos.BaseType;
@@ -839,10 +840,16 @@ namespace zenteNix.ViewModels
                  .Where(viewModel => CheckFilters(viewModel, filters)).AsQueryable();
             if (pagination != null)
             {
-                result = result.Skip(pagination.Offset).Take(pagination.NbItemToLoad);
-                foreach (var sortField in pagination.SortFields)
+                // Sorted before the page is cut. The sort is stable, so sorting by the last field
+                // first leaves the first field as the main key. Zero items to load means all.
+                foreach (var sortField in Enumerable.Reverse(pagination.SortFields))
                 {
                     result = result.OrderBy(sortField.Field, sortField.SortWay == eSort.DESC);
+                }
+                result = result.Skip(pagination.Offset);
+                if (pagination.NbItemToLoad > 0)
+                {
+                    result = result.Take(pagination.NbItemToLoad);
                 }
             }
             return result.ToList();

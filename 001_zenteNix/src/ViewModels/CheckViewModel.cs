@@ -565,6 +565,7 @@ namespace zenteNix.ViewModels
                 if ((Signature == null && value != null) || (Signature != null && value == null) || (Signature != null && value != null && !Signature.SequenceEqual(value)))
                 {
                     SetInputValue(value);
+                    _SignatureThumbnail = null;
                     RaisePropertyChanged(nameof(SignatureThumbnail));
                     RaisePropertyChanged(nameof(AllowSignature));
                     RaisePropertyChanged(nameof(SignatureIcon));
@@ -579,8 +580,8 @@ namespace zenteNix.ViewModels
             get {
                 if (Signature != null)
                 {
-                    // The thumbnail is built once at 200 x 200 JPEG and cached. It is only rebuilt
-                    // when Signature goes back to null, which clears the cache.
+                    // The thumbnail is built once at 200 x 200 JPEG and cached. It is rebuilt
+                    // when Signature changes, which clears the cache.
                     if (_SignatureThumbnail == null)
                     {
                         byte[] data = PlatformServices.Get<IDS_ImageService>().ResizeImage(Signature, 200, 200, ImageFormat.Jpeg);
@@ -956,7 +957,7 @@ namespace zenteNix.ViewModels
                     CustomerComments = Translator.Instance["IS_custabsent"];
                     Signature = null;
                 }
-                else
+                else if (!value)
                 {
                     CustomerComments = null;
                 }

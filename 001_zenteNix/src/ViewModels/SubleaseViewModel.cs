@@ -84,10 +84,9 @@ namespace zenteNix.ViewModels
 
         #region Access Only Property
         /// <summary>
-        /// Part is read without a null check, so the description is only available once a part is
-        /// set on the sublease.
+        /// The part's description, or null while no part is set on the sublease.
         /// </summary>
-        public string Description { get => Part.Desi; }
+        public string Description { get => Part?.Desi; }
         public string PlateNumber { get => Identity; }
         /// <summary>
         /// Sublease records carry no serial number or fleet ID, so these members of the equipment

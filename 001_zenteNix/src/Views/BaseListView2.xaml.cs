@@ -213,12 +213,12 @@ namespace zenteNix.Views
       {
         if (addToSecondLayout)
         {
-          // Index 1 keeps child 0 of the first row in place; that slot holds the filter-count
-          // label, so "before" means just after it. An empty second row throws on this insert.
-          _SecondStackLayoutButtons.Children.Insert(1, newButton);
+          // The second row has no filter-count label, so "before" is its first slot.
+          _SecondStackLayoutButtons.Children.Insert(0, newButton);
         }
         else
         {
+          // Index 1 keeps child 0, the filter-count label, in place.
           _StackLayoutButtons.Children.Insert(1, newButton);
         }
       }
@@ -475,6 +475,11 @@ namespace zenteNix.Views
             _ViewDetail.BindingContext = viewModel;
             await _ViewDetail.Show(true);
           }
+        }
+        // A first show that was invalid leaves no detail view to follow.
+        if (_ViewDetail == null)
+        {
+          return;
         }
         // Popped removes both handlers again, so each showing subscribes once; without that, every
         // reuse would add another Saved handler and reload the list repeatedly.

@@ -88,7 +88,7 @@ namespace zenteNix.Views
         {
             //la référence à la viewmodle est faite la valeur affecté dans bindingContext peut être null.
             base.OnBindingContextChanged();
-            Title = ViewModel.CheckTitle;
+            Title = ViewModel?.CheckTitle;
         }
 
         public override void OnPushing()
@@ -376,8 +376,7 @@ namespace zenteNix.Views
 
         #region accesseurs
         /// <summary>
-        /// Returns null when BindingContext is null and throws if it is of another type;
-        /// OnBindingContextChanged reads CheckTitle through it without a null check.
+        /// Returns null when BindingContext is null and throws if it is of another type.
         /// </summary>
         public CheckViewModel ViewModel { get { return (CheckViewModel)BindingContext; } }
         

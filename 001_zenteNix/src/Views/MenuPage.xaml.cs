@@ -318,7 +318,7 @@ namespace zenteNix.Views
 
                 if (pageToDisplay is TabletPage)
                 {
-                    ((TabletPage)pageToDisplay).ContentMaster.RaisePushed();
+                    ((TabletPage)pageToDisplay).ContentMaster?.RaisePushed();
                 }
 
                 // Navigation pages are cached per menu type. The event handlers are attached only

@@ -114,6 +114,10 @@ namespace zenteNix.Views
                 ViewModel.TotalCount = ViewModel.Items.Count;
             }
             catch (OperationCanceledException) { }
+            catch (Exception ex)
+            {
+                ex.ShowToast(true);
+            }
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace System.IO
 
         /// <summary>
         /// A MemoryStream is returned whole. Other streams are rewound to 0 when they can seek, and
-        /// throw when they cannot seek and the position is past 0.
+        /// read from their current position when they cannot.
         /// </summary>
         public static byte[] ToBytes(this Stream s)
         {
@@ -23,12 +23,9 @@ namespace System.IO
             {
                 return ((MemoryStream)s).ToArray();
             }
-            if (s.Position > 0)
+            // A stream that cannot seek has no position to read: it is read from where it stands.
+            if (s.CanSeek && s.Position > 0)
             {
-                if (!s.CanSeek)
-                {
-                    throw new Exception("not possible to convert Stream to byte because position not 0 and seek not possible");
-                }
                 s.Seek(0L, SeekOrigin.Begin);
             }
             using (MemoryStream ms = new MemoryStream())
