@@ -14,7 +14,7 @@ namespace Android.OS
 	{
 	}
 
-	public enum BuildVersionCodes { O = 26, Q = 29, S = 31, Tiramisu = 33 }
+	public enum BuildVersionCodes { N = 24, O = 26, Q = 29, S = 31, Tiramisu = 33 }
 
 	public static class Build
 	{

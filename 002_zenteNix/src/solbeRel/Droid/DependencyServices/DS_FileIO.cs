@@ -504,9 +504,9 @@ namespace solbeRel.Droid.DependencyServices
                 if (file.Exists())
                 {
                     Android.Net.Uri u;
-                    // Newer SDKs get a content URI from FileProvider. The authority string must
-                    // match a provider declared for the app.
-                    if (Android.OS.Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.Q)
+                    // From Android 7 on, a file URI may not leave the app, so a content URI from
+                    // FileProvider is used. The authority string must match a provider declared for the app.
+                    if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.N)
                     {
                        u = AndroidX.Core.Content.FileProvider.GetUriForFile(CrossCurrentActivity.Current.AppContext, "com.ralrevio.check.fileprovider",file);
                     }

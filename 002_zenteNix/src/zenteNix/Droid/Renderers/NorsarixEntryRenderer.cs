@@ -65,8 +65,9 @@ namespace zenteNix.Droid.Renderers
 			}
 
 			// Runs every mapped setter so the native control matches the element's current values.
-			foreach (var handleProperty in _ActionsByProperty.Values)
-				handleProperty();
+			if (e.NewElement != null)
+				foreach (var handleProperty in _ActionsByProperty.Values)
+					handleProperty();
 		}
 
 		private void nativeEditText_FocusChange(object sender, FocusChangeEventArgs e)
@@ -162,10 +163,10 @@ namespace zenteNix.Droid.Renderers
 			var xamarinEntry = (NorsarixEntry)Element;
 			if (xamarinEntry.MaxLength > 0)
 			{
-				// The length filter is appended so filters already on the control stay in place.
+				// The length filter replaces the one set before; the other filters on the control stay in place.
 				InputFilterLengthFilter maxLength = new InputFilterLengthFilter(xamarinEntry.MaxLength);
 				FormsEditText androidEditText = Control;
-				List<IInputFilter> currentFilters = new List<IInputFilter>(androidEditText.GetFilters());
+				List<IInputFilter> currentFilters = androidEditText.GetFilters().Where(f => !(f is InputFilterLengthFilter)).ToList();
 				currentFilters.Add(maxLength);
 				androidEditText.SetFilters(currentFilters.ToArray());
 			}
@@ -236,7 +237,7 @@ namespace zenteNix.Droid.Renderers
 	}
 
 	/// <summary>
-	/// Accepts the input only when the current text followed by the source matches the pattern;
+	/// Accepts the input only when the text as it would be after the edit matches the pattern;
 	/// otherwise it inserts nothing.
 	/// </summary>
 	public class DecimalFilter : Java.Lang.Object, Android.Text.IInputFilter
@@ -245,7 +246,7 @@ namespace zenteNix.Droid.Renderers
 		public DecimalFilter(int digitBeforeZero, int digitsAfterZero)
 		{
 			var before = "([0-9]+)";
-			var after = "[0-9]+)";
+			var after = "[0-9]*)";
 			// When no integer limit is set, any number of digits is allowed on both sides.
 			if (digitBeforeZero > 0)
 			{
@@ -259,9 +260,10 @@ namespace zenteNix.Droid.Renderers
 
 		public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, Android.Text.ISpanned destination, int dstart, int dend)
 		{
-			// The destination is joined with the source at its end, without regard to the cursor
-			// position.
-			if (System.Text.RegularExpressions.Regex.IsMatch(destination.ToString() + source.ToString(), regex))
+			// The destination with its range dstart to dend replaced by the typed part of the source.
+			string text = destination.ToString();
+			text = text.Substring(0, dstart) + source.ToString().Substring(start, end - start) + text.Substring(dend);
+			if (System.Text.RegularExpressions.Regex.IsMatch(text, regex))
 			{
 				return source;
 			}

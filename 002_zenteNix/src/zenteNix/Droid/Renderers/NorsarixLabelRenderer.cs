@@ -32,6 +32,12 @@ namespace zenteNix.Droid.Renderers
         {
             base.OnElementChanged(e);
 
+            // The old element's handler is removed; a detached renderer has nothing more to map.
+            if (e.OldElement != null)
+                e.OldElement.PropertyChanged -= xamarinLabel_PropertyChanged;
+            if (e.NewElement == null)
+                return;
+
             var xamarinLabel = (NorsarixLabel)Element;
             // An End-aligned label is also right-aligned inside its own text view.
             if(xamarinLabel.HorizontalOptions.Alignment == Xamarin.Forms.LayoutAlignment.End)
@@ -39,7 +45,7 @@ namespace zenteNix.Droid.Renderers
                 Control.Gravity = Android.Views.GravityFlags.Right;
             }
 
-            // The handler is attached on each element change and never removed.
+            // The handler follows the current element.
             xamarinLabel.PropertyChanged += xamarinLabel_PropertyChanged;
 
             // Applies every mapped property once so the first render matches the element.

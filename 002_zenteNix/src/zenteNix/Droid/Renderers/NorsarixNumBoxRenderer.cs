@@ -37,21 +37,22 @@ namespace zenteNix.Droid.Renderers
 			// stale view.
 			if (_Control != null)
 				_Control = null;
-			if (Control != null)
+			if (Control != null && e.NewElement != null)
 			{
 				_Control = Control;
 				// The signed-number input type is set before the filter, then the raw input type
-				// adds decimals to the keyboard.
+				// adds decimals to the keyboard and keeps the sign.
 				_Control.InputType = global::Android.Text.InputTypes.NumberFlagSigned;
 				// The filter reads the NumBox limits only once, so later changes to those limits
 				// do not reach it.
 				NorsarixEntryRenderer.AddFilter(_Control, new DecimalDigitsInputFilter(NumBox));
-				_Control.SetRawInputType(InputTypes.ClassNumber | InputTypes.NumberFlagDecimal);
+				_Control.SetRawInputType(InputTypes.ClassNumber | InputTypes.NumberFlagDecimal | InputTypes.NumberFlagSigned);
 				Control.SetSelectAllOnFocus(true);
 			}
 
-			foreach (var handleProperty in _ActionsByProperty.Values)
-				handleProperty();
+			if (e.NewElement != null)
+				foreach (var handleProperty in _ActionsByProperty.Values)
+					handleProperty();
 		}
 
 		protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -109,8 +110,8 @@ namespace zenteNix.Droid.Renderers
 
 				InputFilterLengthFilter lengthFilter = new InputFilterLengthFilter(maxLength);
 
-				// Every change to MaxLength appends another length filter, and the shortest one in
-				// the list applies.
+				// The length filter set before is replaced, so a changed MaxLength takes effect.
+				Control.SetFilters(Control.GetFilters().Where(f => !(f is InputFilterLengthFilter)).ToArray());
 				AddFilter(Control, lengthFilter);
 			}
 		}
