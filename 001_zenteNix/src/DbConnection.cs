@@ -324,8 +324,12 @@ namespace zenteNix
 
         public void Close()
         {
-            // Takes no lock and leaves the transaction depth as it is.
-            this._Cn.Close();
+            // Waits for a locked call on the same path to end, and leaves the transaction depth as
+            // it is.
+            lock ( DbConnection._DicoLockToken[_DatabasePath] )
+            {
+                this._Cn.Close();
+            }
         }
 
         public void CreateTable<T>(CreateFlags createFlags = CreateFlags.None)

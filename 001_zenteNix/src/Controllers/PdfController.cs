@@ -430,6 +430,8 @@ namespace zenteNix.Controllers
                         }
                         else
                         {
+                            pdfLoadedDocument.Close();
+                            pdfLoadedDocument.Dispose();
                             throw new ProblemPdfException("Pas de formulaire dans le pdf", pdfPath, file, null);
                         }
                         pdfLoadedDocument.Close();
@@ -480,6 +482,8 @@ namespace zenteNix.Controllers
 
             if (pdfLoadedDocument.Form == null)
             {
+                pdfLoadedDocument.Close();
+                pdfLoadedDocument.Dispose();
                 throw new ProblemPdfException("Pas de formulaire dans le pdf", pdfPath, streamToSave, null);
             }
             try
@@ -490,6 +494,8 @@ namespace zenteNix.Controllers
             }
             catch (Exception e3)
             {
+                pdfLoadedDocument.Close();
+                pdfLoadedDocument.Dispose();
                 throw new ProblemPdfException("Syncfusion nous a généré une bad stream", pdfPath, streamToSave, e3);  
             }
             streamToSave.Position = 0;//set back the position to the beginning

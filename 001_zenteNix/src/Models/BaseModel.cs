@@ -246,7 +246,9 @@ namespace zenteNix.Models
         }
         public virtual void RejectChanges()
         {
-            _Changes.Clear();
+            // While loading, _Changes is the initial values themselves, which must stay.
+            if (_Changes != _InitalValues)
+                _Changes.Clear();
         }
 
         [Ignore]
@@ -312,13 +314,16 @@ namespace zenteNix.Models
             // storing a change that equals the baseline.
             if (!Equals(initValue, value))
             {
-                // Blank or whitespace-only strings are stored as null, so "" and "  " compare
-                // equal to a null initial value on the next set.
+                // Blank or whitespace-only strings are stored as null, so "" and "  " on a null
+                // initial value remove the pending change too.
                 if (value is string && string.IsNullOrWhiteSpace((string)value))
                     value = null;
                 else if (value is DateTime || (value != null && Nullable.GetUnderlyingType(value.GetType()) == typeof(DateTime)))
                     value = DateTime.SpecifyKind((DateTime)value, DateTimeKind.Utc);
-                _Changes[field] = value;
+                if (_InitalValues != _Changes && Equals(initValue, value))
+                    _Changes.Remove(field);
+                else
+                    _Changes[field] = value;
             }
             else if (_InitalValues != _Changes)
             {

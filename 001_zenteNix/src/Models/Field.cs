@@ -19,7 +19,7 @@ namespace zenteNix.Models
             else
             {
                 // A value such as "'x'" or "1" lands here, so Table and Name stay null.
-                this.Value = fieldTerms[0].Trim();
+                this.Value = tableField.Trim();
             }
         }
 

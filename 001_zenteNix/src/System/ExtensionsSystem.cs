@@ -59,13 +59,12 @@ namespace System
 
 
         /// <summary>
-        /// Static properties are included even when their accessors are not public, because of the
-        /// separate IsStatic terms.
+        /// Properties with a public getter or setter; static properties are left out.
         /// </summary>
         public static IEnumerable<PropertyInfo> GetPublicInstanceProperties(this Type mappedType)
         {
             return from p in mappedType.GetRuntimeProperties()
-                   where p.GetMethod != null && p.GetMethod.IsPublic || p.SetMethod != null && p.SetMethod.IsPublic || (p.GetMethod != null && p.GetMethod.IsStatic) || (p.SetMethod != null && p.SetMethod.IsStatic)
+                   where (p.GetMethod != null && p.GetMethod.IsPublic || p.SetMethod != null && p.SetMethod.IsPublic) && !(p.GetMethod ?? p.SetMethod).IsStatic
                    select p;
         }
 

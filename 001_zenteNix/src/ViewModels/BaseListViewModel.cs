@@ -830,11 +830,11 @@ namespace zenteNix.ViewModels
    */
         public static List<BaseViewModel> GetByFiltersCache(Type viewModelType, IPagination pagination = null, params SearchFilterViewModel[] filters)
         {
-            // A type that is not in the cache falls back to GetByFilters_, which reads from the
-            // database unless the type is marked as fully cached.
+            // A type that is not in the cache, e.g. after the cache was cleared, is read from the
+            // database.
             if (!MainController.Instance.CacheViewModel.ContainsKey(viewModelType))
             {
-                return GetByFilters_(viewModelType, pagination, filters);
+                return GetByFiltersDatabase(viewModelType, pagination, filters);
             }
             IQueryable<BaseViewModel> result = MainController.Instance.CacheViewModel[viewModelType].Values
                  .Where(viewModel => CheckFilters(viewModel, filters)).AsQueryable();
@@ -861,11 +861,12 @@ namespace zenteNix.ViewModels
         private static bool CheckFilters(BaseViewModel viewModel, params SearchFilterViewModel[] filters)
         {
             // The quick search starts false and needs one matching criterium. Other filters start
-            // true and need every criterium to match. A quick search with no criteria therefore
-            // rejects every view model.
+            // true and need every criterium to match. As in the database read, a criterium with a
+            // blank value is skipped, so a filter left with no criteria adds no condition.
             bool filterResult = true;
             foreach (SearchFilterViewModel filter in filters)
             {
+                bool hasCriterium = false;
                 bool filterCriteriaResult;
                 if (filter is QuickSearchFilterViewModel)
                 {
@@ -877,6 +878,9 @@ namespace zenteNix.ViewModels
                 }
                 foreach (SearchCriteriumViewModel criteria in filter.CriteriumList.Items)
                 {
+                    if (string.IsNullOrWhiteSpace(criteria.Value?.ToString() ?? "") && criteria.Operator != eTypeOperator.IsNull && criteria.Operator != eTypeOperator.NotIsNull)
+                        continue;
+                    hasCriterium = true;
                     // Cache filtering compares for equality only; operators are not applied here.
                     bool currentCriteriumResult = Object.Equals(criteria.Value, viewModel.GetPropertyValue(criteria.FieldName));
                     if (filter is QuickSearchFilterViewModel)
@@ -888,7 +892,7 @@ namespace zenteNix.ViewModels
                         filterCriteriaResult &= currentCriteriumResult;
                     }
                 }
-                filterResult &= filterCriteriaResult;
+                filterResult &= filterCriteriaResult || !hasCriterium;
             }
             return filterResult;
         }
@@ -1245,10 +1249,11 @@ namespace zenteNix.ViewModels
 
         public virtual void Delete(BaseViewModel viewModel)
         {
-            // The item is removed from the list before the count is refreshed. The cached total is
-            // not cleared here.
+            // The item is removed from the list, then both counts are read again.
             if (((IList)_Items).Contains(viewModel))
                 ((IList)_Items).Remove(viewModel);
+            _TotalCount = null;
+            _TotalCountQuickFilter = null;
             SetTotalCount();
         }
 

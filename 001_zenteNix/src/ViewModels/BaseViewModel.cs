@@ -887,12 +887,13 @@ namespace zenteNix.ViewModels
 		}
 
 		/// <summary>
-		/// The list of changed names is copied before rejecting, so the UI can be notified again
-		/// for each property that was reverted.
+		/// The list of changed names is copied and emptied before rejecting, so the UI can be
+		/// notified again for each property that was reverted without marking it changed.
 		/// </summary>
 		public override void RejectChanges()
 		{
 			var a = _PropertiesChanged.ToList();
+			_PropertiesChanged.Clear();
 			if ((BaseModel == this))
 			{
 				base.RejectChanges();
@@ -903,7 +904,7 @@ namespace zenteNix.ViewModels
 			}
 			foreach (var p in a)
 			{
-				RaisePropertyChanged(p);
+				RaisePropertyChanged(p, true);
 			}
 		}
 

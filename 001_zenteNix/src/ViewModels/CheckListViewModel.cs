@@ -56,8 +56,8 @@ namespace zenteNix.ViewModels
 
             //AlertFilter
             this._AlertFilter = new SearchFilterViewModel(typeof(CheckViewModel));
-            // Overdue means dated before today with Status 0. The cutoff is fixed when the view
-            // model is built, so it does not move forward on its own after midnight.
+            // Overdue means dated before today with Status 0. Each refresh moves the cutoff to
+            // the current day.
             this._AlertFilter["CheckDate"].Value = DateTime.Today;
             this._AlertFilter["CheckDate"].Operator = eTypeOperator.LowerThan;
             this._AlertFilter["Status"].Value = 0;
@@ -73,7 +73,7 @@ namespace zenteNix.ViewModels
             this._ToDoFilter["CheckDateMin"].Operator = eTypeOperator.GreaterThanEquals;
             this._ToDoFilter["CheckDateMax"].FieldName = "CheckDate";
             this._ToDoFilter["CheckDateMax"].Value = _SelectedDate.AddDays(1.0);
-            this._ToDoFilter["CheckDateMax"].Operator = eTypeOperator.LowerThanEquals;
+            this._ToDoFilter["CheckDateMax"].Operator = eTypeOperator.LowerThan;
             this._ToDoFilter["Status"].Value = 0;
             this._ToDoFilter["Status"].Operator = eTypeOperator.Equals;
             this._ToDoFilter.FilterTitle = this.Translate["AM_Todo_today"];
@@ -105,6 +105,7 @@ namespace zenteNix.ViewModels
         public void RefreshChecks()
         {
             SearchFilterViewModel displayFilter = new SearchFilterViewModel(typeof(CheckViewModel));
+            this._AlertFilter["CheckDate"].Value = DateTime.Today;
 
             // Leaving an empty alerts view resets SelectedDate and then DisplayViewType. Both
             // setters call RefreshChecks again, so this call can run nested refreshes before it
@@ -145,10 +146,9 @@ namespace zenteNix.ViewModels
                     displayFilter["CheckDateMin"].Value = _SelectedDate;
                     displayFilter["CheckDateMin"].Operator = eTypeOperator.GreaterThanEquals;
                     displayFilter["CheckDateMax"].FieldName = "CheckDate";
-                    // This bound is inclusive, so a check dated exactly at midnight of the next
-                    // day is shown on both days.
+                    // The day ends before midnight of the next day.
                     displayFilter["CheckDateMax"].Value = _SelectedDate.AddDays(1.0);
-                    displayFilter["CheckDateMax"].Operator = eTypeOperator.LowerThanEquals;
+                    displayFilter["CheckDateMax"].Operator = eTypeOperator.LowerThan;
                     displayFilter.FilterTitle = this.Translate["IS_day_view"];
                     break;
 

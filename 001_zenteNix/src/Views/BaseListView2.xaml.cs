@@ -333,7 +333,7 @@ namespace zenteNix.Views
       actions[Translate["IS_cancel"]] = CancelMenuFilter;
       if (choosen != null)
       {
-        actions?[choosen]();
+        await actions[choosen]();
       }
     }
 
@@ -600,7 +600,8 @@ namespace zenteNix.Views
         if (ListViewModel.CanFilter)
         {
           // The filter and add buttons are created once and reused when the binding context
-          // changes; a button that is no longer allowed is removed from the row.
+          // changes; a button that is no longer allowed is removed from the row and created again
+          // once allowed.
           if (_BtFilter == null)
           {
             _BtFilter = AddButton(icon: "Filter_White.png", actionOnTapped: null, taskOnTapped: ShowFilterMenu);
@@ -611,6 +612,7 @@ namespace zenteNix.Views
           if (_BtFilter != null)
           {
             this._StackLayoutButtons.Children.Remove(_BtFilter);
+            _BtFilter = null;
           }
         }
 
@@ -626,6 +628,7 @@ namespace zenteNix.Views
           if (_BtAdd != null)
           {
             this._StackLayoutButtons.Children.Remove(_BtAdd);
+            _BtAdd = null;
           }
         }
       }

@@ -18,6 +18,7 @@ namespace zenteNix.Views
 	{
 		private StackLayout _BtAlerts;
 		private List<View> _DateButtons;
+		private CheckListViewModel _SubscribedViewModel;
 
 		public CheckListView()
 		{
@@ -51,17 +52,18 @@ namespace zenteNix.Views
 		protected override void OnBindingContextChanged()
 		{
 			// On se désabonne
-			if (ViewModel != null)
+			if (_SubscribedViewModel != null)
 			{
-				// Detach from the old view model before the context changes. This prevents
+				// Detach from the old view model, which the context no longer holds. This prevents
 				// duplicate handlers and stops the page from reacting to a view model it no longer
 				// shows.
-				ViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+				_SubscribedViewModel.PropertyChanged -= ViewModel_PropertyChanged;
 			}
 
 			base.OnBindingContextChanged();
 
 			// On s'abonne
+			_SubscribedViewModel = ViewModel;
 			if (ViewModel != null)
 			{
 				ViewModel.PropertyChanged += ViewModel_PropertyChanged;
@@ -151,6 +153,11 @@ namespace zenteNix.Views
 			var stackWeek    = _ListViewCheck.AddButton(image_src: "Calendar_White.png" , image_clicked: toolBarItemCalendarSeven_Clicked);
 			RefreshAlertsButton();
 			_ListViewCheck.AddButton(image_src: "To_Do_White.png" , image_clicked: toolBarItemTodo_Clicked);
+			// The to-do and alerts views keep the date navigation hidden.
+			if (ViewModel.DisplayViewType == eTypeView.Todo)
+				ShowToDo();
+			else if (ViewModel.DisplayViewType == eTypeView.Alerts)
+				ShowAlerts();
 
 			// On met en évidence le bouton de la vue affichée
 			foreach (StackLayout button in _ListViewCheck.GroupButtons[0])

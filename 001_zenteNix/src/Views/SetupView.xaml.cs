@@ -154,7 +154,6 @@ namespace zenteNix.Views
                                 // The sync service is restarted in every outcome, including
                                 // failure, after StopSchedulerSynchronization above.
                                 PlatformServices.Get<IDS_Tools>().StartSynchroService();
-                                _ResetInProgress = false;
                             }
                         }
 
@@ -187,7 +186,6 @@ namespace zenteNix.Views
                 finally
                 {
                     PlatformServices.Get<IDS_Tools>().StartSynchroService();
-                    _ResetInProgress = false;
                 }
             }
         }
