@@ -117,17 +117,14 @@ namespace zenteNix.ViewModels
          */
         private static InputAttribute GetInputAttributeCriteriumFieldName(SearchCriteriumViewModel criteria, TypeInfo modelOrGroupType, PropertyInfo propertyFieldName)
         {
-            InputAttribute inputAtt = propertyFieldName.GetCustomAttribute<InputAttribute>() ?? (new InputAttribute(modelName: modelOrGroupType.Name, fieldName: criteria.FieldName));
-            TypeInfo viewModelType = modelOrGroupType;
-
             InputAttribute inputAtt2;
             // GUID is mapped to the column named by GuidColumn on the model, or model group,
             // rather than to a property called GUID.
             if (criteria.FieldName == "GUID")
             {
-                var gca = viewModelType.GetCustomAttribute<GuidColumnAttribute>();
+                var gca = modelOrGroupType.GetCustomAttribute<GuidColumnAttribute>();
 
-                string modelName = gca.ModelName ?? viewModelType.Name;
+                string modelName = gca.ModelName ?? modelOrGroupType.Name;
                 inputAtt2 = new InputAttribute(modelName: modelName, fieldName: gca.FieldName);
             }
             else
@@ -138,10 +135,10 @@ namespace zenteNix.ViewModels
             // used as the column, with the type name as table.
             if (inputAtt2 == null)
             {
-                PropertyInfo proDest = viewModelType.AsType().GetRuntimeProperty(criteria.FieldName);
+                PropertyInfo proDest = modelOrGroupType.AsType().GetRuntimeProperty(criteria.FieldName);
                 if (proDest != null)
                 {
-                    inputAtt2 = new InputAttribute(modelName: viewModelType.Name, fieldName: proDest.Name);
+                    inputAtt2 = new InputAttribute(modelName: modelOrGroupType.Name, fieldName: proDest.Name);
                 }
             }
 
@@ -194,8 +191,7 @@ namespace zenteNix.ViewModels
                     orderBy.Add(viewModelType.Name + "." + sortField.Field + " " + sortField.SortWay.ToString());
                 }
             }
-            string sqlOrderBy = string.Join(",", orderBy);
-            return sqlOrderBy;
+            return string.Join(",", orderBy);
         }
 
         /**
@@ -460,8 +456,7 @@ namespace zenteNix.ViewModels
             {
                 if (inputAtt2.ValueMember != null && criteria.Value is BaseViewModel)
                 {
-                    object userVM = criteria.Value;
-                    parameterValue = userVM?.GetPropertyValue(inputAtt2.ValueMember);
+                    parameterValue = criteria.Value?.GetPropertyValue(inputAtt2.ValueMember);
                 }
                 else
                 {
