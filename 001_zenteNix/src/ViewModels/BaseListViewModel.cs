@@ -47,14 +47,14 @@ namespace zenteNix.ViewModels
          */
         private static PropertyInfo GenerateJoins(TypeInfo modelOrGroupType, HashSet<string> fromJoinList, SearchCriteriumViewModel criteria)
         {
-            string FKAlias;
+            string foreignGuidFieldName;
             SearchFilterViewModel filter = criteria.SearchFilter;
             Type viewModelType = filter.SearchViewModelType;
             // The field name can be a path through sub properties. Each step is checked, so that
             // lists and foreign key attributes along the path can add their joins.
             if (viewModelType.TryGetRuntimeSubProperties(criteria.FieldName, out List<PropertyInfo> Properties))
             {
-                FKAlias = null;
+                foreignGuidFieldName = null;
                 foreach (PropertyInfo pAtt in Properties)
                 {
                     TypeInfo subPropertyListViewModel = pAtt.PropertyType.GetTypeInfo();
@@ -70,15 +70,15 @@ namespace zenteNix.ViewModels
                         if (att?.ModelName != null)
                         {
                             //Dans le cas ou l'on propose une recherche avec une caractéristique, on ajoute un Alias et on mémorise la table d'origine 
-                            ForeignKeyJoinAttribute forekeyAttr = att.FKAtt;
-                            if (forekeyAttr != null)
+                            ForeignKeyJoinAttribute foreignKeyAttr = att.FKAtt;
+                            if (foreignKeyAttr != null)
                             {
-                                criteria.Alias = forekeyAttr.Alias;
+                                criteria.Alias = foreignKeyAttr.Alias;
                                 // The join targets the GUID column named by GuidColumn on the
                                 // foreign type. The criterium alias is set so that
                                 // GenerateWhereCriteria filters on that joined alias.
-                                FKAlias = forekeyAttr.ForeignType.GetTypeInfo().GetCustomAttribute<GuidColumnAttribute>().FieldName;
-                                fromJoinList.AddLeftJoin(forekeyAttr.ForeignType.Name, forekeyAttr.Alias, FKAlias, att.ModelName, null, att.FieldName);
+                                foreignGuidFieldName = foreignKeyAttr.ForeignType.GetTypeInfo().GetCustomAttribute<GuidColumnAttribute>().FieldName;
+                                fromJoinList.AddLeftJoin(foreignKeyAttr.ForeignType.Name, foreignKeyAttr.Alias, foreignGuidFieldName, att.ModelName, null, att.FieldName);
                             }
                         }
                     }
@@ -117,7 +117,7 @@ namespace zenteNix.ViewModels
          */
         private static InputAttribute GetInputAttributeCriteriumFieldName(SearchCriteriumViewModel criteria, TypeInfo modelOrGroupType, PropertyInfo propertyFieldName)
         {
-            InputAttribute inputAtt2;
+            InputAttribute inputAtt;
             // GUID is mapped to the column named by GuidColumn on the model, or model group,
             // rather than to a property called GUID.
             if (criteria.FieldName == "GUID")
@@ -125,24 +125,24 @@ namespace zenteNix.ViewModels
                 var gca = modelOrGroupType.GetCustomAttribute<GuidColumnAttribute>();
 
                 string modelName = gca.ModelName ?? modelOrGroupType.Name;
-                inputAtt2 = new InputAttribute(modelName: modelName, fieldName: gca.FieldName);
+                inputAtt = new InputAttribute(modelName: modelName, fieldName: gca.FieldName);
             }
             else
             {
-                inputAtt2 = propertyFieldName.GetCustomAttribute<InputAttribute>();
+                inputAtt = propertyFieldName.GetCustomAttribute<InputAttribute>();
             }
             // When no attribute is found, a property of the same name on the model or group is
             // used as the column, with the type name as table.
-            if (inputAtt2 == null)
+            if (inputAtt == null)
             {
                 PropertyInfo proDest = modelOrGroupType.AsType().GetRuntimeProperty(criteria.FieldName);
                 if (proDest != null)
                 {
-                    inputAtt2 = new InputAttribute(modelName: modelOrGroupType.Name, fieldName: proDest.Name);
+                    inputAtt = new InputAttribute(modelName: modelOrGroupType.Name, fieldName: proDest.Name);
                 }
             }
 
-            return inputAtt2;
+            return inputAtt;
         }
 
 
@@ -247,11 +247,11 @@ namespace zenteNix.ViewModels
                                 PropertyInfo pAtt = GenerateJoins(modelOrGroupType, fromJoinList, criteria);
 
 
-                                InputAttribute inputAtt2 = GetInputAttributeCriteriumFieldName(criteria, modelOrGroupType, pAtt);
+                                InputAttribute inputAtt = GetInputAttributeCriteriumFieldName(criteria, modelOrGroupType, pAtt);
 
-                                if (inputAtt2 != null && inputAtt2.FieldName != null)
+                                if (inputAtt != null && inputAtt.FieldName != null)
                                 {
-                                    GenerateWhereCriteria(criteria, modelOrGroupType, inputAtt2, sqlWhereCriteriaList, sqlWhereParameters, pAtt, fromJoinList, sqlFromParameters);
+                                    GenerateWhereCriteria(criteria, modelOrGroupType, inputAtt, sqlWhereCriteriaList, sqlWhereParameters, pAtt, fromJoinList, sqlFromParameters);
                                 }
                                 else
                                 {
@@ -321,13 +321,13 @@ namespace zenteNix.ViewModels
         /// </summary>
         /// <param name="criteria"></param>
         /// <param name="modelOrGroupType"></param>
-        /// <param name="inputAtt2"></param>
+        /// <param name="inputAtt"></param>
         /// <param name="sqlWhereCriteriaList"></param>
         /// <param name="sqlWhereParameters"></param>
         /// <param name="propertyFieldName"></param>
         /// <param name="fromJoinList"></param>
         /// <param name="sqlFromParameters"></param>
-        private static void GenerateWhereCriteria(SearchCriteriumViewModel criteria, TypeInfo modelOrGroupType, InputAttribute inputAtt2, List<string> sqlWhereCriteriaList, List<object> sqlWhereParameters, PropertyInfo propertyFieldName, HashSet<string> fromJoinList, List<object> sqlFromParameters)
+        private static void GenerateWhereCriteria(SearchCriteriumViewModel criteria, TypeInfo modelOrGroupType, InputAttribute inputAtt, List<string> sqlWhereCriteriaList, List<object> sqlWhereParameters, PropertyInfo propertyFieldName, HashSet<string> fromJoinList, List<object> sqlFromParameters)
         {
 
             SearchFilterViewModel filter = criteria.SearchFilter;
@@ -344,7 +344,7 @@ namespace zenteNix.ViewModels
             // An alias set on the criterium by GenerateJoins, for a foreign key join, takes
             // precedence over the model name, so the condition targets the joined table rather
             // than the source table.
-            var modelName = criteria.Alias ?? (inputAtt2.ModelName ?? modelOrGroupType.Name);
+            var modelName = criteria.Alias ?? (inputAtt.ModelName ?? modelOrGroupType.Name);
 
 
 
@@ -353,7 +353,7 @@ namespace zenteNix.ViewModels
             // below are bypassed.
             if (criteria.SQL != null)
             {
-                sqlWhereCriteriaList.Add(string.Format(criteria.SQL, modelName + "." + inputAtt2.FieldName));
+                sqlWhereCriteriaList.Add(string.Format(criteria.SQL, modelName + "." + inputAtt.FieldName));
                 sqlWhereParameters.Add(criteria.Value);
                 return;
             }
@@ -395,14 +395,14 @@ namespace zenteNix.ViewModels
 
 
             // Dans le cas de la table AGR_TAB on ne fait pas la concaténation des criteres
-            if (inputAtt2.CheckingTableID != null && filter is QuickSearchFilterViewModel)
+            if (inputAtt.CheckingTableID != null && filter is QuickSearchFilterViewModel)
             {
-                string tableId = inputAtt2.CheckingTableID;
+                string tableId = inputAtt.CheckingTableID;
 
                 string alias = "agr_" + propertyFieldName.Name;
                 // Same rule as for sorting: the table id is pushed only when a new join is added,
                 // so sort and search on the same field share one join and one parameter.
-                if (fromJoinList.AddLeftJoinAgrTab(alias, modelName, inputAtt2.FieldName))
+                if (fromJoinList.AddLeftJoinAgrTab(alias, modelName, inputAtt.FieldName))
                     sqlFromParameters.Add(tableId);
 
                 // IS NULL and IS NOT NULL take no placeholder, so no parameter is added for them
@@ -422,7 +422,7 @@ namespace zenteNix.ViewModels
                 {
                     case eTypeOperator.NotIsNull:
                     case eTypeOperator.IsNull:
-                        sqlWhereCriteriaList.Add(modelName + "." + inputAtt2.FieldName + operationSQL);
+                        sqlWhereCriteriaList.Add(modelName + "." + inputAtt.FieldName + operationSQL);
                         break;
                     case eTypeOperator.List:
                         var subValues = (IList)criteria.Value;
@@ -436,13 +436,13 @@ namespace zenteNix.ViewModels
                                 subValuesJoin.Add("?");
 
 
-                            sqlWhereCriteriaList.Add(modelName + "." + inputAtt2.FieldName + " IN (" + string.Join(",", subValuesJoin) + ")");
+                            sqlWhereCriteriaList.Add(modelName + "." + inputAtt.FieldName + " IN (" + string.Join(",", subValuesJoin) + ")");
                         }
                         break;
                     case eTypeOperator.Like:
                     case eTypeOperator.Equals:
                     default:
-                        sqlWhereCriteriaList.Add(modelName + "." + inputAtt2.FieldName + operationSQL + "? ");
+                        sqlWhereCriteriaList.Add(modelName + "." + inputAtt.FieldName + operationSQL + "? ");
                         break;
                 }
             }
@@ -454,9 +454,9 @@ namespace zenteNix.ViewModels
             // when ValueMember is set.
             if (!(criteria.Value is List<BaseViewModel>))
             {
-                if (inputAtt2.ValueMember != null && criteria.Value is BaseViewModel)
+                if (inputAtt.ValueMember != null && criteria.Value is BaseViewModel)
                 {
-                    parameterValue = criteria.Value?.GetPropertyValue(inputAtt2.ValueMember);
+                    parameterValue = criteria.Value?.GetPropertyValue(inputAtt.ValueMember);
                 }
                 else
                 {
@@ -466,7 +466,7 @@ namespace zenteNix.ViewModels
             else
             {
 
-                parameterValue = ((List<BaseViewModel>)criteria.Value).Select(vm => vm.GetPropertyValue(inputAtt2.ValueMember)).ToList();
+                parameterValue = ((List<BaseViewModel>)criteria.Value).Select(vm => vm.GetPropertyValue(inputAtt.ValueMember)).ToList();
             }
 
             switch (criteria.Operator)
@@ -1332,7 +1332,7 @@ namespace zenteNix.ViewModels
         /// </summary>
         private static bool CheckFilter(BaseViewModel viewModel, params SearchFilterViewModel[] filters)
         {
-            bool overralFilterCondition = true;
+            bool overallFilterCondition = true;
             foreach (SearchFilterViewModel filter in filters)
             {
                 bool filterCondition = false;
@@ -1371,9 +1371,9 @@ namespace zenteNix.ViewModels
                             break;
                     }
                 }
-                overralFilterCondition &= filterCondition;
+                overallFilterCondition &= filterCondition;
             }
-            return overralFilterCondition;
+            return overallFilterCondition;
         }
 
         public void LoadAllData()
