@@ -607,7 +607,6 @@ namespace zenteNix.ViewModels
 							if (ret != null)
 							{
 								Dictionary<string, object> dataBeforeExisting;
-								string dataB = ret.DataBefore;
 
 								// For an update, the values already stored as "before" are kept,
 								// and only keys not yet present are taken from the model. So the
@@ -616,7 +615,7 @@ namespace zenteNix.ViewModels
 								// its "before" value.
 								if (ret.OperationType == "U")
 								{
-									dataBeforeExisting = dataB != null ? ret.GetDataBefore() : new Dictionary<string, object>();
+									dataBeforeExisting = ret.DataBefore != null ? ret.GetDataBefore() : new Dictionary<string, object>();
 
 									foreach (KeyValuePair<string, object> item in model.GetDataBefore().Where(item => !dataBeforeExisting.ContainsKey(item.Key)).ToList())
 									{
@@ -806,8 +805,7 @@ namespace zenteNix.ViewModels
 				{
 					if (item.DataAfter != null)
 					{
-						var ar = new List<string>(item.GetDataAfter().Keys);
-						keysAfter.AddRange(ar);
+						keysAfter.AddRange(item.GetDataAfter().Keys);
 					}
 				}
 
