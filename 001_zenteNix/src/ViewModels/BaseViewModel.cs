@@ -819,18 +819,18 @@ namespace zenteNix.ViewModels
 				ret.OperationType = "U"; //on considère que c'est un "U" en attente de sync 
 
 				var initValues = model.GetInitValues().ToDictionary(k => k.Key, v => v.Value);
-				var new2 = new Dictionary<string, object>();
+				var dataAfter = new Dictionary<string, object>();
 				// on garde comme valeur de base pour un champ celle de ce qui est sauvegardé dans l'appareil
-				foreach (string i in keysAfter)
+				foreach (string key in keysAfter)
 				{
-					if (initValues.TryGetValue(i, out object v))
+					if (initValues.TryGetValue(key, out object value))
 					{
-						new2.Add(i, v);
+						dataAfter.Add(key, value);
 					}
 				}
 
 				// on enregistre seulement les champ modifiés
-				ret.DataAfter = NorsarixJsonConvert.SerializeObject(new2);
+				ret.DataAfter = NorsarixJsonConvert.SerializeObject(dataAfter);
 				return ret;
 			}
 			else
@@ -890,7 +890,7 @@ namespace zenteNix.ViewModels
 		/// </summary>
 		public override void RejectChanges()
 		{
-			var a = _PropertiesChanged.ToList();
+			var changedProperties = _PropertiesChanged.ToList();
 			_PropertiesChanged.Clear();
 			if ((BaseModel == this))
 			{
@@ -900,9 +900,9 @@ namespace zenteNix.ViewModels
 			{
 				BaseModel.RejectChanges();
 			}
-			foreach (var p in a)
+			foreach (var propertyName in changedProperties)
 			{
-				RaisePropertyChanged(p, true);
+				RaisePropertyChanged(propertyName, true);
 			}
 		}
 
