@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using zenteNix.Enums;
 
 namespace zenteNix.ViewModels
 {
@@ -60,7 +61,7 @@ namespace zenteNix.ViewModels
             // the current day.
             this._AlertFilter["CheckDate"].Value = DateTime.Today;
             this._AlertFilter["CheckDate"].Operator = eTypeOperator.LowerThan;
-            this._AlertFilter["Status"].Value = 0;
+            this._AlertFilter["Status"].Value = (int)eCheckStatus.ToDo;
             this._AlertFilter["Status"].Operator = eTypeOperator.Equals;
             this._AlertFilter["SynchroInProgress"].Value = false;
             this._AlertFilter.FilterTitle = this.Translate["IS_alerts_view"];
@@ -74,7 +75,7 @@ namespace zenteNix.ViewModels
             this._ToDoFilter["CheckDateMax"].FieldName = "CheckDate";
             this._ToDoFilter["CheckDateMax"].Value = _SelectedDate.AddDays(1.0);
             this._ToDoFilter["CheckDateMax"].Operator = eTypeOperator.LowerThan;
-            this._ToDoFilter["Status"].Value = 0;
+            this._ToDoFilter["Status"].Value = (int)eCheckStatus.ToDo;
             this._ToDoFilter["Status"].Operator = eTypeOperator.Equals;
             this._ToDoFilter.FilterTitle = this.Translate["AM_Todo_today"];
             this._ToDoFilter["SynchroInProgress"].Value = false;

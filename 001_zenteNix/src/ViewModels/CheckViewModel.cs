@@ -1,5 +1,6 @@
 using zenteNix.Components;
 using zenteNix.Controllers;
+using zenteNix.Enums;
 using zenteNix.Helpers;
 using zenteNix.Models;
 using solbeRel;
@@ -292,8 +293,8 @@ namespace zenteNix.ViewModels
         /// Check types are 0 for departure, 1 for return, 2 for appraisal and 3 for stock check,
         /// matching CheckTypeDisplay. Any other value displays as empty text.
         /// </summary>
-        public bool IsReturn { get { if (CheckType == 1) return true; return false; } }
-        public bool IsStock { get { if (CheckType == 3) return true; return false; } }
+        public bool IsReturn { get { if (CheckType == (byte)eCheckType.CheckIn) return true; return false; } }
+        public bool IsStock { get { if (CheckType == (byte)eCheckType.StockCheck) return true; return false; } }
 
 
         [Input("Check type", "mat_chk", "mchk_type")]
@@ -309,13 +310,13 @@ namespace zenteNix.ViewModels
             {
                 switch (CheckType)
                 {
-                    case 0:
+                    case (byte)eCheckType.CheckOut:
                         return Translator.Instance["IS_checkout"];
-                    case 1:
+                    case (byte)eCheckType.CheckIn:
                         return Translator.Instance["IS_checkin"];
-                    case 2:
+                    case (byte)eCheckType.Expertise:
                         return Translator.Instance["IS_expertise"];
-                    case 3:
+                    case (byte)eCheckType.StockCheck:
                         return Translator.Instance["IS_stock_check"];
                     default:
                         return string.Empty;
@@ -327,7 +328,7 @@ namespace zenteNix.ViewModels
         {
             get
             {
-                if (CheckType == 1)
+                if (CheckType == (byte)eCheckType.CheckIn)
                     return false;
                 return true;
             }
@@ -469,7 +470,7 @@ namespace zenteNix.ViewModels
                 // storage still counts as "not started" or "not ended".
                 if (StartDateTime == null || StartDateTime == default(DateTime))
                     if ((EndDateTime == null || EndDateTime == default(DateTime)))
-                        if (Status == 0)
+                        if (Status == (int)eCheckStatus.ToDo)
                             return true;
                 return false;
             }
@@ -484,7 +485,7 @@ namespace zenteNix.ViewModels
                 if (!IsCheckStartable)
                     if (StartDateTime != null && StartDateTime != default(DateTime))
                         if (EndDateTime == null || EndDateTime == default(DateTime))
-                            if (Status == 0)
+                            if (Status == (int)eCheckStatus.ToDo)
                             {
                                 // This getter also switches IsEditable and the cached
                                 // _IsCheckEndable that AllowSignature reads. Editing and signing
@@ -518,7 +519,7 @@ namespace zenteNix.ViewModels
         public string StatusDisplayed
         {
             get {
-                if (Status == 0)
+                if (Status == (int)eCheckStatus.ToDo)
                 {
                     // Reading the status text also sets StatusColor, so the colour only updates
                     // after this getter has run.
@@ -1120,7 +1121,7 @@ namespace zenteNix.ViewModels
             // log row whose DataAfter JSON carries this check's GUID as f_fk_guid is waiting
             // either. If anything is pending, _ImgUploaded stays null, so the next ImgUploaded
             // read queries again.
-            if (_ImgUploaded == null && Status == 1 && MainController.Instance.DBConnection != null)
+            if (_ImgUploaded == null && Status == (int)eCheckStatus.Done && MainController.Instance.DBConnection != null)
                 if (MainController.Instance.DBConnection.ExecuteScalar<int>("SELECT COUNT(*) FROM Log WHERE DataGuid = ? AND DataType = 'mat_chk' AND Uploaded = 0 ", GUID) == 0
                     && MainController.Instance.DBConnection.ExecuteScalar<int>("SELECT COUNT(*) FROM Log WHERE DataAfter LIKE ? AND DataType = 'file' AND Uploaded = 0 ", "%\"f_fk_guid\":" + NorsarixJsonConvert.SerializeObject(GUID)+"%") == 0)
                     ImgUploaded = "Upload_To_Cloud_Black.png";
