@@ -52,7 +52,7 @@ namespace zenteNix.ViewModels
             SearchFilters.TemplateFilter.SortFieldList.Items.Add(new SortFieldViewModel() { Field = "CheckDate" });
             this.GroupFieldName = "CheckDate";
             // This gives the day of the sort field named in GroupFieldName, whose direction orders the groups.
-            this.GroupFieldFunc = new Func<CheckViewModel, object>((CheckViewModel vm) => { return vm.CheckDateForGrouping; });
+            this.GroupFieldFunc = vm => vm.CheckDateForGrouping;
             this._DisplayViewType = eTypeView.Day;
 
             //AlertFilter
