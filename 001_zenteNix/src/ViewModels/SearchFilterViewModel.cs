@@ -178,7 +178,6 @@ namespace zenteNix.ViewModels
         {
             get
             {
-                var searchViewModelName = SearchViewModelName;
                 SearchCriteriumViewModel criteriumForCtx = null;
                 // An unknown field name creates an empty criterium and adds it to Items, so merely
                 // reading this indexer changes the filter and the new criterium is saved with the
