@@ -276,11 +276,11 @@ namespace zenteNix.ViewModels
                     _SortFieldList.SearchFilters.Default["SearchFilter_GUID"].Value = SearchFilter_GUID;
                     _SortFieldList.ResetOffset();
                     _SortFieldList.ReadNextData();
-                    foreach (SortFieldViewModel criterium in _SortFieldList.Items)
+                    foreach (SortFieldViewModel sortField in _SortFieldList.Items)
                     {
                         // Sort field changes are raised on the filter in the same way as criterium
                         // changes.
-                        criterium.PropertyChanged += Criterium_PropertyChanged;
+                        sortField.PropertyChanged += Criterium_PropertyChanged;
                     }
                 }
                 return _SortFieldList;
