@@ -85,9 +85,9 @@ namespace zenteNix.ViewModels
         /// </summary>
         public Color StockEquTextColor { get {
                 if (IsOccasion)
-                    return (Color)Color.FromHex("#FF6600");
+                    return Color.FromHex("#FF6600");
                 else
-                    return (Color)Color.Green;
+                    return Color.Green;
             }}
 
         [Input("IS_stock_status", null, null, null, null, null, "ETA", "mat_mat", "mmat_etstock", false, null, false, null)]
