@@ -41,7 +41,7 @@ namespace zenteNix.ViewModels
         }
         
         [NotNull()]
-        [Default(((int)0))]
+        [Default(0)]
         [JsonIgnore()]
         public bool Setup_is_deletable
         {

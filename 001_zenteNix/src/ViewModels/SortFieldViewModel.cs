@@ -40,7 +40,7 @@ namespace zenteNix.ViewModels
         }
         
         [NotNull()]
-        [Default(((int)0))]
+        [Default(0)]
         [JsonIgnore()]
         public bool SortField_is_deletable
         {
