@@ -259,15 +259,15 @@ namespace zenteNix.ViewModels
         {
             get
             {
-                string Col0 = string.Empty;
+                string Col1 = string.Empty;
                 // The leading " - " appears only when column 0 has text, so a missing new/used
                 // value does not leave a dangling separator; e.g. "Used" + " - 42 - 03/05/2020"
                 // versus just "42 - 03/05/2020".
-                if (!string.IsNullOrEmpty(this.ItemViewCellRow1Col0)) { Col0 += " - "; }
+                if (!string.IsNullOrEmpty(this.ItemViewCellRow1Col0)) { Col1 += " - "; }
                 // "d" is the short date pattern of the current culture, so the text varies with
                 // device locale; a never-set date prints DateTime.MinValue.
-                Col0 += this.ID.ToString() + " - " + this.FirstUseDate.ToString("d");
-                return Col0;
+                Col1 += this.ID.ToString() + " - " + this.FirstUseDate.ToString("d");
+                return Col1;
             }
         }
 
