@@ -24,7 +24,7 @@ namespace zenteNix.Models
     {
         #region Fields
 
-        private Dictionary<string, object> _InitalValues;
+        private Dictionary<string, object> _InitialValues;
         private Dictionary<string, object> _Changes;
         private bool _IsDeleted;
         private PropertyInfo _GuidColumn;
@@ -188,10 +188,10 @@ namespace zenteNix.Models
 
         public virtual bool EndInit()
         {
-            // While _Changes is the same instance as _InitalValues, every SetValue wrote straight
+            // While _Changes is the same instance as _InitialValues, every SetValue wrote straight
             // into the initial values, so ending init just splits them into a fresh, empty change
             // set.
-            if (_Changes == _InitalValues)
+            if (_Changes == _InitialValues)
             {
                 _Changes = new Dictionary<string, object>();
             }
@@ -203,7 +203,7 @@ namespace zenteNix.Models
         {
             // Still in the loading state, so there is nothing to merge; EndInit separates the
             // dictionaries and also clears IsNew.
-            if (_Changes == _InitalValues)
+            if (_Changes == _InitialValues)
             {
                 this.EndInit();
                 return;
@@ -215,7 +215,7 @@ namespace zenteNix.Models
                 {
                     // Changed values become the new baseline, and clearing _Changes then makes
                     // IsModified false.
-                    _InitalValues[item.Key] = item.Value;
+                    _InitialValues[item.Key] = item.Value;
                 }
                 _Changes.Clear();
             }
@@ -232,7 +232,7 @@ namespace zenteNix.Models
             {
                 // Shared dictionaries mean the record is still loading, which never counts as
                 // modified even though the dictionary has entries.
-                return _Changes != _InitalValues && _Changes.Any();
+                return _Changes != _InitialValues && _Changes.Any();
             }
         }
 
@@ -247,7 +247,7 @@ namespace zenteNix.Models
         public virtual void RejectChanges()
         {
             // While loading, _Changes is the initial values themselves, which must stay.
-            if (_Changes != _InitalValues)
+            if (_Changes != _InitialValues)
                 _Changes.Clear();
         }
 
@@ -266,7 +266,7 @@ namespace zenteNix.Models
 
         public Dictionary<string, object> GetInitValues()
         {
-            return _InitalValues;
+            return _InitialValues;
         }
 
         public Dictionary<string, object> GetChanges()
@@ -286,7 +286,7 @@ namespace zenteNix.Models
             // types).
             if (!_Changes.TryGetValue(field, out value))
             {
-                if (!_InitalValues.TryGetValue(field, out value))
+                if (!_InitialValues.TryGetValue(field, out value))
                 {
                     var DefaultAttribute = (SQLite.Net.Attributes.DefaultAttribute)property.GetCustomAttribute<SQLite.Net.Attributes.DefaultAttribute>();
                     if (DefaultAttribute == null)
@@ -309,7 +309,7 @@ namespace zenteNix.Models
         public void SetValue(object value, [CallerMemberName]string field = null)
         {
             object initValue;
-            _InitalValues.TryGetValue(field, out initValue);
+            _InitialValues.TryGetValue(field, out initValue);
             // Setting a field back to its initial value removes the pending change instead of
             // storing a change that equals the baseline.
             if (!Equals(initValue, value))
@@ -320,12 +320,12 @@ namespace zenteNix.Models
                     value = null;
                 else if (value is DateTime || (value != null && Nullable.GetUnderlyingType(value.GetType()) == typeof(DateTime)))
                     value = DateTime.SpecifyKind((DateTime)value, DateTimeKind.Utc);
-                if (_InitalValues != _Changes && Equals(initValue, value))
+                if (_InitialValues != _Changes && Equals(initValue, value))
                     _Changes.Remove(field);
                 else
                     _Changes[field] = value;
             }
-            else if (_InitalValues != _Changes)
+            else if (_InitialValues != _Changes)
             {
                 _Changes.Remove(field);
             }
@@ -343,7 +343,7 @@ namespace zenteNix.Models
         public virtual Dictionary<string, object> GetDataBefore()
         {
             // During loading there is no separate baseline, so no before-data is reported.
-            if (_InitalValues == _Changes)
+            if (_InitialValues == _Changes)
                 return new Dictionary<string, object>();
 
             var dictionary = new Dictionary<string, object>();
@@ -352,7 +352,7 @@ namespace zenteNix.Models
                 object value;
                 // A field changed without an initial value is reported with null as its
                 // before-value.
-                if (!this._InitalValues.TryGetValue(field, out value))
+                if (!this._InitialValues.TryGetValue(field, out value))
                 {
                     value = null;
                 }
@@ -368,14 +368,14 @@ namespace zenteNix.Models
 
         public void ClearValues()
         {
-            _InitalValues = new Dictionary<string, object>();
+            _InitialValues = new Dictionary<string, object>();
             // Both fields point at one dictionary until EndInit or AcceptChanges, so values set
             // while loading become initial values and IsModified stays false.
-            _Changes = _InitalValues;
+            _Changes = _InitialValues;
         }
-        internal void SetInitValues(Dictionary<string, object> initalValues)
+        internal void SetInitValues(Dictionary<string, object> initialValues)
         {
-            _InitalValues = initalValues;
+            _InitialValues = initialValues;
         }
 
         [Ignore]
