@@ -288,7 +288,7 @@ namespace zenteNix.Models
             {
                 if (!_InitialValues.TryGetValue(field, out value))
                 {
-                    var DefaultAttribute = (SQLite.Net.Attributes.DefaultAttribute)property.GetCustomAttribute<SQLite.Net.Attributes.DefaultAttribute>();
+                    var DefaultAttribute = property.GetCustomAttribute<SQLite.Net.Attributes.DefaultAttribute>();
                     if (DefaultAttribute == null)
                     {
                         if (property.PropertyType.GetTypeInfo().IsClass)

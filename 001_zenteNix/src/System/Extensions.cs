@@ -72,7 +72,7 @@ namespace System
             val.InitModel();
             // The init values are copied into a new dictionary, so the returned instance does not
             // share that dictionary with the source.
-            val.BaseModel.SetInitValues(((IEnumerable<KeyValuePair<string, object>>)viewModel.BaseModel.GetInitValues()).ToDictionary<KeyValuePair<string, object>, string, object>((KeyValuePair<string, object> item) => item.Key, (KeyValuePair<string, object> item) => item.Value));
+            val.BaseModel.SetInitValues(viewModel.BaseModel.GetInitValues().ToDictionary(item => item.Key, item => item.Value));
             return val;
         }
 
