@@ -147,8 +147,7 @@ namespace zenteNix.Models
         public override Dictionary<string, object> GetDataBefore()
         {
             // Always empty, so a file has no prior column values to compare during sync.
-            var test = new Dictionary<string, object>();
-            return test;
+            return new Dictionary<string, object>();
         }
 
         /// <summary>
