@@ -133,8 +133,8 @@ namespace zenteNix.Models
             {
                 try
                 {
-                    var p = (BaseModel)Util.NorsarixJsonConvert.DeserializeObject(DataAfter, MainController.Instance.ModelTypesByName[DataType]);
-                    return p.GetInitValues();
+                    var model = (BaseModel)Util.NorsarixJsonConvert.DeserializeObject(DataAfter, MainController.Instance.ModelTypesByName[DataType]);
+                    return model.GetInitValues();
                 }
                 catch (Exception ex)
                 {
@@ -151,8 +151,8 @@ namespace zenteNix.Models
         {
             if (!String.IsNullOrWhiteSpace(DataBefore))
             {
-                var p = (BaseModel)Util.NorsarixJsonConvert.DeserializeObject(DataBefore, MainController.Instance.ModelTypesByName[DataType]);
-                return p.GetInitValues();
+                var model = (BaseModel)Util.NorsarixJsonConvert.DeserializeObject(DataBefore, MainController.Instance.ModelTypesByName[DataType]);
+                return model.GetInitValues();
             }
             else
                 return new Dictionary<string, object>();
