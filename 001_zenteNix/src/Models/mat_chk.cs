@@ -1,3 +1,4 @@
+using zenteNix.Enums;
 using zenteNix.Helpers;
 using Newtonsoft.Json;
 using SQLite.Net.Attributes;
@@ -119,7 +120,7 @@ namespace zenteNix.Models
         {
             // Only type 3 forces the customer-absent flag on; every other type keeps the bool
             // default of false.
-            if (mchk_type == 3)
+            if (mchk_type == (int)eCheckType.StockCheck)
                 mchk_custabsent = true;
         }
     }
