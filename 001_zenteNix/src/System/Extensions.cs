@@ -33,9 +33,9 @@ namespace System
         public static bool TryGetRuntimeSubProperties(this Type t, string propertyName, out List<PropertyInfo> result)
         {
             List<PropertyInfo> list = new List<PropertyInfo>();
-            string[] array = propertyName.Split('.');
+            string[] segments = propertyName.Split('.');
             PropertyInfo propertyInfo = null;
-            foreach (string text in array)
+            foreach (string segment in segments)
             {
                 if (propertyInfo != null)
                 {
@@ -43,13 +43,13 @@ namespace System
                 }
                 // An empty or doubled dot yields an empty segment, which finds no property and
                 // makes the whole lookup fail.
-                propertyInfo = t.GetRuntimeProperty(text);
+                propertyInfo = t.GetRuntimeProperty(segment);
                 // When a list view model lacks the property, the lookup falls back to the first
                 // generic argument of its base type, so paths can name members of the item type.
                 if (propertyInfo == null && t.GetTypeInfo().IsSubclassOf(typeof(BaseListViewModel)))
                 {
                     t = t.GetTypeInfo().BaseType.GenericTypeArguments[0];
-                    propertyInfo = t.GetRuntimeProperty(text);
+                    propertyInfo = t.GetRuntimeProperty(segment);
                 }
                 if (propertyInfo == null)
                 {
@@ -68,12 +68,12 @@ namespace System
         /// </summary>
         public static TViewModel GetOrigin<TViewModel>(this TViewModel viewModel) where TViewModel : BaseViewModel, new()
         {
-            TViewModel val = new TViewModel();
-            val.InitModel();
+            TViewModel origin = new TViewModel();
+            origin.InitModel();
             // The init values are copied into a new dictionary, so the returned instance does not
             // share that dictionary with the source.
-            val.BaseModel.SetInitValues(viewModel.BaseModel.GetInitValues().ToDictionary(item => item.Key, item => item.Value));
-            return val;
+            origin.BaseModel.SetInitValues(viewModel.BaseModel.GetInitValues().ToDictionary(item => item.Key, item => item.Value));
+            return origin;
         }
 
         /// <summary>
@@ -230,8 +230,8 @@ namespace System
         /// </summary>
         public static bool TryGetSubPropertyValue<T>(this object obj, string propertyName, out T result)
         {
-            bool found = TryGetSubPropertyValue(obj, propertyName, out object result2);
-            result = (T)result2;
+            bool found = TryGetSubPropertyValue(obj, propertyName, out object value);
+            result = (T)value;
             return found;
         }
 
@@ -243,9 +243,9 @@ namespace System
         {
             if (obj != null)
             {
-                if (obj.GetType().TryGetRuntimeSubProperties(propertyName, out List<PropertyInfo> result2))
+                if (obj.GetType().TryGetRuntimeSubProperties(propertyName, out List<PropertyInfo> properties))
                 {
-                    foreach (PropertyInfo item in result2)
+                    foreach (PropertyInfo item in properties)
                     {
                         obj = item.GetValue(obj);
                         if (obj == null)
@@ -274,12 +274,12 @@ namespace System
             Type targetType = null;
             if (obj != null)
             {
-                if (!obj.GetType().TryGetRuntimeSubProperties(propertyName, out List<PropertyInfo> result2))
+                if (!obj.GetType().TryGetRuntimeSubProperties(propertyName, out List<PropertyInfo> properties))
                 {
                     result = null;
                     return false;
                 }
-                foreach (PropertyInfo item in result2)
+                foreach (PropertyInfo item in properties)
                 {
                     obj = item.GetValue(obj);
                     inputAttribute = item.GetCustomAttribute<InputAttribute>();
@@ -296,8 +296,8 @@ namespace System
             {
                 // The converter is looked up in the application resources by ConverterType, so it
                 // must be registered there, for example through AddOrGetConverters.
-                IValueConverter obj2 = (IValueConverter)Application.Current.Resources[inputAttribute.ConverterType];
-                obj = obj2.Convert(obj, targetType, inputAttribute.ConverterParameter, CultureInfo.CurrentCulture);
+                IValueConverter converter = (IValueConverter)Application.Current.Resources[inputAttribute.ConverterType];
+                obj = converter.Convert(obj, targetType, inputAttribute.ConverterParameter, CultureInfo.CurrentCulture);
             }
             result = obj;
             return true;
@@ -412,14 +412,14 @@ namespace System
             }
             if (value != null && !runtimeProperty.PropertyType.GetTypeInfo().IsAssignableFrom(value.GetType().GetTypeInfo()))
             {
-                object value2 = Tools.ChangeType(value, runtimeProperty.PropertyType);
-                runtimeProperty.SetValue(obj, value2);
+                object convertedValue = Tools.ChangeType(value, runtimeProperty.PropertyType);
+                runtimeProperty.SetValue(obj, convertedValue);
                 return;
             }
             // A null is written only to reference or Nullable<T> properties. For non-nullable
             // value types a null is silently skipped, so the old value stays.
-            bool flag = !runtimeProperty.PropertyType.GetTypeInfo().IsValueType || Nullable.GetUnderlyingType(runtimeProperty.PropertyType) != null;
-            if (value != null || (value == null && flag))
+            bool isNullable = !runtimeProperty.PropertyType.GetTypeInfo().IsValueType || Nullable.GetUnderlyingType(runtimeProperty.PropertyType) != null;
+            if (value != null || (value == null && isNullable))
             {
                 runtimeProperty.SetValue(obj, value);
             }
@@ -442,17 +442,17 @@ namespace System
         /// </summary>
         public static IQueryable<TEntity> OrderBy<TEntity>(this IQueryable<TEntity> source, string orderByProperty, bool desc)
         {
-            string str = desc ? "OrderByDescending" : "OrderBy";
-            Type typeFromHandle = typeof(TEntity);
-            PropertyInfo runtimeProperty = typeFromHandle.GetRuntimeProperty(orderByProperty);
-            System.Linq.Expressions.ParameterExpression parameterExpression = System.Linq.Expressions.Expression.Parameter(typeFromHandle, "p");
-            System.Linq.Expressions.LambdaExpression expression = System.Linq.Expressions.Expression.Lambda(System.Linq.Expressions.Expression.MakeMemberAccess(parameterExpression, runtimeProperty), parameterExpression);
-            System.Linq.Expressions.MethodCallExpression expression2 = System.Linq.Expressions.Expression.Call(typeof(Queryable), str, new Type[2]
+            string methodName = desc ? "OrderByDescending" : "OrderBy";
+            Type entityType = typeof(TEntity);
+            PropertyInfo runtimeProperty = entityType.GetRuntimeProperty(orderByProperty);
+            System.Linq.Expressions.ParameterExpression parameterExpression = System.Linq.Expressions.Expression.Parameter(entityType, "p");
+            System.Linq.Expressions.LambdaExpression keySelector = System.Linq.Expressions.Expression.Lambda(System.Linq.Expressions.Expression.MakeMemberAccess(parameterExpression, runtimeProperty), parameterExpression);
+            System.Linq.Expressions.MethodCallExpression orderByCall = System.Linq.Expressions.Expression.Call(typeof(Queryable), methodName, new Type[2]
             {
-                typeFromHandle,
+                entityType,
                 runtimeProperty.PropertyType
-            }, source.Expression, System.Linq.Expressions.Expression.Quote(expression));
-            return source.Provider.CreateQuery<TEntity>(expression2);
+            }, source.Expression, System.Linq.Expressions.Expression.Quote(keySelector));
+            return source.Provider.CreateQuery<TEntity>(orderByCall);
         }
 
         public static System.Linq.Expressions.Expression<Func<T, object>> ToLambda<T>(string propertyName)
