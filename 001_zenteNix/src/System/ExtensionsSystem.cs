@@ -42,9 +42,9 @@ namespace System
             Dictionary<object, object> dictionary = new Dictionary<object, object>();
             if (ex.Data != null)
             {
-                foreach (System.Collections.DictionaryEntry datum in ex.Data)
+                foreach (System.Collections.DictionaryEntry entry in ex.Data)
                 {
-                    dictionary.Add(datum.Key, datum.Value);
+                    dictionary.Add(entry.Key, entry.Value);
                 }
             }
             if (ex.InnerException != null)
@@ -94,12 +94,12 @@ namespace System
         /// </summary>
         public static string ReplaceFirst(string text, string search, string replace)
         {
-            int num = text.IndexOf(search);
-            if (num < 0)
+            int index = text.IndexOf(search);
+            if (index < 0)
             {
                 return text;
             }
-            return text.Substring(0, num) + replace + text.Substring(num + search.Length);
+            return text.Substring(0, index) + replace + text.Substring(index + search.Length);
         }
 
         #endregion
