@@ -216,7 +216,7 @@ AND  file.f_main == ?";
 			// The directory is created and hidden from the gallery even when the record turns out
 			// to have no data.
 			PlatformServices.Get<IDS_FileIO>().CreateDirectory(dir);
-            PlatformServices.Get<IDS_ImageService>().HidePicturesInGalery(dir);
+            PlatformServices.Get<IDS_ImageService>().HidePicturesInGallery(dir);
 			// A record is only stored when it has both a name and non-empty bytes; otherwise it is
 			// reported and nothing is inserted.
 			if (f_data != null && f_data.Length > 0 && (!string.IsNullOrWhiteSpace(f_filename))) {

@@ -161,7 +161,7 @@ namespace zenteNix.Views
                 {
                     PlatformServices.Get<IDS_FileIO>().CreateDirectory(directory);
                     // Hiding runs only when the directory is first created here.
-                    PlatformServices.Get<IDS_ImageService>().HidePicturesInGalery(directory);
+                    PlatformServices.Get<IDS_ImageService>().HidePicturesInGallery(directory);
                 }
 
                 // The thumbnail and the stored file both come from these resized bytes, bounded to

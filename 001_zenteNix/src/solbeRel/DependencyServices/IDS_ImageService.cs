@@ -19,6 +19,6 @@ namespace solbeRel.DependencyServices
         void SetExif(string path, object exif);
         void CopyExif(string sourcePath, string destinationPath);
 
-        void HidePicturesInGalery(string directory);
+        void HidePicturesInGallery(string directory);
     }
 }

@@ -73,7 +73,7 @@ namespace solbeRel.Droid.DependencyServices
 		/// <summary>
 		/// A .nomedia file keeps the gallery from listing the folder's pictures.
 		/// </summary>
-		public void HidePicturesInGalery(string directory)
+		public void HidePicturesInGallery(string directory)
 		{
 			string nomedia = Path.Combine(directory, ".nomedia");
 			if (!File.Exists(nomedia))
