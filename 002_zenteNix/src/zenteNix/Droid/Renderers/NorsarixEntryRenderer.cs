@@ -111,11 +111,11 @@ namespace zenteNix.Droid.Renderers
 					if (((int)integerPart).ToString().Length > xamarinEntry.MaxDecimalNumber)
 					{
 						xamarinEntry.Text = e.OldTextValue;
-						var intxBox = this.Control;
-						if (intxBox != null)
+						var nativeEditText = this.Control;
+						if (nativeEditText != null)
 						{
-							intxBox.Text = e.OldTextValue;
-							intxBox.SetSelection(intxBox.Text.Length);
+							nativeEditText.Text = e.OldTextValue;
+							nativeEditText.SetSelection(nativeEditText.Text.Length);
 						}
 					}
 				}
@@ -124,11 +124,11 @@ namespace zenteNix.Droid.Renderers
 				if (decimalPart > 0 && decimalPart.ToString().Length > xamarinEntry.MaxDecimalDigitsNumber + 2) //+2 because it counts 0. and comma.
 				{
 					xamarinEntry.Text = e.OldTextValue;
-					var intxBox = this.Control;
-					if (intxBox != null)
+					var nativeEditText = this.Control;
+					if (nativeEditText != null)
 					{
-						intxBox.Text = e.OldTextValue;
-						intxBox.SetSelection(intxBox.Text.Length);
+						nativeEditText.Text = e.OldTextValue;
+						nativeEditText.SetSelection(nativeEditText.Text.Length);
 					}
 				}
 			}
