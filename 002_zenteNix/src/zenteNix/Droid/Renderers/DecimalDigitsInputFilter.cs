@@ -18,7 +18,7 @@ namespace zenteNix.Droid.Renderers
 		/// </summary>
 		private static ICharSequence _Empty = CharSequence.ArrayFromStringArray(new string[] { string.Empty })[0];
 
-		private Regex _ex;
+		private Regex _Regex;
 
 		private NorsarixNumBox _Numbox;
 
@@ -52,7 +52,7 @@ namespace zenteNix.Droid.Renderers
 						decimalDigitsRegex +
 							  "$";
 			}
-			_ex = new Regex(regex);
+			_Regex = new Regex(regex);
 		}
 
 		//Android overrides the non-formatted version with analogous behavior (so we don't need to).
