@@ -37,8 +37,8 @@ namespace zenteNix.Droid
 				Intent?.RemoveExtra("CheckGUID");
 			}
 
-			var s = Intent?.GetStringExtra("Settings");
-			if (s != null)
+			var settings = Intent?.GetStringExtra("Settings");
+			if (settings != null)
 			{
 				zenteNix.Controllers.MainController.ShouldOpenSettings = true;
 				Intent?.RemoveExtra("Settings");

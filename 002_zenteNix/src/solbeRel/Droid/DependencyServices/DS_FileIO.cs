@@ -503,24 +503,24 @@ namespace solbeRel.Droid.DependencyServices
             {
                 if (file.Exists())
                 {
-                    Android.Net.Uri u;
+                    Android.Net.Uri uri;
                     // From Android 7 on, a file URI may not leave the app, so a content URI from
                     // FileProvider is used. The authority string must match a provider declared for the app.
                     if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.N)
                     {
-                       u = AndroidX.Core.Content.FileProvider.GetUriForFile(CrossCurrentActivity.Current.AppContext, "com.ralrevio.check.fileprovider",file);
+                       uri = AndroidX.Core.Content.FileProvider.GetUriForFile(CrossCurrentActivity.Current.AppContext, "com.ralrevio.check.fileprovider",file);
                     }
                     else
-                        u = Android.Net.Uri.FromFile(file);
+                        uri = Android.Net.Uri.FromFile(file);
 
                     var extension =  MimeTypeMap.GetFileExtensionFromUrl(Android.Net.Uri.FromFile(file).ToString());
                     var mimeType = MimeTypeMap.Singleton.GetMimeTypeFromExtension(extension);
 
                     var intent = new Android.Content.Intent(Android.Content.Intent.ActionView);
-                    intent.SetDataAndType(u, mimeType);
+                    intent.SetDataAndType(uri, mimeType);
                     // The URI is also placed in ClipData so that the grant flags on the next line
                     // apply to it.
-                    intent.ClipData = Android.Content.ClipData.NewRawUri("", u);
+                    intent.ClipData = Android.Content.ClipData.NewRawUri("", uri);
                     intent.AddFlags(Android.Content.ActivityFlags.GrantReadUriPermission | Android.Content.ActivityFlags.GrantWriteUriPermission);
 
                     try

@@ -248,8 +248,8 @@ namespace solbeRel.Droid.DependencyServices
 
         zenteNix.DbConnection IDS_Tools.GetNewConnection()
         {
-            DependencyServices.DS_FileIO f = new DependencyServices.DS_FileIO();
-            var dbPath = Path.Combine(f.GetDataDirectory(), zenteNix.Controllers.MainController.DBName);
+            DependencyServices.DS_FileIO fileIO = new DependencyServices.DS_FileIO();
+            var dbPath = Path.Combine(fileIO.GetDataDirectory(), zenteNix.Controllers.MainController.DBName);
 
             var conn = new zenteNix.DbConnection(SQLitePlatform, dbPath, true);
 
@@ -258,21 +258,21 @@ namespace solbeRel.Droid.DependencyServices
 
         zenteNix.DbConnection IDS_Tools.GetDemoDatabase()
         {
-            DependencyServices.DS_FileIO f = new DependencyServices.DS_FileIO();
-            var dbPath = Path.Combine(f.GetDataDirectory(), zenteNix.Controllers.MainController.DBName);
+            DependencyServices.DS_FileIO fileIO = new DependencyServices.DS_FileIO();
+            var dbPath = Path.Combine(fileIO.GetDataDirectory(), zenteNix.Controllers.MainController.DBName);
 
             var asm = typeof(Translator).GetTypeInfo().Assembly;
             // The resource name is built from the assembly name, ".resources." and the database
             // file name; if no such resource exists the file already on disk is left untouched.
-            using (var s = asm.GetManifestResourceStream(asm.GetName().Name + ".resources." + zenteNix.Controllers.MainController.DBName))
+            using (var resourceStream = asm.GetManifestResourceStream(asm.GetName().Name + ".resources." + zenteNix.Controllers.MainController.DBName))
             {
-                if (s != null)
+                if (resourceStream != null)
                 {
                     // File.Create overwrites any existing database at this path, so the user's
                     // local data is replaced by the bundled demo copy.
                     using (var fs = File.Create(dbPath))
                     {
-                        s.CopyTo(fs);
+                        resourceStream.CopyTo(fs);
                     }
                 }
             }
@@ -324,22 +324,22 @@ namespace solbeRel.Droid.DependencyServices
                 // installation.
                 if (zenteNix.App.Setup.FromInstallation == false)
                 {
-                    DS_Tools t = new DS_Tools();
+                    DS_Tools tools = new DS_Tools();
                     // Checked first so that a service that is already running is not started a
                     // second time.
-                    if (!t.IsSynchroServiceRunning())
+                    if (!tools.IsSynchroServiceRunning())
                     {
-                        Intent i = new Intent(context, typeof(SynchroService));
+                        Intent intent = new Intent(context, typeof(SynchroService));
                         if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                         {
                             // From Android 8 a background start must go through
                             // StartForegroundService, and the service then has to enter the
                             // foreground shortly after starting.
-                            context.StartForegroundService(i);
+                            context.StartForegroundService(intent);
                         }
                         else
                         {
-                            context.StartService(i);
+                            context.StartService(intent);
                         }
                     }
                     else

@@ -43,8 +43,8 @@ namespace zenteNix.Droid.Services
 			notificationBuilder.SetSmallIcon(solbeRelDroid.NotificationIconWhite);
 			notificationBuilder.SetContentTitle(Translator.Instance["IS_SynchroAutoServiceRunning"]);
 			notificationBuilder.SetContentText(Translator.Instance["IS_SynchroAutoServiceRunning2"]);
-			var param = Android.App.Application.Context.PackageName;
-			var intent = Android.App.Application.Context.PackageManager.GetLaunchIntentForPackage(param);
+			var packageName = Android.App.Application.Context.PackageName;
+			var intent = Android.App.Application.Context.PackageManager.GetLaunchIntentForPackage(packageName);
 			// The "Settings" extra makes the splash screen open the settings page when the notice
 			// is tapped.
 			intent.PutExtra("Settings", "1");
