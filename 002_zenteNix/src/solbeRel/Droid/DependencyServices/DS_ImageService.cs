@@ -60,7 +60,7 @@ namespace solbeRel.Droid.DependencyServices
 			using (var image = Image.Load(path))
 			{
 				image.Metadata.ExifProfile = profile.DeepClone();
-				image.Metadata.ExifProfile.SetValue(ExifTag.Orientation, (ushort)1);
+				image.Metadata.ExifProfile.SetValue(ExifTag.Orientation, ExifOrientationMode.TopLeft);
 				image.SaveAsJpeg(path);
 			}
 		}

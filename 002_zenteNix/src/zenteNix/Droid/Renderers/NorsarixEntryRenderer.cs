@@ -77,7 +77,7 @@ namespace zenteNix.Droid.Renderers
 			{
 				var nativeEditText = (EditText)Control;
 				var inputMethodManager = (InputMethodManager)nativeEditText.Context.GetSystemService(Context.InputMethodService);
-				inputMethodManager.HideSoftInputFromWindow(nativeEditText.WindowToken, 0);
+				inputMethodManager.HideSoftInputFromWindow(nativeEditText.WindowToken, HideSoftInputFlags.None);
 			}
 		}
 
