@@ -34,9 +34,7 @@ namespace solbeRel.Droid.DependencyServices
         {
             var telephoneManager = (Android.Telephony.TelephonyManager)Application.Context.GetSystemService(Context.TelephonyService);
 
-			string deviceId = Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, Settings.Secure.AndroidId);
-
-			return deviceId;
+			return Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, Settings.Secure.AndroidId);
 
         }
 
@@ -251,9 +249,7 @@ namespace solbeRel.Droid.DependencyServices
             DependencyServices.DS_FileIO fileIO = new DependencyServices.DS_FileIO();
             var dbPath = Path.Combine(fileIO.GetDataDirectory(), zenteNix.Controllers.MainController.DBName);
 
-            var conn = new zenteNix.DbConnection(SQLitePlatform, dbPath, true);
-
-            return conn;
+            return new zenteNix.DbConnection(SQLitePlatform, dbPath, true);
         }
 
         zenteNix.DbConnection IDS_Tools.GetDemoDatabase()
@@ -277,9 +273,7 @@ namespace solbeRel.Droid.DependencyServices
                 }
             }
 
-            var conn = new zenteNix.DbConnection(SQLitePlatform, dbPath, true);
-
-            return conn;
+            return new zenteNix.DbConnection(SQLitePlatform, dbPath, true);
         }
 
         PortableScheduler IDS_Tools.GetPriorityScheduler(zenteNix.ThreadPriority priority)
