@@ -21,7 +21,7 @@ namespace zenteNix.Droid.Helpers
 					TryExecuteTask(task);
 			});
 			thread.IsBackground = true;
-			thread.Priority = (System.Threading.ThreadPriority)(int)priority;
+			thread.Priority = (System.Threading.ThreadPriority)priority;
 			thread.Start();
 		}
 

@@ -47,7 +47,7 @@ namespace zenteNix.Droid.Renderers
 			// renderer does not stack them.
 			if (e.OldElement == null)
 			{
-				var nativeEditText = (EditText)Control;
+				var nativeEditText = Control;
 				nativeEditText.FocusChange += nativeEditText_FocusChange;
 
 				nativeEditText.SetSelectAllOnFocus(true);
@@ -75,7 +75,7 @@ namespace zenteNix.Droid.Renderers
 			// The soft keyboard is hidden when the field loses focus.
 			if (!e.HasFocus)
 			{
-				var nativeEditText = (EditText)Control;
+				var nativeEditText = Control;
 				var inputMethodManager = (InputMethodManager)nativeEditText.Context.GetSystemService(Context.InputMethodService);
 				inputMethodManager.HideSoftInputFromWindow(nativeEditText.WindowToken, HideSoftInputFlags.None);
 			}
@@ -175,7 +175,7 @@ namespace zenteNix.Droid.Renderers
 		private void SetAutoCapitalize()
 		{
 			var xamarinEntry = (NorsarixEntry)Element;
-			var nativeEditText = Control as EditText;
+			var nativeEditText = Control;
 			if (xamarinEntry != null && nativeEditText != null && xamarinEntry.DisableAutoCapitalize)
 			{
 				if (xamarinEntry.IsPassword)
@@ -196,7 +196,7 @@ namespace zenteNix.Droid.Renderers
 		private void SetAutoCompletion()
 		{
 			var xamarinEntry = Element as Components.NorsarixEntry;
-			var nativeEditText = Control as EditText;
+			var nativeEditText = Control;
 			if (xamarinEntry != null && nativeEditText != null)
 			{
 				if (xamarinEntry.DisableAutoCompletion)
