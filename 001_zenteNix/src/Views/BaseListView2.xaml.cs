@@ -19,7 +19,7 @@ namespace zenteNix.Views
     public BaseListView() : base()
     {
       InitializeComponent();
-      ((Xamarin.Forms.ItemsView<Xamarin.Forms.Cell>)_ViewModelListView).ItemTemplate
+      _ViewModelListView.ItemTemplate
         = new DataTemplate(
           typeof(DefaultItemCell)
         );

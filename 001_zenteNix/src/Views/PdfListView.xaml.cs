@@ -167,7 +167,7 @@ namespace zenteNix.Views
             }
 
             //On Affiche la fenêtre avec la liste des pdf filtrés
-            var result = await((Page)MainController.Instance.ViewController.CurrentPage).DisplayActionSheet("Liste des modèles", Translate["IS_cancel"], null, pdfTemplates);
+            var result = await MainController.Instance.ViewController.CurrentPage.DisplayActionSheet("Liste des modèles", Translate["IS_cancel"], null, pdfTemplates);
             // The result is null when the sheet is dismissed, or the cancel label when cancel is
             // tapped.
             if (result != null && result != Translate["IS_cancel"])
