@@ -438,7 +438,6 @@ namespace zenteNix.Views
 
         )
         {
-          BaseListView self = this;
           BaseView viewDetail = MainController.Instance.ViewController.PrepareContentView(ViewDetailType, viewModel);
           await viewDetail.Show(
             tabIsVisible,
@@ -450,14 +449,14 @@ namespace zenteNix.Views
                 // The detail view is remembered only when it was shown successfully; an invalid
                 // show leaves _ViewDetail unchanged and reselects the item that was selected
                 // before the tap.
-                self._ViewDetail = viewDetail;
+                _ViewDetail = viewDetail;
               }
               else
               {
                 // The callback may run off the UI thread, so the list selection is restored on the
                 // UI thread.
                 ToolsUI.RunOnUiThread(() => {
-                  self.RestorePreviousSelectedItem();
+                  RestorePreviousSelectedItem();
                 });
               }
             }

@@ -38,18 +38,14 @@ namespace zenteNix.Views
         async Task _butStockEquLineCardView_Clicked()
         {
             // Equipment may be null; the line card view then receives a null binding context.
-            var viewRes = await ClickOnTabbedButton<LineCardListView>(
+            ViewDetail = await ClickOnTabbedButton<LineCardListView>(
                                 _stkTabBar, _GridStockEquTabbed, _butStockEquLineCardView, ViewModel.Equipment?.LineCardListViewModel);
-
-            ViewDetail =  viewRes;
         }
 
         async Task _butStockEquNotes_Clicked()
         {
-            var viewRes = await ClickOnTabbedButton<EquipmentNoteListView>(
+            ViewDetail = await ClickOnTabbedButton<EquipmentNoteListView>(
                                 _stkTabBar, _GridStockEquTabbed, _butStockEquNotes, ViewModel.Equipment?.EquipmentNotes);
-
-            ViewDetail = viewRes;
         }
 
         public async override void OnPushing()

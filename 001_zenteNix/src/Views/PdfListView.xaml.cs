@@ -153,8 +153,7 @@ namespace zenteNix.Views
 
                 foreach (PdfViewModel pdf in ViewModel)
                 {
-                    var s = pdf.FileName;
-                    if (f == s)
+                    if (f == pdf.FileName)
                     {
                         // Removal by value shrinks the array, and i-- makes the loop revisit the
                         // same index. For example, with a.pdf, b.pdf and c.pdf where b.pdf is
