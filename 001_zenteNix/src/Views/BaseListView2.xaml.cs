@@ -287,7 +287,7 @@ namespace zenteNix.Views
       }
     }
 
-    public async void _ListViewEntites_ItemTapped(object sender, ItemTappedEventArgs e)
+    public async void _ViewModelListView_ItemTapped(object sender, ItemTappedEventArgs e)
     {
       await OnTapped(e.Item as BaseViewModel);
       ViewModelListView.SelectedItem = e.Item;
@@ -322,7 +322,7 @@ namespace zenteNix.Views
       }
 
         
-      string choosen = await MainController.Instance.ViewController.CurrentPage.DisplayActionSheet(
+      string chosen = await MainController.Instance.ViewController.CurrentPage.DisplayActionSheet(
         Translate["IS_filters"],
         Translate["IS_cancel"],
         null,
@@ -331,9 +331,9 @@ namespace zenteNix.Views
       // Cancel is added only after the sheet is shown, because DisplayActionSheet already shows it
       // as its own button; choosing it returns its text, which then needs an entry here.
       actions[Translate["IS_cancel"]] = CancelMenuFilter;
-      if (choosen != null)
+      if (chosen != null)
       {
-        await actions[choosen]();
+        await actions[chosen]();
       }
     }
 
@@ -528,12 +528,12 @@ namespace zenteNix.Views
       {
         // ItemTapped is detached while the selection is set in code so the restore is not treated
         // as a new tap; finally reattaches it even if setting the selection throws.
-        ViewModelListView.ItemTapped -= _ListViewEntites_ItemTapped;
+        ViewModelListView.ItemTapped -= _ViewModelListView_ItemTapped;
         ViewModelListView.SelectedItem = _PreviousSelectedItem;
       }
       finally
       {
-        ViewModelListView.ItemTapped += _ListViewEntites_ItemTapped;
+        ViewModelListView.ItemTapped += _ViewModelListView_ItemTapped;
       }
     }
 
@@ -557,7 +557,7 @@ namespace zenteNix.Views
       base.OnPushing();
       SetBindingSelectedItem();
       _EntryQuickSearch.TextChanged += _EntryQuickSearch_TextChanged;
-      ViewModelListView.ItemTapped += _ListViewEntites_ItemTapped;
+      ViewModelListView.ItemTapped += _ViewModelListView_ItemTapped;
     }
 
     public override void OnPushed()
@@ -587,7 +587,7 @@ namespace zenteNix.Views
       ViewModelListView.RemoveBinding(ListView.SelectedItemProperty);
       _EntryQuickSearch.TextChanged -= _EntryQuickSearch_TextChanged;
       _EntryQuickSearch.ClearValue(Entry.TextProperty);
-      ViewModelListView.ItemTapped -= _ListViewEntites_ItemTapped;
+      ViewModelListView.ItemTapped -= _ViewModelListView_ItemTapped;
       _ViewModelListView.SelectedItem = null;
     }
 
