@@ -53,18 +53,18 @@ namespace zenteNix.Views
                         var res = await Save(true);
                         if(res == eValidationResult.OK || res == eValidationResult.None)
                         {
-                            bool pdfValidOrNotPreset = true;
+                            bool pdfValidOrNotPresent = true;
 
                             if(controlValidationPdf)
                             {
-                                pdfValidOrNotPreset = await ControlValidationPdf();
+                                pdfValidOrNotPresent = await ControlValidationPdf();
                             }
 
-                            if (pdfValidOrNotPreset)
+                            if (pdfValidOrNotPresent)
                             {
-                                var photoValidOrNotPreset = await ControlValidationPhoto();
+                                var photoValidOrNotPresent = await ControlValidationPhoto();
 
-                                if (photoValidOrNotPreset)
+                                if (photoValidOrNotPresent)
                                 {
                                     // The view is disabled while the signature screen is shown;
                                     // something outside this file has to enable it again.
@@ -219,16 +219,16 @@ namespace zenteNix.Views
                 // confirmation still gate the end of the check.
                 if(ViewModel.CustomerAbsent)
                 {
-                    var pdfValidOrNotPreset = await ControlValidationPdf();
+                    var pdfValidOrNotPresent = await ControlValidationPdf();
 
-                    if (!pdfValidOrNotPreset)
+                    if (!pdfValidOrNotPresent)
                     {
                         return;
                     }
 
-                    var photoValidOrNotPreset = await ControlValidationPhoto();
+                    var photoValidOrNotPresent = await ControlValidationPhoto();
 
-                    if (!photoValidOrNotPreset)
+                    if (!photoValidOrNotPresent)
                     {
                         return;
                     }
@@ -236,9 +236,9 @@ namespace zenteNix.Views
                 }
                 else if (ViewModel.Signature == null && !ViewModel.CustomerAbsent)
                 {
-                    var pdfValidOrNotPreset = await ControlValidationPdf();
+                    var pdfValidOrNotPresent = await ControlValidationPdf();
 
-                    if (!pdfValidOrNotPreset)
+                    if (!pdfValidOrNotPresent)
                     {
                         return;
                     }

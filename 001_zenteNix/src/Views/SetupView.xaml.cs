@@ -278,9 +278,9 @@ namespace zenteNix.Views
             // thrown.
             if(!App.Setup.FromInstallation)
             {
-                var messsage = Translator.Instance["IS_technician_reset"]+"\n"+Translator.Instance["IS_confirm"];
+                var message = Translator.Instance["IS_technician_reset"]+"\n"+Translator.Instance["IS_confirm"];
             
-                res = await MainController.Instance.ViewController.DisplayAlert(Translator.Instance["IS_warning"],messsage, Translator.Instance["IS_yes"],Translator.Instance["IS_no"]);
+                res = await MainController.Instance.ViewController.DisplayAlert(Translator.Instance["IS_warning"],message, Translator.Instance["IS_yes"],Translator.Instance["IS_no"]);
             }
 
             // A refusal is shown as an exception so that callers stop at once and their catch
