@@ -115,8 +115,8 @@ namespace zenteNix.Views
                 TaskCompletionSource<bool> tcsAskPrivacyPolicyConsent = new TaskCompletionSource<bool>();
                 // The popup width is the display width capped at 500, so a display 1080 wide gives
                 // 500 and one 400 wide gives 400.
-                double localPopupSecondpageWith = Math.Min(DeviceDisplay.MainDisplayInfo.Width, 500.0);
-                AskPrivacyPolicyConsent currentAskPrivacyPolicyConsentPopupPage = new AskPrivacyPolicyConsent(tcsAskPrivacyPolicyConsent, localPopupSecondpageWith);
+                double popupWidth = Math.Min(DeviceDisplay.MainDisplayInfo.Width, 500.0);
+                AskPrivacyPolicyConsent currentAskPrivacyPolicyConsentPopupPage = new AskPrivacyPolicyConsent(tcsAskPrivacyPolicyConsent, popupWidth);
                 await MainController.Instance.ViewController.NavigationPage.Navigation.PushPopupAsync(currentAskPrivacyPolicyConsentPopupPage, true);
                 Settings.CanExecuteInsights = await tcsAskPrivacyPolicyConsent.Task;
             }
@@ -270,9 +270,9 @@ namespace zenteNix.Views
 
             if (App.Current.FlyoutPage.Detail != null && App.Current.FlyoutPage.Detail is NorsarixNavigationPage)
             {
-                if (MainController.Instance.DeviceController.CurrentContentView is BaseValidationView currentProductView)
+                if (MainController.Instance.DeviceController.CurrentContentView is BaseValidationView currentValidationView)
                 {
-                    localValidationResult = await currentProductView.Validation();
+                    localValidationResult = await currentValidationView.Validation();
                 }
             }
 
@@ -280,16 +280,16 @@ namespace zenteNix.Views
             // Popped, new master Pushed.
             if (localValidationResult != eValidationResult.Cancel)
             {
-                BaseView viewController = MainController.Instance.DeviceController.CurrentContentView;
+                BaseView currentView = MainController.Instance.DeviceController.CurrentContentView;
                 BaseView viewMaster = MainController.Instance.ViewController.MasterView;
 
-                if (viewController != null)
+                if (currentView != null)
                 {
-                    viewController.RaisePopping();
+                    currentView.RaisePopping();
 
                     // The master view is raised separately only when it is not the current view,
                     // so it never gets the same event twice.
-                    if (viewController != viewMaster)
+                    if (currentView != viewMaster)
                     {
                         viewMaster.RaisePopping();
                     }
@@ -298,19 +298,19 @@ namespace zenteNix.Views
                 pageToDisplay = await pageSelecting();
                 if (pageToDisplay is TabletPage)
                 {
-                    TabletPage myProductPage = (TabletPage)pageToDisplay;
+                    TabletPage tabletPage = (TabletPage)pageToDisplay;
 
-                    if (myProductPage.ContentMaster != null)
+                    if (tabletPage.ContentMaster != null)
                     {
-                        myProductPage.ContentMaster.RaisePushing();
+                        tabletPage.ContentMaster.RaisePushing();
                     }
                 }
 
-                if (viewController != null)
+                if (currentView != null)
                 {
-                    viewController.RaisePopped();
+                    currentView.RaisePopped();
 
-                    if (viewController != viewMaster)
+                    if (currentView != viewMaster)
                     {
                         viewMaster.RaisePopped();
                     }
@@ -352,30 +352,30 @@ namespace zenteNix.Views
 
         private void newPage_Popped(object sender, NavigationEventArgs e)
         {
-            NorsarixNavigationPage ionp = e.Page as NorsarixNavigationPage;
-            if (ionp != null)
+            NorsarixNavigationPage navigationPage = e.Page as NorsarixNavigationPage;
+            if (navigationPage != null)
             {
-                ionp.Popping += newPage_Popping;
+                navigationPage.Popping += newPage_Popping;
             }
 
             // After a pop, the current page, toolbar and OnAppearing follow the new top of the
             // stack. This assumes its content is a BaseView.
             MainController.Instance.ViewController.CurrentPage = (ContentPage)MainController.Instance.ViewController.NavigationPage.CurrentPage;
 
-            ContentPage ionep = e.Page as ContentPage;
-            if (ionep != null)
+            ContentPage poppedPage = e.Page as ContentPage;
+            if (poppedPage != null)
             {
-                BaseView localCurrentPage = ionep.Content as BaseView;
-                if (localCurrentPage != null)
+                BaseView poppedView = poppedPage.Content as BaseView;
+                if (poppedView != null)
                 {
-                    localCurrentPage.RaisePopped();
+                    poppedView.RaisePopped();
                 }
             }
 
-            if (MainController.Instance.ViewController.NavigationPage.CurrentPage is ContentPage ionbp)
+            if (MainController.Instance.ViewController.NavigationPage.CurrentPage is ContentPage currentPage)
             {
-                MainController.Instance.DeviceController.GenerateToolbarItems(ionbp);
-                ((BaseView)ionbp.Content).OnAppearing();
+                MainController.Instance.DeviceController.GenerateToolbarItems(currentPage);
+                ((BaseView)currentPage.Content).OnAppearing();
             }
         }
 
