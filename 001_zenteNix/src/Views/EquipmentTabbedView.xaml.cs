@@ -64,13 +64,13 @@ namespace zenteNix.Views
             {
                 if (MainController.Instance.ViewController.CurrentPage != null)
                 {
-                    if(MainController.Instance.ViewController.CurrentPage.BindingContext is BaseViewModel qbind)
+                    if(MainController.Instance.ViewController.CurrentPage.BindingContext is BaseViewModel pageViewModel)
                     {
                         if (BindingContext is BaseViewModel currentBind)
                         {
                             // On tablets the parent page title becomes the menu path, e.g. "Stock
                             // > Pump 4", while this screen is open.
-                            qbind.Title = MainController.Instance.MenuPage.MenuPageItemSelection.ItemName
+                            pageViewModel.Title = MainController.Instance.MenuPage.MenuPageItemSelection.ItemName
                                           + " > " + currentBind.Title;
                         }
                     }
@@ -86,12 +86,12 @@ namespace zenteNix.Views
             {
                 if (MainController.Instance.ViewController.CurrentPage != null)
                 {
-                    if (MainController.Instance.ViewController.CurrentPage.BindingContext is BaseViewModel qbind
+                    if (MainController.Instance.ViewController.CurrentPage.BindingContext is BaseViewModel pageViewModel
                         && BindingContext is BaseViewModel currentBind)
                     {
                         // Restores the parent title to the bare menu item name, undoing the path
                         // set when the binding context changed.
-                        qbind.Title = MainController.Instance.MenuPage.MenuPageItemSelection.ItemName;
+                        pageViewModel.Title = MainController.Instance.MenuPage.MenuPageItemSelection.ItemName;
                     }
                 }
             }

@@ -146,14 +146,14 @@ namespace zenteNix.Views
             //On filtre par rapport aux fichiers déjà importés
             for (int i = 0; i < pdfTemplates.Length; i++)
             {
-                var f = Path.GetFileName(pdfTemplates[i]);
+                var templateName = Path.GetFileName(pdfTemplates[i]);
                 // The full path is replaced in place by the bare file name, so the sheet lists
                 // names and the chosen name can be combined with the template folder.
-                pdfTemplates[i] = f;
+                pdfTemplates[i] = templateName;
 
                 foreach (PdfViewModel pdf in ViewModel)
                 {
-                    if (f == pdf.FileName)
+                    if (templateName == pdf.FileName)
                     {
                         // Removal by value shrinks the array, and i-- makes the loop revisit the
                         // same index. For example, with a.pdf, b.pdf and c.pdf where b.pdf is

@@ -49,8 +49,8 @@ namespace zenteNix.Views
                 // one, the master fills the width; otherwise the detail does.
                 if (height > width)
                 {
-                    var w1 = StackLayoutDetail.Children.FirstOrDefault();
-                    if (w1 is null || visible is null || visible == w1)
+                    var firstChild = StackLayoutDetail.Children.FirstOrDefault();
+                    if (firstChild is null || visible is null || visible == firstChild)
                     {
                         StackLayoutDetail.IsVisible = false;
                         ViewModel.ColDetail = 0;
