@@ -194,10 +194,10 @@ namespace zenteNix.Views
         {
             var msg = Translator.Instance["IS_validationquestioncheck"];
             // The photo list is rewound and its first page read so the count reflects stored
-            // photos; a count of 0 adds a no-photos warning for every check type except 3.
+            // photos; a count of 0 adds a no-photos warning for every check type except StockCheck.
             ViewModel.PicturesList.ResetOffset();
             ViewModel.PicturesList.ReadNextData();
-            if(ViewModel.CheckType != 3)
+            if(ViewModel.CheckType != (int)eCheckType.StockCheck)
             {
                 if(ViewModel.PicturesList.Items.Count < 1)
                 {
