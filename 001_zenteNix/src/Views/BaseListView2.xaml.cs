@@ -179,7 +179,7 @@ namespace zenteNix.Views
             {
               b.BackgroundColor = Color.Transparent;
             }
-            newButton.BackgroundColor = Color.FromHex("30b3e7");
+            newButton.BackgroundColor = Colors.Instance.Button_Background_Selected;
             await taskOnTapped();
           }, 1);
         }
@@ -199,7 +199,7 @@ namespace zenteNix.Views
             {
               b.BackgroundColor = Color.Transparent;
             }
-            newButton.BackgroundColor = Color.FromHex("30b3e7");
+            newButton.BackgroundColor = Colors.Instance.Button_Background_Selected;
             actionOnTapped();
             return;
           }, 1);

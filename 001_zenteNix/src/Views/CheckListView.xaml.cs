@@ -173,7 +173,7 @@ namespace zenteNix.Views
 			};
 			if (buttonFocused is not null)
 			{ 
-				buttonFocused.BackgroundColor = Color.FromHex("30b3e7");
+				buttonFocused.BackgroundColor = Colors.Instance.Button_Background_Selected;
 			}
 		}
 
