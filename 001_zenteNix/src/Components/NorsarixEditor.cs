@@ -14,7 +14,7 @@ namespace zenteNix.Components
         public static readonly BindableProperty MaxLengthProperty =
                 BindableProperty.Create("MaxLength", typeof(int), typeof(NorsarixEditor), int.MaxValue);
 
-        public static readonly BindableProperty AutoCompletionProperty =
+        public static readonly BindableProperty DisableAutoCompletionProperty =
                 BindableProperty.Create("DisableAutoCompletion", typeof(bool), typeof(NorsarixEditor), false);
 
         public static readonly BindableProperty UppercaseProperty =
@@ -33,8 +33,8 @@ namespace zenteNix.Components
 
         public bool DisableAutoCompletion
         {
-            set { SetValue(AutoCompletionProperty, value); }
-            get { return (bool)GetValue(AutoCompletionProperty); }
+            set { SetValue(DisableAutoCompletionProperty, value); }
+            get { return (bool)GetValue(DisableAutoCompletionProperty); }
         }
 
         public bool Uppercase

@@ -50,10 +50,10 @@ namespace zenteNix.Components
         BindableProperty.Create("MaxDecimalNumber", typeof(int), typeof(NorsarixEntry), 0);
 
 
-        public static readonly BindableProperty AutoCapitalizeProperty =
+        public static readonly BindableProperty DisableAutoCapitalizeProperty =
                 BindableProperty.Create("DisableAutoCapitalize", typeof(bool), typeof(NorsarixEntry), false);
 
-        public static readonly BindableProperty AutoCompletionProperty =
+        public static readonly BindableProperty DisableAutoCompletionProperty =
                 BindableProperty.Create("DisableAutoCompletion", typeof(bool), typeof(NorsarixEntry), false);
 
         public static readonly BindableProperty UppercaseProperty =
@@ -61,14 +61,14 @@ namespace zenteNix.Components
 
         public bool DisableAutoCapitalize
         {
-            set { SetValue(AutoCapitalizeProperty, value); }
-            get { return (bool)GetValue(AutoCapitalizeProperty); }
+            set { SetValue(DisableAutoCapitalizeProperty, value); }
+            get { return (bool)GetValue(DisableAutoCapitalizeProperty); }
         }
 
         public bool DisableAutoCompletion
         {
-            set { SetValue(AutoCompletionProperty, value); }
-            get { return (bool)GetValue(AutoCompletionProperty); }
+            set { SetValue(DisableAutoCompletionProperty, value); }
+            get { return (bool)GetValue(DisableAutoCompletionProperty); }
         }
 
         public bool Uppercase
