@@ -13,10 +13,10 @@ namespace zenteNix.Views
             InitializeComponent();
             // InitializeComponent must run first so the address stack exists before the tap
             // handler is attached.
-            _StackAddress.SetOnTapped(_Adress_Clicked, 1);
+            _StackAddress.SetOnTapped(_Address_Clicked, 1);
         }
 
-        void _Adress_Clicked()
+        void _Address_Clicked()
         {
             // A zero latitude or longitude counts as unset, so an address on the equator or prime
             // meridian never opens the map; a missing contract or address does nothing.
