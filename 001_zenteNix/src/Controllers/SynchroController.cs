@@ -1530,7 +1530,7 @@ namespace zenteNix.Controllers
                         if (exception is NorsarixException)
                         {
                             // Wrong credentials get an OK-only alert, so no retry is offered.
-                            if (exception is InvalidUserOrPasswordExcpetion)
+                            if (exception is InvalidUserOrPasswordException)
                             {
                                 await MainController.Instance.ViewController.DisplayAlert(string.Empty, exception.Message, "OK");
                                 reponse = false;

@@ -26,9 +26,9 @@ namespace zenteNix.Helpers
     /// <summary>
     /// The web service refused the login or the password.
     /// </summary>
-    public class InvalidUserOrPasswordExcpetion : NorsarixException
+    public class InvalidUserOrPasswordException : NorsarixException
     {
-        public InvalidUserOrPasswordExcpetion(Exception inner = null) : base("IS_invalid_user_or_password", inner)
+        public InvalidUserOrPasswordException(Exception inner = null) : base("IS_invalid_user_or_password", inner)
         {
         }
     }

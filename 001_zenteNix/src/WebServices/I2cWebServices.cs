@@ -59,7 +59,7 @@ namespace zenteNix.WebServices
         }
 
         /// <summary>
-        /// 401 gives InvalidUserOrPasswordExcpetion, the time-out TimeOutException, the caller's cancellation an
+        /// 401 gives InvalidUserOrPasswordException, the time-out TimeOutException, the caller's cancellation an
         /// OperationCanceledException, any other HTTP error or SOAP fault NorsarixHttpResponseException.
         /// </summary>
         private async Task<TResponse> Call<TRequest, TResponse>(string operation, TRequest request, CancellationToken token)
@@ -99,7 +99,7 @@ namespace zenteNix.WebServices
                     {
                         if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
-                            throw new InvalidUserOrPasswordExcpetion();
+                            throw new InvalidUserOrPasswordException();
                         }
 
                         return ReadAnswer<TResponse>(operation, response, await response.Content.ReadAsStringAsync());
