@@ -1739,7 +1739,7 @@ namespace zenteNix.Controllers
             }
         }
 
-        public bool SynchroInProgres
+        public bool SynchroInProgress
         {
 
             get => _SynchroInProgress;
@@ -1757,7 +1757,7 @@ namespace zenteNix.Controllers
             }
         }
 
-        public bool IsConnectedSynchroNotInProgress => IsConnected && !SynchroInProgres;
+        public bool IsConnectedSynchroNotInProgress => IsConnected && !SynchroInProgress;
 
         public bool IsConnected => CrossConnectivity.Current.IsConnected;
         #endregion
@@ -1873,7 +1873,7 @@ namespace zenteNix.Controllers
             // and reported, never rethrown, so the scheduler loop keeps going.
             try
             {
-                MainController.Instance.SynchroController.SynchroInProgres = true;
+                MainController.Instance.SynchroController.SynchroInProgress = true;
 
                 // While a check is open the run is skipped, not queued; the next scheduled pass
                 // tries again.
@@ -1914,7 +1914,7 @@ namespace zenteNix.Controllers
             }
             finally
             {
-                MainController.Instance.SynchroController.SynchroInProgres = false;
+                MainController.Instance.SynchroController.SynchroInProgress = false;
                 // A fresh delay source after each run lets ForceSynchro cut the next wait short.
                 _CancelDelay = new CancellationTokenSource();
             }
