@@ -334,8 +334,8 @@ namespace zenteNix.Controllers
                                 // Selects rows whose join finds no referenced record but whose key
                                 // is still set. Associations add further conditions, and a NULL
                                 // association value adds the column itself as a boolean condition.
-                                string fromReferecedTableSQL = " WHERE NOT EXISTS (SELECT * FROM " + $"{(foreignKeyJoin.Alias == null ? modelRef.Name : modelRef.Name + " AS " + foreignKeyJoin.Alias)}" + $" WHERE {foreignKeyJoin.SQLJoin})";
-                                fromReferecedTableSQL += " AND " + property.Name + " IS NOT NULL ";
+                                string fromReferencedTableSQL = " WHERE NOT EXISTS (SELECT * FROM " + $"{(foreignKeyJoin.Alias == null ? modelRef.Name : modelRef.Name + " AS " + foreignKeyJoin.Alias)}" + $" WHERE {foreignKeyJoin.SQLJoin})";
+                                fromReferencedTableSQL += " AND " + property.Name + " IS NOT NULL ";
                                 Dictionary<string, string> deleteParams = new Dictionary<string, string>();
 
                                 foreach (var association in foreignKeyJoin.Associations)
@@ -349,11 +349,11 @@ namespace zenteNix.Controllers
                                     {
                                         if (association.Value == null)
                                         {
-                                            fromReferecedTableSQL += " AND " + association.Key.Name;
+                                            fromReferencedTableSQL += " AND " + association.Key.Name;
                                         }
                                         else
                                         {
-                                            fromReferecedTableSQL += " AND " + association.Key.Name + " IS NOT NULL ";
+                                            fromReferencedTableSQL += " AND " + association.Key.Name + " IS NOT NULL ";
                                             deleteParams.Add(association.Key.Name, association.Value.Name);
                                         }
                                     }
@@ -361,17 +361,17 @@ namespace zenteNix.Controllers
                                     {
                                         if (association.Value == null)
                                         {
-                                            fromReferecedTableSQL += " AND " + association.Key.Name;
+                                            fromReferencedTableSQL += " AND " + association.Key.Name;
                                         }
                                         else
                                         {
-                                            fromReferecedTableSQL += " AND " + association.Value.Name + " IS NOT NULL ";
+                                            fromReferencedTableSQL += " AND " + association.Value.Name + " IS NOT NULL ";
                                             deleteParams.Add(association.Key.Name, association.Value.Name);
                                         }
                                     }
                                 }
 
-                                selectSQL += fromReferecedTableSQL;
+                                selectSQL += fromReferencedTableSQL;
 
                                 TableMapping tm = MainController.Instance.DBConnection.GetMapping(modelType);
                                 var nonRefRowsCount = MainController.Instance.DBConnection.Query(tm, selectSQL).Count;
@@ -382,7 +382,7 @@ namespace zenteNix.Controllers
                                 if (nonRefRowsCount > 0 && foreignKeyJoin.DeleteIfForeignKeyNotFound)
                                 {
                                     //Il y a des lignes à supprimer
-                                    string deleteSQL = "DELETE FROM " + tableName + fromReferecedTableSQL;
+                                    string deleteSQL = "DELETE FROM " + tableName + fromReferencedTableSQL;
                                     MainController.Instance.DBConnection.Execute(deleteSQL);
                                 }
                             }
@@ -424,7 +424,7 @@ namespace zenteNix.Controllers
 
                 // Example: with no download, 5 percent is used and 95 is left. After 3 of 10 logs,
                 // 5 + 95 * 3 / 10 = 33.
-                int remaingPercentProgression = 100 - percentProgression;
+                int remainingPercentProgression = 100 - percentProgression;
 
                 foreach (IGrouping<bool, Log> groupLogsFileOrOther in logGroupBy)
                 {
@@ -500,7 +500,7 @@ namespace zenteNix.Controllers
                                             {
                                                 Interface = MainController.Instance.SynchroController.InterfaceSetup
                                             };
-                                        await SynchronizeLogFile(request, oneLogFile, file, percentProgression, remaingPercentProgression, progressCount, logs.Count, token, reset, progressDialog);
+                                        await SynchronizeLogFile(request, oneLogFile, file, percentProgression, remainingPercentProgression, progressCount, logs.Count, token, reset, progressDialog);
                                         }
                                     }
 
@@ -515,7 +515,7 @@ namespace zenteNix.Controllers
                                     };
 
                                     await SynchronizeLogFile(request, oneLogFile, file, percentProgression,
-                                        remaingPercentProgression, progressCount, logs.Count, token, reset,
+                                        remainingPercentProgression, progressCount, logs.Count, token, reset,
                                         progressDialog);
 
                                     oneLogFile.Uploaded = true;
@@ -568,7 +568,7 @@ namespace zenteNix.Controllers
                                 if (!token.IsCancellationRequested)
                                 {
                                     progressDialog.SetMessage(Translator.Instance["IS_synchroinprogress"]);
-                                    progressDialog.SetProgression(percentProgression + (int)((double)(remaingPercentProgression * progressCount) / (double)logs.Count));
+                                    progressDialog.SetProgression(percentProgression + (int)((double)(remainingPercentProgression * progressCount) / (double)logs.Count));
                                 }
                             }
                         }
@@ -621,7 +621,7 @@ namespace zenteNix.Controllers
                             if (!token.IsCancellationRequested)
                             {
                                 progressDialog.SetMessage(Translator.Instance["IS_synchroinprogress"]);
-                                progressDialog.SetProgression(percentProgression + (int)((double)(remaingPercentProgression * progressCount) / (double)logs.Count));
+                                progressDialog.SetProgression(percentProgression + (int)((double)(remainingPercentProgression * progressCount) / (double)logs.Count));
                             }
                         }
                     }
@@ -745,7 +745,7 @@ namespace zenteNix.Controllers
             return results;
         }
 
-        public async Task SynchronizeLogFile(SetLogsRequest request, Log oneLogFile, zenteNix.Models.file file, int percentProgression, int remaingPercentProgression, int progressCount, int logsCount, CancellationToken token, bool reset, NorsarixProgressDialog progressDialog)
+        public async Task SynchronizeLogFile(SetLogsRequest request, Log oneLogFile, zenteNix.Models.file file, int percentProgression, int remainingPercentProgression, int progressCount, int logsCount, CancellationToken token, bool reset, NorsarixProgressDialog progressDialog)
         {
             // The JSON is cut into 100000-character parts. Example: 250000 characters give three
             // requests of 100000, 100000 and 50000. The first is sent as "C" and the rest as "U",
@@ -758,11 +758,11 @@ namespace zenteNix.Controllers
                 using (StringReader sr = new StringReader(jsonFileFull))
                 {
                     char[] bufferRead = new char[partSize];
-                    int charsReads;
+                    int charsRead;
                     int offset = 0;
 
 
-                    while ((charsReads = await sr.ReadAsync(bufferRead, 0, partSize)) > 0)
+                    while ((charsRead = await sr.ReadAsync(bufferRead, 0, partSize)) > 0)
                     {
                         token.ThrowIfCancellationRequested();
                         IDS_I2cWebServices clientSetLogs = MainController.Instance.SynchroController.GetNewClient();
@@ -779,14 +779,14 @@ namespace zenteNix.Controllers
                         // The buffer is reused, so after a short last read it still holds
                         // characters from the previous part. Substring keeps only the ones just
                         // read.
-                        oneLogFile.DataAfter = new string(bufferRead).Substring(0, charsReads);
+                        oneLogFile.DataAfter = new string(bufferRead).Substring(0, charsRead);
                         request.Logs = new List<Log>() { oneLogFile };
 
                         // Multi-part flags are set only when the file needs more than one request.
                         // A single-part file goes as an ordinary SetLogs.
-                        if (offset != 0 || charsReads != jsonFileFull.Length)
+                        if (offset != 0 || charsRead != jsonFileFull.Length)
                         {
-                            bool isMultiplePartFinish = offset + charsReads == jsonFileFull.Length;
+                            bool isMultiplePartFinish = offset + charsRead == jsonFileFull.Length;
                             request.IsMultiPart = true;
                             request.MultiPartFinish = isMultiplePartFinish;
                             /**
@@ -799,7 +799,7 @@ namespace zenteNix.Controllers
 
                         // Offset moves before the response is checked. It only feeds the progress
                         // below and the finish test of the next part.
-                        offset += charsReads;
+                        offset += charsRead;
 
                         setLogsResponse.EnsureSuccessCode();
                         if (reset || App.Setup.FromInstallation)
@@ -808,7 +808,7 @@ namespace zenteNix.Controllers
                             {
                                 // Example: 5 percent done, 95 left, 2 logs done, 100000 of 250000
                                 // characters sent and 10 logs give 5 + 95 * (2 + 0.4) / 10 = 27.
-                                int percent = percentProgression + (int)((double)(remaingPercentProgression * (progressCount + ((double)offset / (double)jsonFileFull.Length))) / logsCount);
+                                int percent = percentProgression + (int)((double)(remainingPercentProgression * (progressCount + ((double)offset / (double)jsonFileFull.Length))) / logsCount);
 
                                 progressDialog.SetMessage(Translator.Instance["IS_synchroinprogress"]);
                                 progressDialog.SetProgression(percent);
@@ -852,10 +852,10 @@ namespace zenteNix.Controllers
                 string deleteMatChk = "DELETE FROM mat_chk WHERE mchk_datedem < ? ";
                 // Checks whose mchk_datedem is earlier than one calendar month before today are
                 // removed. Example: one dated 40 days ago goes, and one dated 20 days ago stays.
-                DateTime todayAgo = DateTime.Today.AddMonths(-1);
+                DateTime oneMonthAgo = DateTime.Today.AddMonths(-1);
 
                 string selectMatChk = "SELECT * FROM mat_chk WHERE mchk_datedem < ? ";
-                List<mat_chk> todelete = MainController.Instance.DBConnection.Query<mat_chk>(selectMatChk, todayAgo);
+                List<mat_chk> todelete = MainController.Instance.DBConnection.Query<mat_chk>(selectMatChk, oneMonthAgo);
                 if (todelete.Count > 0)
                 {
                     string guids = "";
@@ -863,7 +863,7 @@ namespace zenteNix.Controllers
                     {
                         guids += cls.GUID.ToString() + " ; ";
                     }
-                    MainController.Instance.DBConnection.Execute(deleteMatChk, todayAgo);
+                    MainController.Instance.DBConnection.Execute(deleteMatChk, oneMonthAgo);
                 }
 
                 // Suppression des fichiers n'ayant plus de correspondance 
@@ -1271,9 +1271,9 @@ namespace zenteNix.Controllers
                     ToolsUI.ShowToast(Translator.Instance["IS_synchro_pb"]);
                     return null;
                 }
-                catch (Exception encapsalation)
+                catch (Exception encapsulation)
                 {
-                    iMobInsightsClient.Report(new Exception("Problem to generate error log", encapsalation), Severity.Error);
+                    iMobInsightsClient.Report(new Exception("Problem to generate error log", encapsulation), Severity.Error);
                     return null;
                 }
             }
