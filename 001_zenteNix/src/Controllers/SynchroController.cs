@@ -447,7 +447,7 @@ namespace zenteNix.Controllers
                                 {
                                     iMobInsightsClient.Report(new Exception("Pb pour déserialiser le DataAfter pour le log de type file et ayant pour DataGuid = " + oneLogFile.DataGuid.ToString() + ". On repart de file pour regénérer DataAfter. Exception.Message = " + e.Message)
                                     {
-                                        Data = { { "DataAfter", (object)(oneLogFile.DataAfter) } }
+                                        Data = { { "DataAfter", oneLogFile.DataAfter } }
                                     }, Severity.Error);
                                     //on est retombé en erreur lors de la deserialization du file.
                                     //Essayons de repartir du file qui est en base de données pour régénérer DataAfter
@@ -456,7 +456,7 @@ namespace zenteNix.Controllers
                                     {
                                         throw new Exception("Pb pour déserialiser le DataAfter pour le log de type file et ayant pour DataGuid = " + oneLogFile.DataGuid.ToString() + ". Impossible de trouver file dans la base de données. Exception.Message = " + e.Message)
                                         {
-                                            Data = { { "DataAfter", (object)(oneLogFile.DataAfter) } }
+                                            Data = { { "DataAfter", oneLogFile.DataAfter } }
                                         };
                                     }
                                 }
@@ -474,13 +474,13 @@ namespace zenteNix.Controllers
                                         {
                                             Data =
                                             {
-                                                { "f_fk_guid", (object)(file.f_fk_guid) },
-                                                { "f_fk_table", (object)(file.f_fk_table) },
-                                                { "f_filename", (object)(file.f_filename) },
-                                                { "f_type", (object)(file.f_type) },
-                                                { "f_creationdate", (object)(file.f_creationdate) },
-                                                { "f_modificationdate", (object)(file.f_modificationdate) },
-                                                { "f_path", (object)(file.f_path) }
+                                                { "f_fk_guid", file.f_fk_guid },
+                                                { "f_fk_table", file.f_fk_table },
+                                                { "f_filename", file.f_filename },
+                                                { "f_type", file.f_type },
+                                                { "f_creationdate", file.f_creationdate },
+                                                { "f_modificationdate", file.f_modificationdate },
+                                                { "f_path", file.f_path }
                                             }
                                         }, Severity.Error);
                                     }
