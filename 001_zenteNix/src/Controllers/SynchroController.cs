@@ -1574,7 +1574,7 @@ namespace zenteNix.Controllers
         /// <param name="reset"></param>
         /// <returns></returns>
         /// <exception cref="NorsarixNoConnectionException"></exception>
-        /// <exception cref="NorsarixTimeOutException"></exception>
+        /// <exception cref="TimeOutException"></exception>
         public async Task SynchronizeWithErrorsManagement(CancellationTokenSource token, bool reset)
         {
             SynchroInfo synchroInfo = new SynchroInfo();
