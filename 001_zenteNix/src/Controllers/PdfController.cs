@@ -1,3 +1,4 @@
+using zenteNix.Enums;
 using zenteNix.Helpers;
 using zenteNix.ViewModels;
 using zenteNix.Views;
@@ -25,14 +26,14 @@ namespace zenteNix.Controllers
             {
                 switch (checkType)
                 {
-                    case 0:
-                    case 3:
+                    case (byte)eCheckType.CheckOut:
+                    case (byte)eCheckType.StockCheck:
                         if (!fieldName.EndsWith("-R"))
                         {
                             viewModelFieldName = fieldName.Replace("-S", "");
                         }
                         break;
-                    case 1:
+                    case (byte)eCheckType.CheckIn:
                         if (fieldName.EndsWith("-S"))
                         {
                             viewModelFieldName = "CheckOrigin." + fieldName.Replace("-S", "");
@@ -72,11 +73,11 @@ namespace zenteNix.Controllers
                 string typeField;
                 switch (checkType)
                 {
-                    case 0:
-                    case 3:
+                    case (byte)eCheckType.CheckOut:
+                    case (byte)eCheckType.StockCheck:
                         typeField = "-S";
                         break;
-                    case 1:
+                    case (byte)eCheckType.CheckIn:
                         typeField = "-R";
                         break;
                     default:
@@ -167,12 +168,12 @@ namespace zenteNix.Controllers
                 string signfieldVersion2;
                 switch (checkType)
                 {
-                    case 0:
-                    case 3:
+                    case (byte)eCheckType.CheckOut:
+                    case (byte)eCheckType.StockCheck:
                         signfieldVersion1 = "SIGNU-S";
                         signfieldVersion2 = "SIGNATURE-S";
                         break;
-                    case 1:
+                    case (byte)eCheckType.CheckIn:
                         signfieldVersion1 = "SIGNU-R";
                         signfieldVersion2 = "SIGNATURE-R";
                         break;
