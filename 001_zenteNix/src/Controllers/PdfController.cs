@@ -160,8 +160,6 @@ namespace zenteNix.Controllers
         {
             try
             {
-                var pdfPath = pdfViewModel.Path;
-                var toolsIO = PlatformServices.Get<IDS_FileIO>();
                 var check = pdfViewModel.Check;
                 var checkType = check?.CheckType;
                 string signfieldVersion1;
@@ -242,7 +240,6 @@ namespace zenteNix.Controllers
         {
             try
             {
-                var pdfPath = pdfViewModel.Path;
                 await ModifyPdf(pdfViewModel, null, true);
                 return false;
             }
@@ -257,8 +254,6 @@ namespace zenteNix.Controllers
         {
             try
             {
-                var pdfPath = pdfViewModel.Path;
-                var toolsIO = PlatformServices.Get<IDS_FileIO>();
                 var check = pdfViewModel.Check;
                 var checkType = check?.CheckType;
                 await ModifyPdf(pdfViewModel, (pdfLoadedDocument) =>
@@ -340,8 +335,6 @@ namespace zenteNix.Controllers
         {
             try
             {
-                var pdfPath = pdfViewModel.Path;
-                var toolsIO = PlatformServices.Get<IDS_FileIO>();
                 var check = pdfViewModel.Check;
                 await ModifyPdf(pdfViewModel, (pdfLoadedDocument) =>
                 {
