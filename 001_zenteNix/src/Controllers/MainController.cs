@@ -288,11 +288,11 @@ namespace zenteNix.Controllers
                     // The stored number is cut to its first two dot-separated parts and any
                     // "Version " prefix is dropped, so "Version 2.52.1" becomes 2.52; a number
                     // without a dot would throw here.
-                    var _Tmp1 = VersionInfo.DatabaseVersion.Number.Split('.')[0].Replace("Version ", "");
-                    var _Tmp2 = VersionInfo.DatabaseVersion.Number.Split('.')[1];
+                    var _Major = VersionInfo.DatabaseVersion.Number.Split('.')[0].Replace("Version ", "");
+                    var _Minor = VersionInfo.DatabaseVersion.Number.Split('.')[1];
                     // The invariant culture keeps the dot as the decimal separator whatever the
                     // device language, otherwise "2.52" could fail to parse on a French device.
-                    _Version = double.Parse(_Tmp1 + "." + _Tmp2, System.Globalization.CultureInfo.InvariantCulture);
+                    _Version = double.Parse(_Major + "." + _Minor, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -538,9 +538,9 @@ namespace zenteNix.Controllers
                                 _Document.Save(ms);
                             }
 
-                            byte[] databyce = ms.ToArray();
-                            _File.f_data = databyce;
-                            System.IO.File.WriteAllBytes(_File.f_path, databyce);
+                            byte[] databytes = ms.ToArray();
+                            _File.f_data = databytes;
+                            System.IO.File.WriteAllBytes(_File.f_path, databytes);
                         }
                         // The log entry is updated with the new bytes so the upload sends the
                         // rewritten PDF and not the old one.
@@ -665,11 +665,11 @@ namespace zenteNix.Controllers
             if (model == null)
                 return null;
 
-            Dictionary<Guid, BaseViewModel> _DictSAV;
-            if (!_CacheViewModel.TryGetValue(viewModelType, out _DictSAV))
+            Dictionary<Guid, BaseViewModel> _ViewModelsByGuid;
+            if (!_CacheViewModel.TryGetValue(viewModelType, out _ViewModelsByGuid))
             {
-                _DictSAV = new Dictionary<Guid, BaseViewModel>();
-                _CacheViewModel.Add(viewModelType, _DictSAV);
+                _ViewModelsByGuid = new Dictionary<Guid, BaseViewModel>();
+                _CacheViewModel.Add(viewModelType, _ViewModelsByGuid);
             }
             // Si le model est déjà un view model, on le met en cache dans la liste des view models du type adéquat, et on le retourne
             BaseViewModel _BaseViewModel = null;
@@ -677,19 +677,19 @@ namespace zenteNix.Controllers
             // entry with the same GUID.
             if ((_BaseViewModel = model as BaseViewModel) != null)
             {
-                _DictSAV[_BaseViewModel.GUID] = _BaseViewModel;
+                _ViewModelsByGuid[_BaseViewModel.GUID] = _BaseViewModel;
             }
             else
             {
-                if (!_DictSAV.TryGetValue(model.GUID, out _BaseViewModel)) 
+                if (!_ViewModelsByGuid.TryGetValue(model.GUID, out _BaseViewModel)) 
                 {
                     _BaseViewModel = (BaseViewModel)Activator.CreateInstance(viewModelType);
-                    _DictSAV.Add(model.GUID, _BaseViewModel);
+                    _ViewModelsByGuid.Add(model.GUID, _BaseViewModel);
                 }
                 else if (_BaseViewModel == null)
                 {
                     _BaseViewModel = (BaseViewModel)Activator.CreateInstance(viewModelType);
-                    _DictSAV[model.GUID] = _BaseViewModel;
+                    _ViewModelsByGuid[model.GUID] = _BaseViewModel;
                 }
                 // The model is set again even on a cache hit, so the cached view model gets the
                 // latest data.
@@ -714,8 +714,8 @@ namespace zenteNix.Controllers
 
             if (key != Guid.Empty)
             {
-                Dictionary<Guid, BaseViewModel> _DictSAV;
-                if (!(_CacheViewModel.TryGetValue(viewModelType, out _DictSAV) && _DictSAV.TryGetValue(key, out _BaseViewModel)))
+                Dictionary<Guid, BaseViewModel> _ViewModelsByGuid;
+                if (!(_CacheViewModel.TryGetValue(viewModelType, out _ViewModelsByGuid) && _ViewModelsByGuid.TryGetValue(key, out _BaseViewModel)))
                 {
                     // faire appel a la base de données pour la clé
                     var _SearchFilterViewModel = new SearchFilterViewModel(viewModelType);
@@ -735,12 +735,12 @@ namespace zenteNix.Controllers
                         // null without querying again.
                         if (_BaseViewModel == null)
                         {
-                            if (_DictSAV == null)
+                            if (_ViewModelsByGuid == null)
                             {
-                                _DictSAV = new Dictionary<Guid, BaseViewModel>();
-                                _CacheViewModel.Add(viewModelType, _DictSAV);
+                                _ViewModelsByGuid = new Dictionary<Guid, BaseViewModel>();
+                                _CacheViewModel.Add(viewModelType, _ViewModelsByGuid);
                             }
-                            _DictSAV.Add(key, _BaseViewModel);
+                            _ViewModelsByGuid.Add(key, _BaseViewModel);
                         }
                     }
                 }
