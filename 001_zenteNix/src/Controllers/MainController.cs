@@ -14,7 +14,6 @@ using solbeRel.DependencyServices;
 using Syncfusion.Pdf.Parsing;
 using zenteNix.Helpers;
 using System.IO;
-using zenteNix.Models;
 using solbeRel.iMobInsights;
 using System.Threading.Tasks;
 
