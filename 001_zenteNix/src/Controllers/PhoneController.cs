@@ -138,14 +138,14 @@ namespace zenteNix.Controllers
             // whether the root was reached.
             while (validationResult != eValidationResult.Cancel && MainController.Instance.DeviceController.CurrentContentView != MainController.Instance.DeviceController.DefaultContentView)
             { 
-                var x= MainController.Instance.DeviceController.PopDetailView();
-                if (x != null)
+                var popTask= MainController.Instance.DeviceController.PopDetailView();
+                if (popTask != null)
                 {
-                    validationResult = await x;
+                    validationResult = await popTask;
                 }
                 else
                 {
-                    await x;
+                    await popTask;
                 }
             }
             return MainController.Instance.DeviceController.CurrentContentView == MainController.Instance.DeviceController.DefaultContentView;
