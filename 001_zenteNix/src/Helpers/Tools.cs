@@ -327,7 +327,7 @@ namespace zenteNix.Helpers
                     {
                         if (short.TryParse(value.ToString(), out short i))
                         {
-                            return Convert.ChangeType(i, t); ;
+                            return Convert.ChangeType(i, t);
                         }
                         else
                         {
@@ -340,7 +340,7 @@ namespace zenteNix.Helpers
                         if (int.TryParse(value.ToString(), out int i))
                         {
 
-                            return Convert.ChangeType(i, t); ;
+                            return Convert.ChangeType(i, t);
                         }
                         else
                         {
@@ -351,7 +351,7 @@ namespace zenteNix.Helpers
                     {
                         if (long.TryParse(value.ToString(), out long i))
                         {
-                            return Convert.ChangeType(i, t); ;
+                            return Convert.ChangeType(i, t);
                         }
                         else
                         {
@@ -362,7 +362,7 @@ namespace zenteNix.Helpers
                     {
                         if (decimal.TryParse(value.ToString(), out decimal i))
                         {
-                            return Convert.ChangeType(i, t); ;
+                            return Convert.ChangeType(i, t);
                         }
                         else
                         {
