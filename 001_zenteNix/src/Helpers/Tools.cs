@@ -155,24 +155,24 @@ namespace zenteNix.Helpers
             return new IrObservableCollection<T>(source);
         }
 
-        public static void SetOnTapped(this View v, Action a, int numberOfTapsRequired = 1)
+        public static void SetOnTapped(this View view, Action action, int numberOfTapsRequired = 1)
         {
-            SetOnTappedWithBackColorAsync(v, null, a, false, null, numberOfTapsRequired);
+            SetOnTappedWithBackColorAsync(view, null, action, false, null, numberOfTapsRequired);
         }
 
-        public static void SetOnTappedBackColorAsync(this View v, Func<Task> a)
+        public static void SetOnTappedBackColorAsync(this View view, Func<Task> action)
         {
-            SetOnTappedWithBackColorAsync(v, a, null, true, conditionToRun: () => { return true; });
+            SetOnTappedWithBackColorAsync(view, action, null, true, conditionToRun: () => { return true; });
         }
 
-        public static void SetOnTappedBackColorAsync(this View v, Func<Task> a, Func<bool> conditionToRun)
+        public static void SetOnTappedBackColorAsync(this View view, Func<Task> action, Func<bool> conditionToRun)
         {
-            SetOnTappedWithBackColorAsync(v, a, null, true, conditionToRun);
+            SetOnTappedWithBackColorAsync(view, action, null, true, conditionToRun);
         }
 
-        public static void SetOnTappedAsync(this View v, Func<Task> a, int numberOfTapsRequired = 1)
+        public static void SetOnTappedAsync(this View view, Func<Task> action, int numberOfTapsRequired = 1)
         {
-            SetOnTappedWithBackColorAsync(v, a, null, false, null, numberOfTapsRequired);
+            SetOnTappedWithBackColorAsync(view, action, null, false, null, numberOfTapsRequired);
         }
 
         /// <summary>
@@ -180,16 +180,16 @@ namespace zenteNix.Helpers
         /// and other gestures. With both actions null the view is left with none. tapCount and
         /// isTimerSet are captured per call, so each view counts its own taps.
         /// </summary>
-        static void SetOnTappedWithBackColorAsync(this View v, Func<Task> aTask, Action a, bool withBackColor, Func<bool> conditionToRun = null, int numberOfTapsRequired = 1)
+        static void SetOnTappedWithBackColorAsync(this View view, Func<Task> asyncAction, Action action, bool withBackColor, Func<bool> conditionToRun = null, int numberOfTapsRequired = 1)
         {
             int tapCount = 0;
             bool isTimerSet = false;
-            Color originColor = v.BackgroundColor;
+            Color originColor = view.BackgroundColor;
 
             TapGestureRecognizer tap = new TapGestureRecognizer();
-            v.GestureRecognizers.Clear();
+            view.GestureRecognizers.Clear();
 
-            if (aTask != null || a != null)
+            if (asyncAction != null || action != null)
             {
                 tap.Tapped += (object sender, EventArgs args) =>
                 {
@@ -198,9 +198,9 @@ namespace zenteNix.Helpers
                     {
                         // Captured before the highlight is applied, and not while a running action
                         // keeps it shown, so the finally block below can restore it.
-                        if (v.BackgroundColor != Colors.Instance.Button_Background_Selected)
+                        if (view.BackgroundColor != Colors.Instance.Button_Background_Selected)
                         {
-                            originColor = v.BackgroundColor;
+                            originColor = view.BackgroundColor;
                         }
 
                         tapCount++;
@@ -219,29 +219,29 @@ namespace zenteNix.Helpers
                             {
                                 if (withBackColor)
                                 {
-                                    v.BackgroundColor = Colors.Instance.Button_Background_Selected;
+                                    view.BackgroundColor = Colors.Instance.Button_Background_Selected;
                                 }
 
-                                // The handler does not wait for this. Inside it, aTask is awaited
-                                // before a runs, and the colour is restored even if either throws.
+                                // The handler does not wait for this. Inside it, asyncAction is awaited
+                                // before action runs, and the colour is restored even if either throws.
                                 ToolsUI.RunOnUiThreadAsync(async () =>
                                 {
                                     try
                                     {
-                                        if (aTask != null)
+                                        if (asyncAction != null)
                                         {
-                                            await aTask.Invoke();
+                                            await asyncAction.Invoke();
                                         }
-                                        if (a != null)
+                                        if (action != null)
                                         {
-                                            a.Invoke();
+                                            action.Invoke();
                                         }
                                     }
                                     finally
                                     {
                                         if (withBackColor)
                                         {
-                                            v.BackgroundColor = originColor;
+                                            view.BackgroundColor = originColor;
                                         }
                                     }
                                 });
@@ -268,13 +268,13 @@ namespace zenteNix.Helpers
                     }
 
                 };
-                v.GestureRecognizers.Add(tap);
+                view.GestureRecognizers.Add(tap);
             }
         }
 
-        public static void SetOnTappedBackColor(this View v, Action a)
+        public static void SetOnTappedBackColor(this View view, Action action)
         {
-            SetOnTappedWithBackColorAsync(v, null, a, true);
+            SetOnTappedWithBackColorAsync(view, null, action, true);
         }
         /// <summary>
         /// Converts a form value to the target type. For a nullable target, null becomes null, and
