@@ -16,7 +16,7 @@ namespace zenteNix
     {
         public delegate void TransactionRollbackedHandler();
 
-        public delegate void TransactionEndedHandler(TransactionEndedEventArgs commited);
+        public delegate void TransactionEndedHandler(TransactionEndedEventArgs e);
 
         #region Attributes
 

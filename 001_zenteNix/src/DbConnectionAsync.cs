@@ -22,7 +22,7 @@ namespace zenteNix
         /// connection. If funcToSetNewConnection is null, the source stays pending and every later
         /// call, including the next SetConnectionAsync, waits indefinitely.
         /// </summary>
-        public async Task SetConnectionAsync(Func<Task> funcToLaunchBeforeCloseConnection, Func<Task> funcToLaunchBetWeenCloseOldConnectionAndOpenNewConnection, Func<Task<DbConnection>> funcToSetNewConnection)
+        public async Task SetConnectionAsync(Func<Task> funcToLaunchBeforeCloseConnection, Func<Task> funcToLaunchBetweenCloseOldConnectionAndOpenNewConnection, Func<Task<DbConnection>> funcToSetNewConnection)
         {
             // True only when a connection source already exists and did not fail to open. The
             // first call therefore skips the closing step.
@@ -38,9 +38,9 @@ namespace zenteNix
             // Calls that already received the old task keep the old connection. Calls made from
             // here on wait for the new one.
             _TcsDbConnection = new TaskCompletionSource<DbConnection>();
-            if ( null != funcToLaunchBetWeenCloseOldConnectionAndOpenNewConnection )
+            if ( null != funcToLaunchBetweenCloseOldConnectionAndOpenNewConnection )
             {
-                await funcToLaunchBetWeenCloseOldConnectionAndOpenNewConnection();
+                await funcToLaunchBetweenCloseOldConnectionAndOpenNewConnection();
             }
             if ( null != funcToSetNewConnection )
             {
