@@ -22,14 +22,14 @@ namespace zenteNix.Helpers
             // with newlines stripped so each entry stays on one line.
             Task.Factory.StartNew(() =>
             {
-                foreach (var l in _Logs.GetConsumingEnumerable())
+                foreach (var message in _Logs.GetConsumingEnumerable())
                 {
                     try
                     {
                         var _folder = PlatformServices.Get<IDS_FileIO>().GetDataDirectory();
                         lock (_WritingdataToken)
                         {
-                            PlatformServices.Get<IDS_FileIO>().AppendText(_folder + "sql.log", DateTime.Now.ToString() + "\t" + l.Replace("\n", "") + Environment.NewLine);
+                            PlatformServices.Get<IDS_FileIO>().AppendText(_folder + "sql.log", DateTime.Now.ToString() + "\t" + message.Replace("\n", "") + Environment.NewLine);
                         }
 
                     }
